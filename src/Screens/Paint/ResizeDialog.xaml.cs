@@ -1,0 +1,22 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using PaintCraft.Services.Managers;
+using PaintCraft.Resources;
+using Xamarin.Essentials;
+
+namespace PaintCraft.Screens.Paint
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ResizeDialog : ContentView
+    {
+        /// <summary>
+        /// Entries read Width and Height one-way from the inherited BindingContext.
+        /// </summary>
+        public ResizeDialog()
+        {
+            // Without this call the dialog shows no controls.
+            InitializeComponent();
+        }
+    }
+}
