@@ -18,7 +18,7 @@ namespace PaintCraft.Services {
 
         public CraftWebSocket server;
 
-        public event ConnectionHandler ConnectionChanged;
+        public event CraftWebSocket.ConnectionHandler ConnectionChanged;
 
         public string ConnectionPath => $@"/connect localhost:{servicePort}";
         /// <summary>

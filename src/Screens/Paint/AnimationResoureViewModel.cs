@@ -3,16 +3,13 @@ using System.Xml.XPath;
 using System.IO;
 using System;
 using PaintCraft.Services;
-using DynamicTools;
-using DynamicToolsViewModel;
+using static PaintCraft.Screens.Paint.DynamicToolsViewModel;
 using System.Threading.Tasks;
 using SkiaSharp.Views.Forms;
 using SkiaSharp;
 using System.Collections.Generic;
 using System.Linq;
 using PaintCraft.Source.Screens.Paint.Documents.Animation;
-using PaintCraft.Source.Screens.Paint.Parts;
-using PaintCraft.Screens.Paint.PartTransformation;
 
 namespace PaintCraft.Screens.Paint
 {

@@ -1,9 +1,6 @@
-using PaintCraft.Source.Screens.Paint.Undo;
 using PaintCraft.Source.Screens.Paint;
 using PaintCraft.Services;
 using PaintCraft.Source.Screens.Paint.Documents.Animation;
-using PaintCraft.Source.Screens.Paint.Parts;
-using PaintCraft.Screens.Paint.PartTransformation;
 using PaintCraft.Screens.Paint;
 
 namespace PaintCraft.Screens.Paint

@@ -1,4 +1,3 @@
-using PaintCraft.Screens.Paint.Documents.Animation.Dialogs.SrtMap;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

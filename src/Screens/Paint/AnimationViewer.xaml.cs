@@ -1,5 +1,4 @@
 using PaintCraft.Source.Controls.Timeline;
-using PaintCraft.Source.Screens.Paint.ControlResource.Models;
 using PaintCraft.Source.Screens.Paint.Documents;
 using PaintCraft.Source.Screens.Paint.Documents.Animation.Controls;
 using PaintCraft.Screens.Paint.Documents;

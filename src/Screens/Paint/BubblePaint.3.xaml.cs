@@ -7,11 +7,9 @@ using PaintCraft.Screens.Paint;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Xaml.Diagnostics;
 
 namespace PaintCraft.Screens.Paint
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]	
 	public partial class BubblePaint : ContentView
     {		
 		#region DependencyProperty ShowDynamicBar

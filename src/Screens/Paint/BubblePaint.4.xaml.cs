@@ -1,15 +1,8 @@
 using PaintCraft.Controls.BitmapCanvas;
-using PaintCraft.Helpers;
-using PaintCraft.Models;
-using PaintCraft.Models.Paint;
 using PaintCraft.Resources;
-using PaintCraft.Screens.Paint.Drawing;
-using PaintCraft.Screens.Toast;
-using PaintCraft.Source.Controls.SlideMenu;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
-using PenModel = PaintCraft.Screens.Paint.Models.Pen;
 
 namespace PaintCraft.Screens.Paint
 {

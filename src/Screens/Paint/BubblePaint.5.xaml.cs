@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PaintCraft.Screens.Paint
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BubblePaint : ContentView
     {
         /// <summary>

@@ -1,7 +1,6 @@
 using PaintCraft.Services;
 using System;
 using System.Drawing;
-using System.Drawing.Text;
 using System.IO;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

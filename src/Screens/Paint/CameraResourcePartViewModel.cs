@@ -1,13 +1,10 @@
 using System;
 using System.Xml.Linq;
 using Xamarin.Forms;
-using DynamicToolsViewModel;
-using DynamicTools;
+using static PaintCraft.Screens.Paint.DynamicToolsViewModel;
 using Xamarin.Essentials;
 using PaintCraft.Source.Screens.Paint;
 using PaintCraft.Screens.Paint;
-using PaintCraft.Source.Tasks;
-using PaintCraft.Screens.Home;
 using Fleck;
 using SkiaSharp;
 using PaintCraft.Screens.Paint.Controls;

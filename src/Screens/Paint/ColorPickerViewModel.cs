@@ -1,11 +1,6 @@
-using PaintCraft.Bases;
-using PaintCraft.Commands;
-using PaintCraft.Extensions;
 using PaintCraft.Resources;
 using PaintCraft.Screens.Paint.Documents;
-using PaintCraft.Screens.Paint.Message;
 using PaintCraft.Services;
-using PaintCraft.Utils;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

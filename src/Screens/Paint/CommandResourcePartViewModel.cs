@@ -1,6 +1,5 @@
 using System;
 using System.Timers;
-using PaintCraft.Models;
 using Xamarin.Forms;
 using System.Xml.Linq;
 using PaintCraft.Services;

@@ -1,4 +1,3 @@
-using PaintCraft.Extensions;
 using PaintCraft.Source.Screens;
 using Xamarin.Forms;
 using System.Timers;

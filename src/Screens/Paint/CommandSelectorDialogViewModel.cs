@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Input;
-using PaintCraft.Logic.Animation;
-using PaintCraft.Logic.Animation.Actions;
 using Xamarin.Forms;
 
 namespace PaintCraft.Screens.Paint

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using PaintCraft.Services.Managers;
 using PaintCraft.Resources;
 using Xamarin.Essentials;
 

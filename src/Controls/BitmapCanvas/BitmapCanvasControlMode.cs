@@ -1,0 +1,13 @@
+namespace PaintCraft.Controls.BitmapCanvas
+{
+    public enum BitmapCanvasControlMode
+    {
+        Move,
+        Selection,
+        MoveSelection,
+        Pen,
+        Eraser,
+        Fill,
+        Pipet
+    }
+}

@@ -1,0 +1,11 @@
+namespace PaintCraft.Controls.BitmapCanvas
+{
+    public enum TouchActionType
+    {
+        Pressed,
+        Moved,
+        Released,
+        Exited,
+        Cancelled
+    }
+}

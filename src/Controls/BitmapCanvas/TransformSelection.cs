@@ -1,0 +1,11 @@
+namespace PaintCraft.Controls.BitmapCanvas
+{
+    public enum TransformSelection
+    {
+        RotateLeft,
+        RotateRight,
+        RotateTwice,
+        HorizontalMirror,
+        VerticalMirror
+    }
+}

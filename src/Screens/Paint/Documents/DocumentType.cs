@@ -1,0 +1,9 @@
+namespace PaintCraft.Screens.Paint.Documents
+{
+    public enum DocumentType
+    {
+        Image,
+        GIF,
+        Animation
+    }
+}

@@ -1,0 +1,8 @@
+namespace PaintCraft.Screens.Paint
+{
+    public enum MessageDialogType
+    {
+        Question,
+        Delete
+    }
+}

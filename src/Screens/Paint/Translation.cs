@@ -1,0 +1,15 @@
+namespace PaintCraft.Screens.Paint
+{
+    public enum Translation
+    {
+        Stop,
+        Top,
+        TopRight,
+        Right,
+        DownRight,
+        Down,
+        DownLeft,
+        Left,
+        TopLeft
+    }
+}

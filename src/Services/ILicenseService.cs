@@ -1,0 +1,7 @@
+namespace PaintCraft.Services {
+    public interface ILicenseService {
+        bool Check();
+
+        bool ShowAdvertisements();
+    }
+}

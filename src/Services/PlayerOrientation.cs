@@ -1,0 +1,10 @@
+namespace PaintCraft.Services
+{
+    public enum PlayerOrientation
+    {
+        North,
+        East,
+        South,
+        West
+    }
+}
