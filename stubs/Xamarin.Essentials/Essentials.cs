@@ -12,6 +12,11 @@ namespace Xamarin.Essentials
             Console.WriteLine("open: " + uri);
             return Task.CompletedTask;
         }
+
+        public static Task OpenAsync(Uri uri)
+        {
+            return OpenAsync(uri.ToString());
+        }
     }
 
     public static class Clipboard
