@@ -13,6 +13,13 @@ namespace PaintCraft.Screens.Paint
     {
         #region Data members
 
+        /// <summary>
+        /// Environment variable that points the downloads at another address (a local HTTP server
+        /// for runs and tests); unset, the templates host below is used.
+        /// </summary>
+        private const string TemplatesAddressVariable = "PAINTCRAFT_TEMPLATES_URL";
+        private const string DefaultTemplatesAddress = "https://templates-host.example/templates/";
+
         private string code;
         #endregion
 
@@ -43,6 +50,12 @@ namespace PaintCraft.Screens.Paint
             }
         }
 
+        /// <summary>
+        /// Read on every download, so a change of the variable takes effect at once.
+        /// </summary>
+        private static string TemplatesAddress
+            => Environment.GetEnvironmentVariable(TemplatesAddressVariable) ?? DefaultTemplatesAddress;
+
         #endregion
 
         #region Methods
@@ -51,7 +64,7 @@ namespace PaintCraft.Screens.Paint
         {
             // Code goes into the URL as typed; the ".txt" suffix is appended after any extension
             // it carries.
-            ServiceProvider.GetService<IServerFileService>().DownloadFile("https://templates-host.example/templates/" + Code + ".txt", OnCodeData);
+            ServiceProvider.GetService<IServerFileService>().DownloadFile(TemplatesAddress + Code + ".txt", OnCodeData);
         }
 
         protected override bool CanOk()
