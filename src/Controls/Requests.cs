@@ -1,3 +1,4 @@
+using PaintCraft.Controls.BitmapCanvas;
 using System.Drawing;
 
 namespace PaintCraft.Controls

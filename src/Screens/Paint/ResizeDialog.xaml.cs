@@ -10,7 +10,7 @@ namespace PaintCraft.Screens.Paint
     public partial class ResizeDialog : ContentView
     {
         /// <summary>
-        /// Entries read Width and Height one-way from the inherited BindingContext.
+        /// Entries read Width and Height two-way from the inherited BindingContext.
         /// </summary>
         public ResizeDialog()
         {
