@@ -146,6 +146,8 @@ namespace PaintCraft.Screens.Paint.Documents
             // Unsubscribed first so that any frame changes during teardown do not set IsDirty on a
             // closing document.
             DynamicTools.Frames.CollectionChanged -= OnFramesChanged;
+            // Clearing the frame selection takes this document's frame selection bar away.
+            DynamicTools.CleanSelectionCommand.Execute(null);
             base.Close();
             foreach (var item in Editor.ToolbarPage.OfType<GifPanelCommand>().ToList())
             {
