@@ -58,6 +58,16 @@ namespace PaintCraft.Controls.BitmapCanvas
 
         #endregion
 
+        #region Constructors
+
+        // Constructor.
+        public BitmapCanvasControl()
+        {
+            this.Initialize();
+        }
+
+        #endregion
+
         #region Properties
 
         // Property for Mode.
@@ -330,12 +340,32 @@ namespace PaintCraft.Controls.BitmapCanvas
         // Initialize.
         private void Initialize()
         {
+            this.touchProcess = new TouchProcessData();
+            // Only TransX and TransY of the grid matrix are ever written, so it starts as identity.
+            this.gridMatrix = SKMatrix.CreateIdentity();
+            // The grid shows once a pixel is at least 8 view units wide; the matrix counts device
+            // pixels.
+            this.GridThreshold = (int)(8 * Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density);
+            this.InitializePaints();
             // The bitmap wrapper is created before the canvases whose paint handlers use it.
             this.InitializeBitmap();
             this.InitializeCanvas();
             this.InitializeEffects();
             this.History = new BitmapHistory(this);
             this.SizeChanged += OnSizeChanged;
+        }
+        // Initialize paints.
+        private void InitializePaints()
+        {
+            // White fill for whitened areas, as the source of a moved selection.
+            this.emptyPaint = new SKPaint { Style = SKPaintStyle.Fill, Color = SKColors.White };
+            // Thin grey lines between the pixels.
+            this.gridPaint = new SKPaint { Style = SKPaintStyle.Stroke, Color = SKColors.Gray, StrokeWidth = 1 };
+            // Dashed outline of the selection. Drawing the lifted pixels with these paints uses
+            // neither the stroke nor the dashes, and the colours are opaque so the pixels are too.
+            this.selectionPaint = new SKPaint { Style = SKPaintStyle.Stroke, Color = SKColors.Black, StrokeWidth = 2, PathEffect = SKPathEffect.CreateDash(new float[] { 6, 4 }, 0) };
+            // A cloned selection is outlined in blue.
+            this.cloneSelectionPaint = new SKPaint { Style = SKPaintStyle.Stroke, Color = SKColors.Blue, StrokeWidth = 2, PathEffect = SKPathEffect.CreateDash(new float[] { 6, 4 }, 0) };
         }
         // Initialize effects.
         private void InitializeEffects()
@@ -574,8 +604,8 @@ namespace PaintCraft.Controls.BitmapCanvas
                                     {
                                         // Store the first touch.
                                         this.selection.TouchPoint = bitmapPoint;
-                                        // Reset translation.
-                                        this.selection.Translation(0, 0);
+                                        // Reset translation: no offset until the finger moves.
+                                        this.selection.Translation(bitmapPoint.X, bitmapPoint.Y);
                                         // Do not have source..
                                         if(this.selection.Source == null)
                                         {
@@ -736,12 +766,12 @@ namespace PaintCraft.Controls.BitmapCanvas
         // Make the moving of the selection.
         void MoveSelection()
         {
-            // Done finalises the drag before the check. System.Drawing.Point.IsEmpty is true only
-            // at (0, 0); then no pixels change and nothing is tracked, but the selection is still
+            // Done finalises the drag before the check. Without lifted pixels (no drag and no
+            // transform) no pixels change and nothing is tracked, but the selection is still
             // cleared below.
             this.selection.Done();
-            // Have we really moved?
-            if (!this.selection.DestinationPoint.IsEmpty)
+            // Have we lifted pixels to put down?
+            if (this.selection.Source != null)
             {
                 // Get the selections.
                 var (source, destination) = this.selection.GetActiveSelection();

@@ -32,13 +32,6 @@ namespace PaintCraft.Controls.BitmapCanvas
 
         public void Track(BitmapModifiedHandlerArgs manipulation)
         {
-            // Trimming happens before redo steps are cut, so with ten entries and current at the
-            // first, the oldest is dropped yet current still points at it.
-            if (history.Count == Max)
-            {
-                history.RemoveAt(0);
-            }
-
             // Null current means everything was undone, so the whole list is redo steps and a new
             // edit discards them all.
             if (current == null)
@@ -62,6 +55,12 @@ namespace PaintCraft.Controls.BitmapCanvas
                 {
                     history.Remove(ev);
                 }
+            }
+
+            // Trimming happens after redo steps are cut, so it never drops current.
+            if (history.Count == Max)
+            {
+                history.RemoveAt(0);
             }
 
             history.Add(manipulation);

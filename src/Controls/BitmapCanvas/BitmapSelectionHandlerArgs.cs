@@ -183,7 +183,7 @@ namespace PaintCraft.Controls.BitmapCanvas {
 					}
 					break;
 				case TransformSelection.RotateTwice:
-					transformed = new SKBitmap(origin.Width + 1, origin.Height + 1);
+					transformed = new SKBitmap(this.Source.Width, this.Source.Height);
 
 					for (int y = 0; y < transformed.Height; y++) {
 						for (int x = 0; x < transformed.Width; x++) {
@@ -193,7 +193,7 @@ namespace PaintCraft.Controls.BitmapCanvas {
 					}
 					break;
 				case TransformSelection.HorizontalMirror:
-					transformed = new SKBitmap(origin.Width + 1, origin.Height + 1);
+					transformed = new SKBitmap(this.Source.Width, this.Source.Height);
 
 					for (int y = 0; y < transformed.Height; y++) {
 						for (int x = 0; x < transformed.Width; x++) {
@@ -203,7 +203,7 @@ namespace PaintCraft.Controls.BitmapCanvas {
 					}
 					break;
 				case TransformSelection.VerticalMirror:
-					transformed = new SKBitmap(origin.Width + 1, origin.Height + 1);
+					transformed = new SKBitmap(this.Source.Width, this.Source.Height);
 
 					for (int y = 0; y < transformed.Height; y++) {
 						for (int x = 0; x < transformed.Width; x++) {

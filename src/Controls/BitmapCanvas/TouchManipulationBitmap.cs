@@ -77,15 +77,17 @@ namespace PaintCraft.Controls.BitmapCanvas {
 								this.manipulation = new BitmapSetPixelCollectionModifiedHandlerArgs(color);
 							}
 							break;
-						case BitmapCanvasControlMode.Move:
-							// Move clears the record, so its release returns null.
+						default:
+							// Move and the modes that draw nothing clear the record, so their release
+							// returns null.
 							this.manipulation = null;
 							break;
 					}
 					touchInfo = new TouchManipulationInfo { PreviousPoint = location, NewPoint = location };
-					// Each press re-arms paint-on-release and drops any pending pixel.
+					// Each press re-arms paint-on-release. A first finger reserves its pixel, so a
+					// stroke that leaves it at once still paints it; a second finger drops it.
 					this.handler.PaintOnRelease = true;
-					this.handler.ReservedPoint = null;
+					this.handler.ReservedPoint = this.handler.Touchs.Count == 0 && this.HitTest(location, out var pressed) ? pressed : (Point?) null;
 
 					if (this.handler.Touchs.ContainsKey(id)) {
 						this.handler.Touchs[id] = touchInfo;

@@ -21,6 +21,7 @@ namespace PaintCraft.Screens.Paint.Controls
             // Children added before BubblePaint is set are not linked.
             if (this.BubblePaint == null)
             {
+                base.OnChildAdded(child);
                 return;
             }
 
