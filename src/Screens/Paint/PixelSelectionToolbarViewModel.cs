@@ -1,4 +1,5 @@
 using PaintCraft.Controls;
+using PaintCraft.Controls.BitmapCanvas;
 using PaintCraft.Resources;
 
 namespace PaintCraft.Screens.Paint
