@@ -108,6 +108,59 @@ namespace PaintCraft.Source.Screens.Paint.Documents.Gif.Data
         };
 
         /// <summary>
+        /// Reserves, once per world, a ticking area for the storage of that direction, so its
+        /// frames stay loaded far from the player; the first call also reserves the storage area
+        /// where the context NPC stands. A frame lies one block deep along the facing, MaxWidth
+        /// blocks across, up to Frames of them, as GifRender stores them. The flags are kept by
+        /// the next Save.
+        /// </summary>
+        public void InitializeTickingArea(PlayerOrientation orientation)
+        {
+            if (!IsStorageInitialized)
+            {
+                CraftService.Execute(new TickingAreaCommand(Id,
+                    new Position((int)StorageArea.Left, 0, (int)StorageArea.Top),
+                    new Position((int)StorageArea.Right, LimitY, (int)StorageArea.Bottom)));
+                IsStorageInitialized = true;
+            }
+
+            if (IsTickingAreaInitialized(orientation))
+            {
+                return;
+            }
+
+            // The far corner of an area, from its start, for each facing.
+            var (areas, dx, dz) = orientation switch
+            {
+                PlayerOrientation.East => (EastAreas, -(MaxWidth - 1), Frames - 1),
+                PlayerOrientation.West => (WestAreas, MaxWidth - 1, Frames - 1),
+                PlayerOrientation.South => (SouthAreas, Frames - 1, -(MaxWidth - 1)),
+                _ => (NorthAreas, Frames - 1, MaxWidth - 1),
+            };
+            var xs = areas.SelectMany((a) => new[] { a.StartPoint.X, a.StartPoint.X + dx }).ToList();
+            var zs = areas.SelectMany((a) => new[] { a.StartPoint.Z, a.StartPoint.Z + dz }).ToList();
+            CraftService.Execute(new TickingAreaCommand($"{Id}.{orientation.ToString().ToLower()}",
+                new Position(xs.Min(), 0, zs.Min()),
+                new Position(xs.Max(), LimitY, zs.Max())));
+
+            switch (orientation)
+            {
+                case PlayerOrientation.East:
+                    IsEastInitialized = true;
+                    break;
+                case PlayerOrientation.West:
+                    IsWestInitialized = true;
+                    break;
+                case PlayerOrientation.South:
+                    IsSouthInitialized = true;
+                    break;
+                default:
+                    IsNorthInitialized = true;
+                    break;
+            }
+        }
+
+        /// <summary>
         /// Returns null when every area for that direction is busy.
         /// </summary>
         public TickingArea GetFreeTickingArea(PlayerOrientation orientation) => orientation switch
@@ -161,10 +214,9 @@ namespace PaintCraft.Source.Screens.Paint.Documents.Gif.Data
                     feedback?.Invoke(r);
                     return;
                 }
-                // The world blocks are cleared after the file delete has started; the delete task
-                // is not awaited.
+                // The file is deleted before the world blocks are cleared.
                 var clearArea = data.FullArea();
-                var taskRead = ServiceProvider.GetService<IFileService>().Delete(data.FileName);
+                ServiceProvider.GetService<IFileService>().Delete(data.FileName);
                 CraftService.Execute(new Fill(clearArea.StartPoint, clearArea.EndPoint));
                 feedback?.Invoke(new Result());
             });
