@@ -19,6 +19,11 @@ namespace PaintCraft {
         /// When false, a tap runs only the command and IsChecked is left alone.
         /// </summary>
         public static readonly BindableProperty IsToogleActiveProperty = BindableProperty.Create ( nameof ( IsToogleActive ), typeof ( bool ), typeof ( ToggleButton ), true );
+        /// <summary>
+        /// The device an advertisement is shown for beside the button's bar, as AdModToDeviceConverter
+        /// gives it; null while no advertisements are shown.
+        /// </summary>
+        public static readonly BindableProperty AdvertisementTypeProperty = BindableProperty.Create ( nameof ( AdvertisementType ), typeof ( string ), typeof ( ToggleButton ) );
 
 
         private Image partImage;
@@ -31,6 +36,7 @@ namespace PaintCraft {
         public bool IsChecked { get => ( bool ) GetValue ( IsCheckedProperty ); set => SetValue ( IsCheckedProperty, value ); }
         public bool IsToogleActive { get => ( bool ) GetValue ( IsToogleActiveProperty ); set => SetValue ( IsToogleActiveProperty, value ); }
         public string Image { get => ( string ) GetValue ( ImageProperty ); set => SetValue ( ImageProperty, value ); }
+        public string AdvertisementType { get => ( string ) GetValue ( AdvertisementTypeProperty ); set => SetValue ( AdvertisementTypeProperty, value ); }
         public bool IsMinecraft { get; private set; }
 
         protected override void OnApplyTemplate ( ) {

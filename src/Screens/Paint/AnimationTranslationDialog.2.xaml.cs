@@ -6,6 +6,9 @@ namespace PaintCraft.Screens.Paint
 {
     public partial class AnimationTranslationDialog : ContentView
     {
+        private Grid PartCollectionView;
+        private WrapLayout PartCollectionTranslationView;
+
         /// <summary>
         /// Builds the dialog in code; the TranslationButton style must be added to Resources before
         /// the direction buttons look it up.
@@ -187,14 +190,7 @@ namespace PaintCraft.Screens.Paint
             PartCollectionTranslationView.SetValue(WrapLayout.ColumnSpacingProperty, 4d);
             PartCollectionTranslationView.SetValue(WrapLayout.RowSpacingProperty, 4d);
 
-            var itemTemplate = new DataTemplate();
-            var itemTemplateLoader = new dd
-            {
-                parentValues = new object[] { itemTemplate, PartCollectionTranslationView, scrollView, framesGrid, rootGrid, dialogView, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)itemTemplate).LoadTemplate = itemTemplateLoader.LoadDataTemplate;
-            BindableLayout.SetItemTemplate(PartCollectionTranslationView, itemTemplate);
+            BindableLayout.SetItemTemplate(PartCollectionTranslationView, CreateCoordinateTemplate());
 
             scrollView.Content = PartCollectionTranslationView;
             framesGrid.Children.Add(scrollView);

@@ -1,3 +1,4 @@
+using PaintCraft.Converters;
 using PaintCraft.Screens.Paint.Controls;
 using PaintCraft.Services;
 using System;
@@ -32,6 +33,12 @@ namespace PaintCraft.Screens.Paint
         public BubblePaint()
         {
             InitializeComponent();
+
+            // The document area shows what the template factories build: the bitmap canvas for
+            // image and GIF documents, the animation viewer for animation documents.
+            var documentTemplates = (DocumentToResourceConverter)Resources["DocumentToResourceConverter"];
+            documentTemplates.PaintDocumentTemplate = new ControlTemplate(CreateCanvasTemplate().CreateContent);
+            documentTemplates.AnimationDocumentTemplate = new ControlTemplate(CreateAnimationTemplate().CreateContent);
             PartContent.BubblePaint = this;
             Dispatcher.BeginInvokeOnMainThread(InitializeAdvertisement);
         }

@@ -17,7 +17,7 @@ namespace PaintCraft.Screens.Paint
         public CameraResourceDialogViewModel(PaintViewModel owner) : this(null, owner) { }
 
         public CameraResourceDialogViewModel(CommandResourceViewModel part, PaintViewModel owner)
-            : base(part, owner, Resources.Strings.CameraTitle)
+            : base(part, owner, PaintCraft.Resources.Strings.CameraTitle)
         {
             View = new CameraResourceDialog { BindingContext = this };
         }

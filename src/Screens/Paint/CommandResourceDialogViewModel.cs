@@ -39,7 +39,7 @@ namespace PaintCraft.Screens.Paint
         /// </summary>
         public override void OnDialogClosed(DialogViewModel sender)
         {
-            if (sender.Result == DialogResult.OK)
+            if (sender.Result == DialogResult.Ok)
             {
                 if (sender is PositionSelectorDialogViewModel pos)
                 {

@@ -32,7 +32,7 @@ namespace PaintCraft.Screens.Paint
         private void OnClose(DialogViewModel dialog)
         {
             var posDia = dialog as PositionSelectorDialogViewModel;
-            if (posDia == null || dialog.Result != DialogResult.OK)
+            if (posDia == null || dialog.Result != DialogResult.Ok)
                 return;
 
             // The position is stored, the progress dialog is shown and the render starts together

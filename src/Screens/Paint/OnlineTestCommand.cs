@@ -18,7 +18,7 @@ namespace PaintCraft.Screens.Paint
         {
         }
 
-        public OnlineTestCommand(Func<string> command, Func<bool> canExecute, Action<string> feedback)
+        public OnlineTestCommand(Func<string> command, Func<bool> canExecute, Action<string> feedback = null)
         {
             this.command = command;
             this.canExecute = canExecute;

@@ -31,7 +31,7 @@ namespace PaintCraft.Screens.Paint
         private void OnClose(DialogViewModel dialog)
         {
             var posDia = dialog as PositionSelectorDialogViewModel;
-            if (posDia == null || dialog.Result != DialogResult.OK)
+            if (posDia == null || dialog.Result != DialogResult.Ok)
                 return;
 
             Application.Current.Dispatcher.BeginInvokeOnMainThread(() =>

@@ -131,7 +131,7 @@ namespace PaintCraft.Screens.Paint.Documents
 
         internal override void OnDialogClosed(DialogViewModel sender)
         {
-            if (sender.Result != DialogResult.Success)
+            if (sender.Result != DialogResult.Ok)
             {
                 return;
             }
