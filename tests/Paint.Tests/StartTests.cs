@@ -1,0 +1,27 @@
+using System.Threading.Tasks;
+using PaintCraft.Controls.BitmapCanvas;
+using PaintCraft.Screens.Paint;
+using PaintCraft.Screens.Paint.Documents;
+using Xunit;
+
+namespace Paint.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public async Task StartsWithTheCanvasLinkedAndAnswersTheGame()
+        {
+            var canvas = TestApp.Find<BitmapCanvasControl>();
+            Assert.NotNull(canvas);
+            Assert.NotNull(TestApp.Find<BubblePaint>());
+            Assert.IsType<ImageDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
+            Assert.Equal(30, TestApp.Get(() => TestApp.Controller.GetBitmap().Width));
+
+            var game = await TestApp.Connect();
+            TestApp.WaitForCommand(game, "/title @s title");
+            await game.Say("craft commands");
+            Assert.Contains("image list", TestApp.WaitForCommand(game, "/tellraw"));
+            await TestApp.Disconnect(game);
+        }
+    }
+}
