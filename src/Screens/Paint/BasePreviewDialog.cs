@@ -67,6 +67,17 @@ public void Stop()
     IsStarted = false;
 }
 
+/// <summary>
+/// A closed dialog is taken off the screen, however it was closed (OK, or the editor's
+/// CloseDialogCommand), and its playback stops with it.
+/// </summary>
+protected override void OnParentSet()
+{
+    base.OnParentSet();
+    if (Parent == null && IsStarted)
+        Stop();
+}
+
 protected void InitializeCanvas(SKCanvasView canvas)
 {
     Canvas = canvas;

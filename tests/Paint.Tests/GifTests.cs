@@ -1,0 +1,457 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Input;
+using PaintCraft;
+using PaintCraft.Controls;
+using PaintCraft.Controls.BitmapCanvas;
+using PaintCraft.Screens.Paint;
+using PaintCraft.Screens.Paint.Dialogs.Preview;
+using PaintCraft.Screens.Paint.Documents;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
+using Xamarin.Forms;
+using Xunit;
+using static PaintCraft.Screens.Paint.DynamicToolsViewModel;
+
+namespace Paint.Tests
+{
+    public class GifTests
+    {
+        private static PaintViewModel Editor => TestApp.Controller;
+
+        [Fact]
+        public void NewGifStartsWithOneWhiteFrameOnTheCanvas()
+        {
+            var tools = NewGif().DynamicTools;
+
+            TestApp.Run(() =>
+            {
+                var frame = Assert.Single(tools.Frames);
+                Assert.Same(frame, tools.ActiveFrame);
+                Assert.Equal(new[] { frame }, tools.SelectedFrames);
+                Assert.Same(frame.Image.Bitmap, Editor.GetBitmap());
+                Assert.Equal(new SKSizeI(20, 20), Editor.GetBitmap().Info.Size);
+                Assert.All(Editor.GetBitmap().Pixels, p => Assert.Equal(SKColors.White, p));
+            });
+        }
+
+        [Fact]
+        public void PanelCommandShowsTheFramesBarAndItsTools()
+        {
+            var tools = NewGif().DynamicTools;
+            var bar = TestApp.Get(() => TestApp.Find<BubblePaint>().FindByName<Grid>("PartDynamicToolbar"));
+            var frameTools = new ICommand[] { tools.PreviewCommand, tools.CloneCommand, tools.DeleteCommand };
+
+            TestApp.Run(() => Editor.Mainbar.OfType<GifPanelCommand>().Single().Execute(null));
+            TestApp.Run(() =>
+            {
+                Assert.True(bar.IsVisible);
+                Assert.Same(tools.View, Assert.Single(bar.Children));
+                Assert.All(frameTools, c => Assert.Contains(c, Editor.Mainbar));
+            });
+
+            TestApp.Run(() => Editor.Mainbar.OfType<GifPanelCommand>().Single().Execute(null));
+            TestApp.Run(() =>
+            {
+                Assert.False(bar.IsVisible);
+                Assert.Empty(bar.Children);
+                Assert.All(frameTools, c => Assert.DoesNotContain(c, Editor.Mainbar));
+            });
+        }
+
+        [Fact]
+        public void TappingAFrameShowsItAndEditsGoIntoTheActiveFrame()
+        {
+            var tools = NewGif().DynamicTools;
+            AddFrames(tools, 1);
+            Assert.Equal(2, TestApp.Get(() => tools.Frames.Count));
+
+            Tap(tools, 1);
+            Draw(PaintTool.Pen, 5, 5);
+            TestApp.Run(() => Assert.NotEqual(SKColors.White, tools.Frames[1].Image.Bitmap.GetPixel(5, 5)));
+
+            Tap(tools, 0);
+            TestApp.Run(() =>
+            {
+                Assert.Same(tools.Frames[0], tools.ActiveFrame);
+                Assert.Equal(SKColors.White, Editor.GetBitmap().GetPixel(5, 5));
+            });
+
+            Tap(tools, 1);
+            TestApp.Run(() =>
+            {
+                Assert.Equal(tools.Frames[1].Image.Bitmap.Pixels, Editor.GetBitmap().Pixels);
+                Assert.NotEqual(SKColors.White, Editor.GetBitmap().GetPixel(5, 5));
+            });
+
+            // A long press starts the multiple selection; the next one adds its frame.
+            Tap(tools, 0, longPress: true);
+            Tap(tools, 1, longPress: true);
+            TestApp.Run(() => Assert.Equal(new object[] { tools.Frames[0], tools.Frames[1] }, tools.SelectedFrames));
+        }
+
+        [Fact]
+        public void MovePutsTheSelectedFrameAtTheStart()
+        {
+            var tools = NewGif().DynamicTools;
+            AddFrames(tools, 2);
+            var frames = TestApp.Get(() => tools.Frames.ToList());
+
+            Tap(tools, 2);
+            OpenMoveTo(clone: false);
+            TestApp.Run(() => Editor.SelectedDialog.OkCommand.Execute(null));
+
+            TestApp.Run(() =>
+            {
+                Assert.Null(Editor.SelectedDialog);
+                Assert.Equal(new[] { frames[2], frames[0], frames[1] }, tools.Frames);
+            });
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelectedFrames()
+        {
+            var tools = NewGif().DynamicTools;
+            AddFrames(tools, 3);
+            var frames = TestApp.Get(() => tools.Frames.ToList());
+
+            Tap(tools, 1, longPress: true);
+            Tap(tools, 2, longPress: true);
+            TestApp.Run(() => SelectionCommand("DeleteFrame.png").Execute(null));
+
+            TestApp.Run(() => Assert.Equal(new[] { frames[0], frames[3] }, tools.Frames));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void PreviewPaintsEachFrameInTurnUntilClosed(bool closeByEditor)
+        {
+            var tools = NewGif().DynamicTools;
+            AddFrames(tools, 1);
+            Draw(PaintTool.Fill, 5, 5);
+            var filled = TestApp.Get(() => tools.Frames[1].Image.Bitmap.GetPixel(0, 0));
+            Assert.NotEqual(SKColors.White, filled);
+
+            TestApp.Run(() => tools.PreviewCommand.Execute(null));
+            var dialog = TestApp.Get(() => Assert.IsType<PreviewDialogViewModel>(Editor.SelectedDialog));
+            var canvas = TestApp.Get(() => dialog.View.Descendants().OfType<SKCanvasView>().Single());
+            var seen = new List<SKColor>();
+            var end = DateTime.UtcNow.AddSeconds(3);
+            while (DateTime.UtcNow < end && !(seen.Contains(SKColors.White) && seen.Contains(filled)))
+            {
+                seen.Add(TestApp.Get(() => CenterOf(canvas)));
+                Thread.Sleep(50);
+            }
+            Assert.Contains(SKColors.White, seen);
+            Assert.Contains(filled, seen);
+
+            TestApp.Run(() => (closeByEditor ? Editor.CloseDialogCommand : dialog.OkCommand).Execute(null));
+            TestApp.Run(() => Assert.Null(Editor.SelectedDialog));
+            var last = TestApp.Get(() => canvas.Snapshot);
+            Thread.Sleep(700);
+            Assert.Same(last, TestApp.Get(() => canvas.Snapshot));
+        }
+
+        [Fact]
+        public void SavedGifReopensWithItsFramesInOrder()
+        {
+            var tools = NewGif().DynamicTools;
+            AddFrames(tools, 2);
+            Tap(tools, 1);
+            Draw(PaintTool.Pen, 1, 1);
+            Tap(tools, 2);
+            Draw(PaintTool.Pen, 2, 2);
+            var expected = TestApp.Get(() => tools.Frames.Select(f => f.Image.Bitmap.Pixels).ToList());
+
+            var name = "frames" + Guid.NewGuid().ToString("N");
+            TestApp.Run(() => Editor.Filebar.OfType<SaveDocumentCommand>().Single().Execute(null));
+            TestApp.Run(() =>
+            {
+                var save = Assert.IsType<SaveDialogViewModel>(Editor.SelectedDialog);
+                save.FileName = name;
+                save.OkCommand.Execute(null);
+            });
+            var file = Path.Combine(TestApp.Designs, name + ".pcgf");
+            TestApp.WaitFor(() => File.Exists(file));
+
+            TestApp.Run(() => Editor.Filebar.OfType<OpenDocumentCommand>().Single().Execute(null));
+            TestApp.Run(() =>
+            {
+                var open = Assert.IsType<OpenDialogViewModel>(Editor.SelectedDialog);
+                open.SelectedFile = open.Files.Single(f => f.FileName == file);
+                open.OkCommand.Execute(null);
+            });
+
+            TestApp.Run(() =>
+            {
+                var reopened = Assert.IsType<GifDocumentViewModel>(Editor.SelectedDocument).DynamicTools;
+                Assert.NotSame(tools, reopened);
+                Assert.Equal(expected, reopened.Frames.Select(f => f.Image.Bitmap.Pixels));
+                Assert.Equal(expected[0], Editor.GetBitmap().Pixels);
+            });
+        }
+
+        [Fact]
+        public void PreviewOfTheSelectionPlaysOnlyTheSelectedFrames()
+        {
+            var tools = NewGif().DynamicTools;
+            AddFrames(tools, 2);
+            Tap(tools, 1);
+            Draw(PaintTool.Fill, 5, 5);
+            var filled = TestApp.Get(() => tools.Frames[1].Image.Bitmap.GetPixel(0, 0));
+
+            TestApp.Run(() => SelectionCommand("PreviewFrame.png").Execute(null));
+            var dialog = TestApp.Get(() => Assert.IsType<PreviewDialogViewModel>(Editor.SelectedDialog));
+            var canvas = TestApp.Get(() => dialog.View.Descendants().OfType<SKCanvasView>().Single());
+            try
+            {
+                var painted = TestApp.Get(() => canvas.Snapshot);
+                TestApp.WaitFor(() => canvas.Snapshot != painted);
+                for (int i = 0; i < 4; i++)
+                {
+                    Thread.Sleep(150);
+                    TestApp.Run(() => Assert.Equal(filled, CenterOf(canvas)));
+                }
+            }
+            finally
+            {
+                TestApp.Run(() => dialog.OkCommand.Execute(null));
+            }
+        }
+
+        /// <summary>
+        /// Seven frames, the third to fifth selected (in reverse order); the dialog's fields are
+        /// 1-based. The result lists each frame by its old index.
+        /// </summary>
+        [Theory]
+        [InlineData("PartStartText", null, null, "2 3 4 0 1 5 6")]
+        [InlineData("PartEndText", null, null, "0 1 5 6 2 3 4")]
+        [InlineData("PartUpText", "PartUpDistance", "1", "0 1 5 2 3 4 6")]
+        [InlineData("PartUpText", "PartUpDistance", "9", "0 1 5 6 2 3 4")]
+        [InlineData("PartDownText", "PartDownDistance", "1", "0 2 3 4 1 5 6")]
+        [InlineData("PartDownText", "PartDownDistance", "9", "2 3 4 0 1 5 6")]
+        [InlineData("PartIndexText", "PartToIndex", "2", "0 2 3 4 1 5 6")]
+        [InlineData("PartIndexText", "PartToIndex", "4", "0 1 5 2 3 4 6")]
+        [InlineData("PartIndexText", "PartToIndex", "9", "0 1 5 6 2 3 4")]
+        public void MoveShiftsTheSelectedBlockInsideTheFrames(string option, string field, string value, string order)
+        {
+            Assert.Equal(order, MoveTo(clone: false, option, field, value));
+        }
+
+        /// <summary>As above; "c" is a copy, and the copies are inserted in frame order.</summary>
+        [Theory]
+        [InlineData("PartStartText", null, null, "c c c 0 1 2 3 4 5 6")]
+        [InlineData("PartEndText", null, null, "0 1 2 3 4 5 6 c c c")]
+        [InlineData("PartUpText", "PartUpDistance", "1", "0 1 2 3 4 c c c 5 6")]
+        [InlineData("PartUpText", "PartUpDistance", "9", "0 1 2 3 4 5 6 c c c")]
+        [InlineData("PartDownText", "PartDownDistance", "1", "0 1 c c c 2 3 4 5 6")]
+        [InlineData("PartDownText", "PartDownDistance", "9", "c c c 0 1 2 3 4 5 6")]
+        [InlineData("PartIndexText", "PartToIndex", "2", "0 c c c 1 2 3 4 5 6")]
+        [InlineData("PartIndexText", "PartToIndex", "4", "0 1 2 3 4 5 6")]
+        [InlineData("PartIndexText", "PartToIndex", "6", "0 1 2 3 4 c c c 5 6")]
+        [InlineData("PartIndexText", "PartToIndex", "9", "0 1 2 3 4 5 6 c c c")]
+        public void CloneInsertsCopiesOfTheSelectedBlock(string option, string field, string value, string order)
+        {
+            Assert.Equal(order, MoveTo(clone: true, option, field, value));
+        }
+
+        /// <summary>
+        /// Four frames; the frames are long-pressed in the order given, so the last is the active
+        /// one. The first remaining frame after the active one takes its place, the last frame
+        /// when none follows; deleting every frame is refused.
+        /// </summary>
+        [Theory]
+        [InlineData(new[] { 0 }, "1 2 3", 1)]
+        [InlineData(new[] { 1 }, "0 2 3", 2)]
+        [InlineData(new[] { 3 }, "0 1 2", 2)]
+        [InlineData(new[] { 1, 2 }, "0 3", 3)]
+        [InlineData(new[] { 2, 1 }, "0 3", 3)]
+        [InlineData(new[] { 0, 1, 2, 3 }, "0 1 2 3", 3)]
+        public void DeletingTheActiveFrameShowsTheNextOne(int[] selection, string remaining, int active)
+        {
+            var tools = NewGif().DynamicTools;
+            AddFrames(tools, 3);
+            var frames = TestApp.Get(() => tools.Frames.ToList());
+            foreach (var index in selection)
+            {
+                Tap(tools, index, longPress: true);
+            }
+
+            TestApp.Run(() => tools.DeleteCommand.Execute(null));
+
+            TestApp.Run(() =>
+            {
+                Assert.Equal(remaining, string.Join(" ", tools.Frames.Select(f => frames.IndexOf(f))));
+                Assert.Same(frames[active], tools.ActiveFrame);
+                Assert.Same(frames[active].Image.Bitmap, Editor.GetBitmap());
+                Assert.Contains(frames[active], tools.SelectedFrames);
+            });
+        }
+
+        [Fact]
+        public void MoveCloneAndPreviewNeedAnUnbrokenSelection()
+        {
+            var tools = NewGif().DynamicTools;
+            AddFrames(tools, 3);
+            Tap(tools, 1, longPress: true);
+            Tap(tools, 3, longPress: true);
+            TestApp.Run(() =>
+            {
+                Assert.True(SelectionCommand("DeleteFrame.png").CanExecute(null));
+                Assert.All(new[] { "AddFrame.png", "MoveFrame.png", "PreviewFrame.png" }, i => Assert.False(SelectionCommand(i).CanExecute(null)));
+            });
+
+            Tap(tools, 2, longPress: true);
+            TestApp.Run(() => Assert.All(SelectionBar().Commands, c => Assert.True(c.CanExecute(null))));
+        }
+
+        // Helpers
+
+        /// <summary>Starts a GIF document as a user does: New, choose GIF, OK.</summary>
+        private static GifDocumentViewModel NewGif()
+        {
+            TestApp.Run(() =>
+            {
+                Editor.CloseDialogCommand.Execute(null);
+                Editor.Filebar.OfType<NewDocumentCommand>().Single().Execute(null);
+                // Unsaved changes are asked about first; No drops them and goes on.
+                if (Editor.SelectedDialog is MessageViewModel message)
+                {
+                    message.NoCommand.Execute(null);
+                }
+            });
+            TestApp.WaitFor(() => Editor.SelectedDialog is NewDocumentDialogViewModel);
+            TestApp.Run(() =>
+            {
+                var dialog = Editor.SelectedDialog;
+                dialog.View.Descendants().OfType<RadioButton>().Single(r => Equals(r.Content, "GIF")).IsChecked = true;
+                dialog.OkCommand.Execute(null);
+            });
+            return TestApp.Get(() => Assert.IsType<GifDocumentViewModel>(Editor.SelectedDocument));
+        }
+
+        /// <summary>Opens the frames bar if it is closed.</summary>
+        private static TurboCollectionView FramesBar(DynamicToolsViewModel tools)
+        {
+            return TestApp.Get(() =>
+            {
+                if (!Editor.ShowDynamicBar)
+                {
+                    Editor.Mainbar.OfType<GifPanelCommand>().Single().Execute(null);
+                }
+                return tools.View.Descendants().OfType<TurboCollectionView>().Single();
+            });
+        }
+
+        /// <summary>Clones the selected frame count times with the main bar's Clone.</summary>
+        private static void AddFrames(DynamicToolsViewModel tools, int count)
+        {
+            FramesBar(tools);
+            TestApp.Run(() =>
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    tools.CloneCommand.Execute(null);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Taps or long-presses a frame's thumbnail as the platform does: the thumbnail is built
+        /// from the bar's item template and added as the platform's renderer adds it, and its
+        /// effect reports the touch.
+        /// </summary>
+        private static void Tap(DynamicToolsViewModel tools, int index, bool longPress = false)
+        {
+            var list = FramesBar(tools);
+            TestApp.Run(() =>
+            {
+                var frame = tools.Frames[index];
+                var item = list.Containers.FirstOrDefault(c => c.BindingContext == frame);
+                if (item == null)
+                {
+                    item = (Element)list.ItemTemplate.CreateContent();
+                    item.BindingContext = frame;
+                    list.AddLogicalChild(item);
+                }
+                var effect = item.Effects.OfType<TurboCollectionEffect>().Single();
+                if (longPress)
+                {
+                    effect.LongTouch(item, new TurboCollectionViewLongPressArgs());
+                }
+                else
+                {
+                    effect.Touch(item);
+                }
+            });
+        }
+
+        /// <summary>Chooses the tool and touches the pixel (x, y) of the canvas.</summary>
+        private static void Draw(PaintTool tool, int x, int y)
+        {
+            TestApp.Run(() => Editor.Toolbar.OfType<ToolCommand>().Single(t => t.Tool == tool).Execute(null));
+            TestApp.Run(() =>
+            {
+                var canvas = TestApp.Find<BitmapCanvasControl>();
+                var effect = canvas.Effects.OfType<TouchEffect>().Single();
+                // The canvas fits the bitmap to its width.
+                var zoom = canvas.Width / Editor.GetBitmap().Width;
+                var point = new Point((x + 0.5) * zoom, (y + 0.5) * zoom);
+                effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Pressed, point, true));
+                effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Released, point, false));
+            });
+        }
+
+        private static FrameSelectionToolbarViewModel SelectionBar()
+            => Assert.IsType<FrameSelectionToolbarViewModel>(Editor.SelectionBar);
+
+        private static VisualCommand SelectionCommand(string image)
+            => SelectionBar().Commands.Single(c => c.Image == image);
+
+        private static void OpenMoveTo(bool clone)
+        {
+            TestApp.Run(() => SelectionCommand(clone ? "AddFrame.png" : "MoveFrame.png").Execute(null));
+            TestApp.Run(() => Assert.IsType<MoveToDialogViewModel>(Editor.SelectedDialog));
+        }
+
+        /// <summary>
+        /// Moves or clones the third to fifth of seven frames through the dialog, choosing its
+        /// option and typing the value into its field; returns the frames by old index ("c" for
+        /// a copy).
+        /// </summary>
+        private static string MoveTo(bool clone, string option, string field, string value)
+        {
+            var tools = NewGif().DynamicTools;
+            AddFrames(tools, 6);
+            var frames = TestApp.Get(() => tools.Frames.ToList());
+            Tap(tools, 4, longPress: true);
+            Tap(tools, 3, longPress: true);
+            Tap(tools, 2, longPress: true);
+
+            OpenMoveTo(clone);
+            TestApp.Run(() =>
+            {
+                var view = Editor.SelectedDialog.View;
+                view.FindByName<RadioButton>(option).IsChecked = true;
+                if (field != null)
+                {
+                    view.FindByName<Entry>(field).Text = value;
+                }
+                Editor.SelectedDialog.OkCommand.Execute(null);
+            });
+
+            return TestApp.Get(() =>
+            {
+                Assert.Null(Editor.SelectedDialog);
+                return string.Join(" ", tools.Frames.Select(f => frames.Contains(f) ? frames.IndexOf(f).ToString() : "c"));
+            });
+        }
+
+        private static SKColor CenterOf(SKCanvasView canvas)
+            => canvas.Snapshot.GetPixel(canvas.Snapshot.Width / 2, canvas.Snapshot.Height / 2);
+    }
+}
