@@ -1,0 +1,394 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using PaintCraft;
+using PaintCraft.Controls.BitmapCanvas;
+using PaintCraft.Resources;
+using PaintCraft.Screens.Paint;
+using PaintCraft.Screens.Paint.Documents;
+using PaintCraft.Services;
+using SkiaSharp;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Paint.Tests
+{
+    public class DocumentTests : IDisposable
+    {
+        /// <summary>Each test leaves the app as it starts: a new 30×30 image and no dialog.</summary>
+        public void Dispose() => NewDocument(DocumentType.Image);
+
+        [Fact]
+        public void SavedImageOpensWithTheDrawnPixels()
+        {
+            NewDocument(DocumentType.Image);
+            DrawAt(5, 5);
+            var drawn = TestApp.Get(() => TestApp.Controller.GetBitmap().Copy());
+            Assert.Contains(drawn.Pixels, p => p != SKColors.White);
+
+            SaveAs("a");
+
+            NewDocument(DocumentType.GIF);
+            Assert.IsType<GifDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
+
+            OpenFile("a.pcf");
+
+            Assert.IsType<ImageDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
+            Assert.Equal(drawn.Bytes, TestApp.Get(() => TestApp.Controller.GetBitmap().Bytes));
+        }
+
+        [Fact]
+        public void GifWithTwoFramesReopensWithTwoFrames()
+        {
+            NewDocument(DocumentType.GIF);
+            TestApp.Run(() => TestApp.Controller.Mainbar.OfType<GifPanelCommand>().Single().Execute(null));
+            TestApp.Run(() => TestApp.Controller.Mainbar.OfType<VisualCommand>().Single(c => c.Image == "AddFrame.png").Execute(null));
+            Assert.Equal(2, TestApp.Get(() => TestApp.Controller.SelectedDocument.DynamicTools.Frames.Count));
+
+            SaveAs("twoframes");
+            NewDocument(DocumentType.Image);
+            OpenFile("twoframes.pcgf");
+
+            Assert.IsType<GifDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
+            Assert.Equal(2, TestApp.Get(() => TestApp.Controller.SelectedDocument.DynamicTools.Frames.Count));
+        }
+
+        [Fact]
+        public void AnimationReopensWithTheSameParts()
+        {
+            NewDocument(DocumentType.Animation);
+            TestApp.Run(() => TestApp.Controller.Toolbar.OfType<VisualCommand>().Single(c => c.Image == "AddEvent.png").Execute(null));
+            var events = Dialog<CommandResourceDialogViewModel>();
+            TestApp.Run(() =>
+            {
+                events.Name = "lights";
+                events.Toolbar.First().Execute(null);
+                events.Parts.Single().Command = "/say hello";
+            });
+            Ok(events);
+            var parts = TestApp.Get(() => Parts());
+            Assert.Single(parts);
+
+            SaveAs("anim");
+            NewDocument(DocumentType.Image);
+            OpenFile("anim.pcaf");
+
+            Assert.IsType<AnimationDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
+            Assert.Equal(parts, TestApp.Get(() => Parts()));
+        }
+
+        [Fact]
+        public void ResizeGivesTheTypedSize()
+        {
+            NewDocument(DocumentType.Image);
+            Assert.Equal(30, TestApp.Get(() => TestApp.Controller.GetBitmap().Width));
+
+            TestApp.Run(() => TestApp.Controller.Documentbar.OfType<OpenResizeDialogCommand>().Single().Execute(null));
+            var resize = Dialog<ResizeDialogViewModel>();
+            TestApp.Run(() =>
+            {
+                var entries = resize.View.Descendants().OfType<Entry>().ToList();
+                entries[0].Text = "40";
+                entries[1].Text = "20";
+            });
+            Ok(resize);
+
+            Assert.Equal((40, 20), TestApp.Get(() => (TestApp.Controller.GetBitmap().Width, TestApp.Controller.GetBitmap().Height)));
+        }
+
+        [Fact]
+        public void CloneAndDeleteInTheOpenDialogMakeAndRemoveFiles()
+        {
+            NewDocument(DocumentType.Image);
+            SaveAs("copied");
+            var clone = Path.Combine(TestApp.Designs, "copied_1.pcf");
+            if (File.Exists(clone)) File.Delete(clone);
+
+            Tap<OpenDocumentCommand>();
+            var open = Dialog<OpenDialogViewModel>();
+            try
+            {
+                Select(open, "copied.pcf");
+                TestApp.Run(() => open.CloneCommand.Execute(null));
+                Assert.True(File.Exists(clone));
+                Assert.Equal(clone, TestApp.Get(() => open.SelectedFile.FileName));
+
+                TestApp.Run(() => open.DeleteCommand.Execute(null));
+                Assert.False(File.Exists(clone));
+                Assert.DoesNotContain(TestApp.Get(() => open.Files.ToList()), f => f.FileName == clone);
+            }
+            finally
+            {
+                TestApp.Run(() => open.CancelCommand.Execute(null));
+            }
+        }
+
+        [Theory]
+        [InlineData("castle", DocumentType.Image)]
+        [InlineData("castle.gif", DocumentType.GIF)]
+        [InlineData("castle.anim", DocumentType.Animation)]
+        public void OpenByCodeOpensTheKindItsCodeNames(string code, DocumentType type)
+        {
+            NewDocument(type);
+            var content = Convert.ToBase64String(File.ReadAllBytes(SaveAs("template" + type)));
+            NewDocument(DocumentType.Image);
+
+            using (new TemplatesServer(code + ".txt", content))
+            {
+                OpenByCode(code);
+                TestApp.WaitFor(() => TestApp.Controller.SelectedDocument.FileName == code);
+            }
+
+            Assert.Equal(type, TestApp.Get(() => TestApp.Controller.SelectedDocument.Type));
+            Assert.Null(TestApp.Get(() => TestApp.Controller.SelectedDialog));
+        }
+
+        [Fact]
+        public void OpenByAWrongCodeShowsTheErrorMessage()
+        {
+            NewDocument(DocumentType.Image);
+            var document = TestApp.Get(() => TestApp.Controller.SelectedDocument);
+
+            using (new TemplatesServer("castle.txt", "AAAA"))
+            {
+                OpenByCode("nothing");
+                TestApp.WaitFor(() => TestApp.Controller.SelectedDialog is MessageViewModel);
+            }
+
+            Assert.Equal(Strings.ErrorCode, TestApp.Get(() => ((MessageViewModel)TestApp.Controller.SelectedDialog).Message));
+            Assert.Same(document, TestApp.Get(() => TestApp.Controller.SelectedDocument));
+            Ok(TestApp.Get(() => TestApp.Controller.SelectedDialog));
+        }
+
+        [Fact]
+        public void ShareWritesTheBase64IntoTheShareFolder()
+        {
+            NewDocument(DocumentType.Image);
+            DrawAt(5, 5);
+            SaveAs("mywithshare");
+            NewDocument(DocumentType.Image);
+            Assert.Empty(TestApp.Get(() => TestApp.Controller.Filebar.OfType<ShareDocumentCommand>().ToList()));
+            OpenFile("mywithshare.pcf");
+
+            var shared = Path.Combine(ServiceProvider.GetService<IFileService>().ShareDirectory, "mywithshare");
+            if (File.Exists(shared)) File.Delete(shared);
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                Tap<ShareDocumentCommand>();
+                TestApp.WaitFor(() => output.ToString().Contains("share: " + shared));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            var saved = File.ReadAllBytes(Path.Combine(TestApp.Designs, "mywithshare.pcf"));
+            Assert.Equal(saved, Convert.FromBase64String(File.ReadAllText(shared).Trim()));
+        }
+
+        /// <summary>Yes goes on to save, No goes on to the new document, Cancel stops.</summary>
+        [Theory]
+        [InlineData(DialogResult.Ok, typeof(SaveDialogViewModel))]
+        [InlineData(DialogResult.No, typeof(NewDocumentDialogViewModel))]
+        [InlineData(DialogResult.Cancel, null)]
+        public void SwitchingWithUnsavedChangesAsksFirst(DialogResult answer, Type next)
+        {
+            NewDocument(DocumentType.Image);
+            DrawAt(5, 5);
+            var document = TestApp.Get(() => TestApp.Controller.SelectedDocument);
+            Assert.True(TestApp.Get(() => document.IsDirty));
+
+            Tap<NewDocumentCommand>();
+            var question = Dialog<MessageViewModel>();
+            Assert.Equal(Strings.CloseDocumentMessage, TestApp.Get(() => question.Message));
+            TestApp.Run(() =>
+            {
+                switch (answer)
+                {
+                    case DialogResult.Ok: question.OkCommand.Execute(null); break;
+                    case DialogResult.No: question.NoCommand.Execute(null); break;
+                    default: question.CancelCommand.Execute(null); break;
+                }
+            });
+
+            // The next dialog is set on the main loop after the question closes.
+            TestApp.Run(() => { });
+            Assert.Equal(next, TestApp.Get(() => TestApp.Controller.SelectedDialog?.GetType()));
+            Assert.Same(document, TestApp.Get(() => TestApp.Controller.SelectedDocument));
+            TestApp.Run(() => TestApp.Controller.SelectedDialog?.CancelCommand.Execute(null));
+        }
+
+        // Helpers
+
+        /// <summary>
+        /// Leaves no dialog open and the current document unchanged, then makes a new document of
+        /// the kind through New and its dialog.
+        /// </summary>
+        private static void NewDocument(DocumentType type)
+        {
+            TestApp.Run(() =>
+            {
+                TestApp.Controller.SelectedDialog = null;
+                TestApp.Controller.SelectedDocument.IsDirty = false;
+            });
+            Tap<NewDocumentCommand>();
+            var dialog = Dialog<NewDocumentDialogViewModel>();
+            // The radio buttons offer image, GIF and animation, in that order.
+            var index = Array.IndexOf(new[] { DocumentType.Image, DocumentType.GIF, DocumentType.Animation }, type);
+            TestApp.Run(() => dialog.View.Descendants().OfType<RadioButton>().ElementAt(index).IsChecked = true);
+            Ok(dialog);
+            Assert.Equal(type, TestApp.Get(() => TestApp.Controller.SelectedDocument.Type));
+        }
+
+        /// <summary>
+        /// Saves through the save dialog and waits for the file, which is written after Save
+        /// returns; a file left by an earlier run is removed first.
+        /// </summary>
+        private static string SaveAs(string name)
+        {
+            var path = Path.Combine(TestApp.Designs, name + TestApp.Get(() => TestApp.Controller.SelectedDocument.ExtensionFile));
+            if (File.Exists(path)) File.Delete(path);
+            Tap<SaveDocumentCommand>();
+            var save = Dialog<SaveDialogViewModel>();
+            TestApp.Run(() => save.View.Descendants().OfType<Entry>().Single().Text = name);
+            Ok(save);
+            TestApp.WaitFor(() => IsWritten(path));
+            return path;
+        }
+
+        private static void OpenFile(string name)
+        {
+            Tap<OpenDocumentCommand>();
+            var open = Dialog<OpenDialogViewModel>();
+            Select(open, name);
+            Ok(open);
+        }
+
+        /// <summary>A tap on the file's row in the open dialog's list.</summary>
+        private static void Select(OpenDialogViewModel open, string name)
+        {
+            TestApp.Run(() => open.View.Descendants().OfType<ListView>().Single().SelectedItem
+                = open.Files.Single(f => Path.GetFileName(f.FileName) == name));
+            Assert.Equal(name, TestApp.Get(() => Path.GetFileName(open.SelectedFile.FileName)));
+        }
+
+        private static void OpenByCode(string code)
+        {
+            Tap<OpenDocumentCommand>();
+            var open = Dialog<OpenDialogViewModel>();
+            TestApp.Run(() => open.CodeCommand.Execute(null));
+            var dialog = Dialog<CodeDialogViewModel>();
+            TestApp.Run(() => dialog.View.Descendants().OfType<Entry>().Single().Text = code);
+            Ok(dialog);
+        }
+
+        private static void Tap<T>() where T : ICommand
+            => TestApp.Run(() => TestApp.Controller.Filebar.OfType<T>().Single().Execute(null));
+
+        private static T Dialog<T>() where T : DialogViewModel
+            => Assert.IsType<T>(TestApp.Get(() => TestApp.Controller.SelectedDialog));
+
+        private static void Ok(DialogViewModel dialog)
+        {
+            Assert.True(TestApp.Get(() => dialog.OkCommand.CanExecute(null)));
+            TestApp.Run(() => dialog.OkCommand.Execute(null));
+        }
+
+        /// <summary>A tap on the canvas at a point in view units.</summary>
+        private static void DrawAt(double x, double y)
+        {
+            TestApp.Run(() =>
+            {
+                var canvas = TestApp.App.MainPage.Descendants().OfType<BitmapCanvasControl>().Single();
+                var touch = canvas.Effects.OfType<TouchEffect>().Single();
+                touch.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Pressed, new Point(x, y), true));
+                touch.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Released, new Point(x, y), false));
+            });
+        }
+
+        /// <summary>The writer holds the file exclusively until it is done.</summary>
+        private static bool IsWritten(string path)
+        {
+            try
+            {
+                using (var file = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.None))
+                {
+                    return file.Length > 0;
+                }
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+        }
+
+        private static string[] Parts()
+            => ((AnimationDocumentViewModel)TestApp.Controller.SelectedDocument).Parts.Select(p => p.ToXml().ToString()).ToArray();
+
+        /// <summary>
+        /// A local templates host: serves one file as text and answers 404 to anything else, with
+        /// PAINTCRAFT_TEMPLATES_URL pointing at it until disposed.
+        /// </summary>
+        private sealed class TemplatesServer : IDisposable
+        {
+            private const string Variable = "PAINTCRAFT_TEMPLATES_URL";
+            private readonly HttpListener listener = new HttpListener();
+            private readonly string previous = Environment.GetEnvironmentVariable(Variable);
+
+            public TemplatesServer(string file, string content)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+
+                var address = $"http://127.0.0.1:{port}/templates/";
+                listener.Prefixes.Add(address);
+                listener.Start();
+                Environment.SetEnvironmentVariable(Variable, address);
+                Task.Run(() => Serve(file, Encoding.UTF8.GetBytes(content)));
+            }
+
+            private async Task Serve(string file, byte[] body)
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try
+                    {
+                        context = await listener.GetContextAsync();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+
+                    if (context.Request.Url.AbsolutePath == "/templates/" + file)
+                    {
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                    }
+                    else
+                    {
+                        context.Response.StatusCode = 404;
+                    }
+
+                    context.Response.Close();
+                }
+            }
+
+            public void Dispose()
+            {
+                Environment.SetEnvironmentVariable(Variable, previous);
+                listener.Close();
+            }
+        }
+    }
+}
