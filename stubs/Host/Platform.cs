@@ -87,6 +87,8 @@ namespace PaintCraft.Host
         public static App Start(double width, double height)
         {
             Init();
+            // The phone always has its documents folder, where the app keeps its designs.
+            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
             App app = null;
             Run(() =>
             {
