@@ -662,7 +662,8 @@ namespace PaintCraft.Controls.BitmapCanvas
                             // Hit test.
                             if (this.bitmap.HitTest(point, out Point mPoint))
                             {
-                                this.selection?.Resize(mPoint.X - this.selection.Origin.X, mPoint.Y - this.selection.Origin.Y);
+                                // A negative size -W spans W pixels up to the origin (see Normalize), so a drag back over the origin counts one more.
+                                this.selection?.Resize(mPoint.X - this.selection.Origin.X - (mPoint.X < this.selection.Origin.X ? 1 : 0), mPoint.Y - this.selection.Origin.Y - (mPoint.Y < this.selection.Origin.Y ? 1 : 0));
                             }
                             break;
                         case BitmapCanvasControlMode.MoveSelection:
@@ -704,8 +705,8 @@ namespace PaintCraft.Controls.BitmapCanvas
                             // Wait for other interactions..
                             break;
                         default:
-                            // track?.
-                            if (modificated != null)
+                            // track? A stroke that painted nothing, as a pinch, is no change.
+                            if (modificated is BitmapSetPixelCollectionModifiedHandlerArgs pixels && pixels.Pixels.Count > 0)
                             {
                                 this.History.Track(modificated);
                             }
