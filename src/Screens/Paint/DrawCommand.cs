@@ -18,6 +18,7 @@ namespace PaintCraft.Screens.Paint
         /// current bitmap.
         /// </summary>
         private SKBitmap bitmap;
+        private Action<string> completedFeedback;
 
         public DrawCommand() : this((string)null)
         {
@@ -46,6 +47,15 @@ namespace PaintCraft.Screens.Paint
             {
                 return this.Editor.SelectedDocument as ImageDocumentViewModel;
             }
+        }
+
+        /// <summary>
+        /// A callback handed to Execute, as chat commands do, is called once the picture is built.
+        /// </summary>
+        public override void Execute(object parameter)
+        {
+            this.completedFeedback = parameter as Action<string>;
+            base.Execute(parameter);
         }
 
         protected override void Handle()
@@ -80,14 +90,17 @@ namespace PaintCraft.Screens.Paint
                 i++;
             }
             // Distance applies only to player-relative placement, otherwise it is 0. Settings come
-            // from Document, which must be an ImageDocumentViewModel or this throws.
+            // from the open image document; a picture from a file, typed in the game while
+            // another kind of document is open, takes the default ones.
+            var settings = this.Document?.CraftSettings ?? new ImageSettings();
             var args = new PaintRender.PaintRenderArgs()
             {
-                Distance = this.Position.Equals(Position.RelativeToPlayer) ? this.Document.CraftSettings.Distance : 0, 
-                Scale = this.Document.CraftSettings.Scale,
-                Depth = this.Document.CraftSettings.Depth,
-                Location = this.Document.CraftSettings.Location,
-                Title = System.IO.Path.GetFileNameWithoutExtension(this.fileName ?? this.Document.FileName)
+                Distance = this.Position.Equals(Position.RelativeToPlayer) ? settings.Distance : 0, 
+                Scale = settings.Scale,
+                Depth = settings.Depth,
+                Location = settings.Location,
+                Title = System.IO.Path.GetFileNameWithoutExtension(this.fileName ?? this.Document.FileName),
+                CompletedFeedback = this.completedFeedback
             };
             blocks.Execute(this.Position, args);
         }

@@ -99,9 +99,9 @@ namespace PaintCraft.Screens.Paint.Documents
                     break;
             }
 
-            // Animation entries are 1-based frame numbers; entries below 1 are dropped. An empty
-            // list plays every frame.
-            var selectedFrames = args.Animation.Any() ? args.Animation.Where(i => i >= 1).Select(i => data.Areas[i - 1]).ToList() : data.Areas;
+            // Animation entries are 1-based frame numbers; entries below 1 or past the last frame
+            // are dropped. An empty list plays every frame.
+            var selectedFrames = args.Animation.Any() ? args.Animation.Where(i => i >= 1 && i <= data.Areas.Count).Select(i => data.Areas[i - 1]).ToList() : data.Areas;
             foreach (var frame in selectedFrames)
             {
                 var clone = new Clone()
@@ -157,9 +157,9 @@ namespace PaintCraft.Screens.Paint.Documents
                             break;
                     }
 
-                    // int.MinValue marks a step where this sprite does nothing; other values are
-                    // 1-based frame numbers.
-                    var selectedFrames = args.Animation.Any() ? args.Animation.Select(i => i == int.MinValue ? null : data.Areas[i - 1]).ToList() : data.Areas;
+                    // int.MinValue, or a number that names no frame, marks a step where this sprite
+                    // does nothing; other values are 1-based frame numbers.
+                    var selectedFrames = args.Animation.Any() ? args.Animation.Select(i => i < 1 || i > data.Areas.Count ? null : data.Areas[i - 1]).ToList() : data.Areas;
                     sprites.Add(new AnimationSprite()
                     {
                         Frames = selectedFrames,

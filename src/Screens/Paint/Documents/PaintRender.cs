@@ -27,6 +27,8 @@ namespace PaintCraft.Screens.Paint.Documents
             string title = a.Title;
 
             ICraftService service = ServiceProvider.GetService<ICraftService>();
+            // The offsets typed with "~" (as in "~ ~ ~-5"), which each block's offset replaces below.
+            Position typed = position.Clone();
 
             // Each layer moves one block further from the player, away for a wall and upward for a
             // floor, so depth 0 or less places nothing.
@@ -97,8 +99,8 @@ namespace PaintCraft.Screens.Paint.Documents
                             }
 
                             // The position is cloned so that each queued command keeps its own
-                            // coordinates.
-                            command.Position = position.Clone();
+                            // coordinates, and the typed offsets are added back.
+                            command.Position = position.Clone().AddOffset(typed.OffsetX, typed.OffsetY, typed.OffsetZ);
                             commands.Add(command);
                         }
                     }
@@ -123,6 +125,7 @@ namespace PaintCraft.Screens.Paint.Documents
             {
                 service.Execute(new TitleCommand() { Message = title }, null);
             }
+            a.CompletedFeedback?.Invoke(null);
         }
 
         public class PaintRenderArgs
@@ -132,6 +135,7 @@ namespace PaintCraft.Screens.Paint.Documents
             public int Scale { get; set; }
             public PaintLocation Location { get; set; }
             public string Title { get; set; }
+            public Action<string> CompletedFeedback { get; set; }
         }
     }
 }

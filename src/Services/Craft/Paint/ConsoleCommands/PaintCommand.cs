@@ -28,7 +28,7 @@ namespace PaintCraft.Services.Craft.Paint.ConsoleCommands
             {
                 // A missing file reports an error and returns early, so CompletedFeedback is not
                 // invoked on this path.
-                ServiceProvider.GetService<ICraftService>().Error(Resources.Strings.NoExist);
+                ServiceProvider.GetService<ICraftService>().Error(string.Format(Resources.Strings.NoExist, name));
                 return;
             }
 
