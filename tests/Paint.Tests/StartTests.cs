@@ -14,8 +14,8 @@ namespace Paint.Tests
             var canvas = TestApp.Find<BitmapCanvasControl>();
             Assert.NotNull(canvas);
             Assert.NotNull(TestApp.Find<BubblePaint>());
-            Assert.IsType<ImageDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
-            Assert.Equal(30, TestApp.Get(() => TestApp.Controller.GetBitmap().Width));
+            var start = Assert.IsType<ImageDocumentViewModel>(TestApp.StartDocument);
+            Assert.Equal(30, TestApp.Get(() => start.Bitmap.Width));
 
             var game = await TestApp.Connect();
             TestApp.WaitForCommand(game, "/title @s title");

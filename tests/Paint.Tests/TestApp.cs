@@ -24,8 +24,13 @@ namespace Paint.Tests
             var home = Path.Combine(Path.GetTempPath(), "paint-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
-            return Platform.Start(400, 800);
+            var started = Platform.Start(400, 800);
+            Platform.Run(() => StartDocument = started.Controller.SelectedDocument);
+            return started;
         });
+
+        /// <summary>The document the app started with, before any test changed it.</summary>
+        public static PaintCraft.Screens.Paint.Documents.DocumentViewModel StartDocument { get; private set; }
 
         public static App App => app.Value;
 
@@ -69,7 +74,7 @@ namespace Paint.Tests
         public static async Task Disconnect(Game.GameClient game)
         {
             await game.Close();
-            await game.Completion;
+            await Task.WhenAny(game.Completion, Task.Delay(10000));
             WaitFor(() => !Controller.IsConnected);
         }
 
