@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PaintCraft.Services;
+using PaintCraft.Source.Screens.Paint.Documents.Animation;
 
 namespace PaintCraft.Screens.Paint
 {
@@ -47,9 +48,10 @@ namespace PaintCraft.Screens.Paint
                 List<string> indexes = Animation.Split(',').ToList();
 
                 int transformations = Transformations.OfType<AnimationTranslationTransformation>().FirstOrDefault()?.Translations?.Count ?? 0;
-                // Length is the larger of the frame count and the translation count, at 250 ms per
-                // frame; for example 6 frames give "(1.5 s) | 6f (a,b,c+)".
-                var count = Math.Max(indexes.Count, transformations);
+                // Length is the larger of the frame count (a range counts its frames) and the
+                // translation count, at 250 ms per frame; for example 6 frames give
+                // "(1.5 s) | 6f (a,b,c+)".
+                var count = Math.Max(AnimationLine.TryParse(Animation, out var line) ? line.Frames.Count : indexes.Count, transformations);
                 var displayIndexes = string.Join(",", indexes.GetRange(0, Math.Min(3, indexes.Count)));
                 return $"({(count * 250 / 1000d)} s) | {count}f ({displayIndexes}{(indexes.Count > 3 ? "+" : "")})";
             }
@@ -65,7 +67,7 @@ namespace PaintCraft.Screens.Paint
                 List<string> indexes = Animation.Split(',').ToList();
 
                 int transformations = Transformations.OfType<AnimationTranslationTransformation>().FirstOrDefault()?.Translations?.Count ?? 0;
-                var count = Math.Max(indexes.Count, transformations);
+                var count = Math.Max(AnimationLine.TryParse(Animation, out var line) ? line.Frames.Count : indexes.Count, transformations);
                 // Must match the frame rate in AnimationDisplay; OnAddPart uses this to chain
                 // start times.
                 return count * 250;

@@ -215,9 +215,9 @@ namespace PaintCraft.Screens.Paint
 			List<FrameItemViewModel> result = null;
 			if (!string.IsNullOrEmpty(animation))
 			{
-				// Frame numbers are 1-based: with 5 frames, number 6 fails the check (6 - 1 > 4)
+				// Frame numbers are 1-based: with 5 frames, number 6 fails the check (6 > 5)
 				// and the whole line yields an empty list rather than a partial one.
-				if (!frames.Any() || !AnimationLine.TryParse(animation, out var line) || line.Frames.Any(f => f - 1 > frames.Count - 1))
+				if (!frames.Any() || !AnimationLine.TryParse(animation, out var line) || line.Frames.Any(f => f > frames.Count))
 				{
 					return new List<FrameItemViewModel>();
 				}

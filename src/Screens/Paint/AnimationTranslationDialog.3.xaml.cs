@@ -14,7 +14,7 @@ namespace PaintCraft.Screens.Paint
                 button.SetBinding(ImageButton.SourceProperty, "Image");
                 // An empty binding passes the whole coordinate, which OnCoordinatePress compares
                 // by reference.
-                button.SetBinding(ClickEffect.CommandParameterProperty, new Binding());
+                button.SetBinding(ClickEffect.CommandParameterProperty, new Binding("."));
                 // The source is the collection view because the item's own binding context is the
                 // coordinate, and the press command lives on the dialog's view model.
                 button.SetBinding(ClickEffect.CommandProperty, new Binding("BindingContext.CoordinatePressCommand", source: PartCollectionView));

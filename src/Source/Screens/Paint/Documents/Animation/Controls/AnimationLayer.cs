@@ -38,7 +38,9 @@ namespace PaintCraft.Source.Screens.Paint.Documents.Animation.Controls
                 return;
             }
             currentBitmap = force ? new SKBitmap(width, height, false) : currentBitmap;
-            bool needClone = false;
+            // Without force the current bitmap may be a cached frame, so it is copied before
+            // drawing.
+            bool needClone = !force;
             // When force is set, the frames are rebuilt from 0. Otherwise only index is drawn, on
             // top of the current bitmap.
             for (int j = force ? 0 : index; j <= index; j++)
