@@ -71,12 +71,12 @@ namespace PaintCraft.Screens.Paint
         {
             get
             {
-                // Mode 0 maps to "in" and 1 maps to "in.out". Any other value, including
-                // out-of-range ones, maps to "out".
+                // Mode 0 maps to "in" and 1 maps to "in_out", as the game names them. Any other
+                // value, including out-of-range ones, maps to "out".
                 return easeMode switch
                 {
                     0 => "in",
-                    1 => "in.out",
+                    1 => "in_out",
                     _ => "out"
                 };
             }

@@ -24,8 +24,9 @@ namespace PaintCraft.Screens.Paint
             this.Toolbar.Insert(2, new VisualCommand(this.OnEditPart, () => this.HasSingleSelection()) { Image = "EditCommand.png" });
             this.Toolbar.Insert(this.Toolbar.Count - 2, new VisualCommand(this.OnPositionPart, () => this.HasSelection()) { Image = "PositionAnim.png" });
             // The test button reads ActivePart.Command at click time, so it always tests the
-            // current entry's text, not a copy taken when the toolbar was built.
-            this.Toolbar.Add(new OnlineTestCommand(() => ActivePart.Command, () => this.HasSingleSelection()) { Image = "OnlineRunEvent.png" });
+            // current entry's text, not a copy taken when the toolbar was built; {Pos} becomes the
+            // entry's own position, as the game cannot read the placeholder.
+            this.Toolbar.Add(new OnlineTestCommand(() => ActivePart.Command?.Replace("{Pos}", ActivePart.Position.ToCraftFormat()), () => this.HasSingleSelection()) { Image = "OnlineRunEvent.png" });
         }
 
         protected void OnPositionPart()

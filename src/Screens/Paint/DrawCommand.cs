@@ -10,7 +10,7 @@ namespace PaintCraft.Screens.Paint
     /// Converts the bitmap into coloured blocks and sends them to the game.
     /// </summary>
     public class DrawCommand
-        : PaintViewModelCommand
+        : OnlineCommand
     {
         private string fileName;
         /// <summary>
@@ -26,6 +26,7 @@ namespace PaintCraft.Screens.Paint
         public Position Position { get; set; } = Position.RelativeToPlayer;
 
         public DrawCommand(string fileName)
+            : base(Resources.Strings.MinecraftDrawCommand)
         {
             this.fileName = fileName;
             this.Image = "DropDocument.png";

@@ -12,7 +12,7 @@ namespace PaintCraft.Screens.Paint
     /// Uploads the frames of a GIF into the game and plays them there.
     /// </summary>
     public class GifCommand
-        : PaintViewModelCommand
+        : OnlineCommand
     {
         private readonly int distance;
         /// <summary>
@@ -29,6 +29,7 @@ namespace PaintCraft.Screens.Paint
         /// Loads the design resourceName.pcgf. A distance of int.MinValue means the default one.
         /// </summary>
         public GifCommand(string resourceName, int distance)
+            : base(Resources.Strings.MinecraftGifCommand)
         {
             this.ResourceName = resourceName;
             this.distance = distance;

@@ -22,9 +22,10 @@ namespace PaintCraft.Screens.Paint
         protected override void OnOkCommand()
         {
             Owner.OnDialogClosed( this );
-            // Runs only after the dialog is closed; true switches the app into its on-top overlay
-            // state, which cancelling never does.
-            new ChangeStateCommand( true ).Execute( null );
+            // Posted, so it runs after this dialog's close has cleared the selected dialog and a
+            // dialog it opens stays; true switches the app into its on-top overlay state, which
+            // cancelling never does.
+            Application.Current.Dispatcher.BeginInvokeOnMainThread( ( ) => new ChangeStateCommand( true ).Execute( null ) );
         }
 
         protected override void OnCancelCommand()

@@ -332,9 +332,9 @@ namespace PaintCraft.Screens.Paint
                 ShowSelectionBar = false;
                 InitilizeMinimizedToolbar();
                 
-                // When disconnected, the connection path is copied to the clipboard so it can be
-                // pasted into the game.
-                if (services.State == null)
+                // While no game is connected, the connection path is copied to the clipboard so it
+                // can be pasted into the game.
+                if (!services.IsConnected)
                     Clipboard.SetTextAsync(services.ConnectionPath);
             }
             else

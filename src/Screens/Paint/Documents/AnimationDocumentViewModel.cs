@@ -430,10 +430,10 @@ namespace PaintCraft.Screens.Paint.Documents
                                 // targets of one animation part start one tick apart.
                                 space = tick == 0 ? string.Empty : new string(',', tick);
 
-                                // In reset mode only the first comma-separated frame of the first
-                                // target is written, which places the starting state without
-                                // playing it.
-                                var animation = isReset ? target.Animation.Split(',').First() : target.Animation;
+                                // In reset mode only the first frame of the first target is
+                                // written (the start of a range such as "1-3"), which places the
+                                // starting state without playing it.
+                                var animation = isReset ? target.Animation.Split(',').First().Split('-').First() : target.Animation;
                                 var expectedAnimation = $"{space}{animation}";
                                 var animationPosition = NormalizePosition(position.Clone(), target.Position);
 
