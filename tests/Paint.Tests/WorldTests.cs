@@ -133,7 +133,7 @@ namespace Paint.Tests
             Reset();
             // Not seen yet: the app shows the callout at its start, as here.
             var seen = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Callout", "Help40");
-            File.Delete(seen);
+            if (File.Exists(seen)) File.Delete(seen);
             Assert.True(CalloutViewModel.IsActive("Help40"));
             TestApp.Run(() => Editor.SelectedDialog = new CalloutViewModel(Editor, "Help40", Strings.Help40, new System.Drawing.Point(62, 62)));
 
