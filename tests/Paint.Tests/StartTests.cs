@@ -16,6 +16,8 @@ namespace Paint.Tests
             Assert.NotNull(TestApp.Find<BubblePaint>());
             var start = Assert.IsType<ImageDocumentViewModel>(TestApp.StartDocument);
             Assert.Equal(30, TestApp.Get(() => start.Bitmap.Width));
+            Assert.IsType<CalloutViewModel>(TestApp.StartDialog);
+            Assert.NotEmpty(TestApp.Get(() => TestApp.Controller.Toolbar));
 
             var game = await TestApp.Connect();
             TestApp.WaitForCommand(game, "/title @s title");

@@ -25,12 +25,19 @@ namespace Paint.Tests
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
             var started = Platform.Start(400, 800);
-            Platform.Run(() => StartDocument = started.Controller.SelectedDocument);
+            Platform.Run(() =>
+            {
+                StartDocument = started.Controller.SelectedDocument;
+                StartDialog = started.Controller.SelectedDialog;
+            });
             return started;
         });
 
         /// <summary>The document the app started with, before any test changed it.</summary>
         public static PaintCraft.Screens.Paint.Documents.DocumentViewModel StartDocument { get; private set; }
+
+        /// <summary>The dialog the app started with.</summary>
+        public static DialogViewModel StartDialog { get; private set; }
 
         public static App App => app.Value;
 
