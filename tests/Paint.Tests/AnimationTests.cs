@@ -25,7 +25,7 @@ namespace Paint.Tests
         {
             CloseDialogs();
             if (!(Get(() => C.SelectedDocument) is ImageDocumentViewModel))
-                NewDocument<ImageDocumentViewModel>(0);
+                NewDocument<ImageDocumentViewModel>(DocumentType.Image);
         }
 
         [Fact]
@@ -176,7 +176,7 @@ namespace Paint.Tests
             AddCamera();
             var before = Get(() => string.Join("\n", doc.Parts.Select(Describe)));
 
-            Save("story");
+            SaveAs("story");
             Assert.True(File.Exists(Path.Combine(Get(() => Designs), "story.pcaf")));
             TapBar(Get(() => C.Filebar.ToList()), "OpenDocument.png");
             var open = Dialog<OpenDialogViewModel>();
@@ -298,25 +298,6 @@ namespace Paint.Tests
 
         private static PaintViewModel C => TestApp.Controller;
 
-        private static void CloseDialogs() => Run(() =>
-        {
-            while (C.SelectedDialog != null)
-            {
-                var dialog = C.SelectedDialog;
-                while (dialog.SelectedDialog != null)
-                    dialog = dialog.SelectedDialog;
-                dialog.Cancel();
-            }
-        });
-
-        /// <summary>Taps the bar's command with this image, as the bar's button does.</summary>
-        private static void TapBar(IEnumerable<ICommand> bar, string image) => Run(() =>
-        {
-            var command = bar.OfType<VisualCommand>().Single(c => c.Image == image);
-            Assert.True(command.CanExecute(null), image + " is disabled");
-            command.Execute(null);
-        });
-
         /// <summary>Taps the button in the view that shows this image (and takes this parameter).</summary>
         private static void Tap(View view, string image, object parameter = null) => Run(() =>
         {
@@ -360,45 +341,10 @@ namespace Paint.Tests
             return Get(() => TestApp.App.MainPage.Descendants().OfType<AnimationViewer>().Single(v => v.BindingContext == C.SelectedDocument));
         }
 
-        private static T Dialog<T>(DialogViewModel owner = null) where T : DialogViewModel
-        {
-            WaitFor(() => (owner == null ? C.SelectedDialog : owner.SelectedDialog) is T);
-            return Get(() => (T)(owner == null ? C.SelectedDialog : owner.SelectedDialog));
-        }
-
-        private static void Ok(DialogViewModel dialog) => Run(() =>
-        {
-            Assert.True(dialog.OkCommand.CanExecute(null));
-            dialog.OkCommand.Execute(null);
-        });
-
-        /// <summary>New → the dialog → OK with the radio button of this kind (0 image, 1 GIF, 2 animation).</summary>
-        private static T NewDocument<T>(int kind) where T : DocumentViewModel
-        {
-            CloseDialogs();
-            TapBar(Get(() => C.Filebar.ToList()), "NewDocument.png");
-            WaitFor(() => C.SelectedDialog is NewDocumentDialogViewModel || C.SelectedDialog is MessageViewModel);
-            // Unsaved changes of an earlier test: No discards them and goes on.
-            Run(() => (C.SelectedDialog as MessageViewModel)?.NoCommand.Execute(null));
-            var dialog = Dialog<NewDocumentDialogViewModel>();
-            Run(() => dialog.View.Descendants().OfType<RadioButton>().ElementAt(kind).IsChecked = true);
-            Ok(dialog);
-            return Get(() => (T)C.SelectedDocument);
-        }
-
         private static AnimationDocumentViewModel NewAnimation()
         {
             Sprite();
-            return NewDocument<AnimationDocumentViewModel>(2);
-        }
-
-        /// <summary>Save → the dialog → OK with the name.</summary>
-        private static void Save(string name)
-        {
-            TapBar(Get(() => C.Filebar.ToList()), "SaveDocument.png");
-            var dialog = Dialog<SaveDialogViewModel>();
-            Run(() => dialog.FileName = name);
-            Ok(dialog);
+            return NewDocument<AnimationDocumentViewModel>(DocumentType.Animation);
         }
 
         private static string sprite;
@@ -412,7 +358,7 @@ namespace Paint.Tests
             if (sprite != null)
                 return sprite;
 
-            var gif = NewDocument<GifDocumentViewModel>(1);
+            var gif = NewDocument<GifDocumentViewModel>(DocumentType.GIF);
             Run(() =>
             {
                 Fill(gif.DynamicTools.Frames[0].Image.Bitmap, FrameColors[0]);
@@ -423,29 +369,9 @@ namespace Paint.Tests
                     gif.DynamicTools.Frames.Add(new DynamicToolsViewModel.FrameItemViewModel(bitmap));
                 }
             });
-            Save("walker");
-            var file = Path.Combine(Get(() => Designs), "walker.pcgf");
+            var file = SaveAs("walker");
             Assert.Equal(3, ReadWhenWritten(file).ToGif().Count);
             return sprite = file;
-        }
-
-        /// <summary>The file's bytes, once the app's asynchronous write has closed it.</summary>
-        private static byte[] ReadWhenWritten(string file)
-        {
-            byte[] bytes = null;
-            WaitFor(() =>
-            {
-                try
-                {
-                    bytes = File.ReadAllBytes(file);
-                    return true;
-                }
-                catch (IOException)
-                {
-                    return false;
-                }
-            });
-            return bytes;
         }
 
         private static void Fill(SKBitmap bitmap, SKColor color)

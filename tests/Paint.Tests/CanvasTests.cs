@@ -409,16 +409,7 @@ namespace Paint.Tests
         /// </summary>
         private static BitmapCanvasControl NewImage()
         {
-            TestApp.Run(() =>
-            {
-                TestApp.Controller.SelectedDialog?.CancelCommand.Execute(null);
-                TestApp.Controller.SelectedDialog = null;
-                TestApp.Controller.Filebar.OfType<NewDocumentCommand>().Single().Execute(null);
-            });
-            // A changed document asks first; No drops the changes and goes on to the dialog.
-            TestApp.Run(() => (TestApp.Controller.SelectedDialog as MessageViewModel)?.NoCommand.Execute(null));
-            TestApp.WaitFor(() => TestApp.Controller.SelectedDialog is NewDocumentDialogViewModel);
-            TestApp.Run(() => TestApp.Controller.SelectedDialog.OkCommand.Execute(null));
+            TestApp.NewDocument<ImageDocumentViewModel>(DocumentType.Image);
             // The canvas fits the new bitmap on the main loop: let that run.
             TestApp.Run(() => { });
             return TestApp.Find<BitmapCanvasControl>();

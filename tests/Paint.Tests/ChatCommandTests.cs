@@ -398,7 +398,7 @@ namespace Paint.Tests
                 gif.DynamicTools.Frames.Add(new DynamicToolsViewModel.FrameItemViewModel(second));
                 TestApp.Controller.Save(name);
             });
-            WaitForFile(name + ".pcgf");
+            TestApp.ReadWhenWritten(name + ".pcgf");
             Prepare();
         }
 
@@ -413,13 +413,7 @@ namespace Paint.Tests
                 animation.Parts.Add(sprite);
                 animation.Save(name);
             });
-            WaitForFile(name + ".pcaf");
-        }
-
-        private static void WaitForFile(string fileName)
-        {
-            var path = Path.Combine(TestApp.Designs, fileName);
-            TestApp.WaitFor(() => File.Exists(path) && new FileInfo(path).Length > 0);
+            TestApp.ReadWhenWritten(name + ".pcaf");
         }
     }
 }

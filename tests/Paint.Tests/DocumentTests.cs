@@ -21,19 +21,19 @@ namespace Paint.Tests
     public class DocumentTests : IDisposable
     {
         /// <summary>Each test leaves the app as it starts: a new 30×30 image and no dialog.</summary>
-        public void Dispose() => NewDocument(DocumentType.Image);
+        public void Dispose() => TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
 
         [Fact]
         public void SavedImageOpensWithTheDrawnPixels()
         {
-            NewDocument(DocumentType.Image);
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
             DrawAt(5, 5);
             var drawn = TestApp.Get(() => TestApp.Controller.GetBitmap().Copy());
             Assert.Contains(drawn.Pixels, p => p != SKColors.White);
 
-            SaveAs("a");
+            TestApp.SaveAs("a");
 
-            NewDocument(DocumentType.GIF);
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.GIF);
             Assert.IsType<GifDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
 
             OpenFile("a.pcf");
@@ -45,13 +45,13 @@ namespace Paint.Tests
         [Fact]
         public void GifWithTwoFramesReopensWithTwoFrames()
         {
-            NewDocument(DocumentType.GIF);
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.GIF);
             TestApp.Run(() => TestApp.Controller.Mainbar.OfType<GifPanelCommand>().Single().Execute(null));
             TestApp.Run(() => TestApp.Controller.Mainbar.OfType<VisualCommand>().Single(c => c.Image == "AddFrame.png").Execute(null));
             Assert.Equal(2, TestApp.Get(() => TestApp.Controller.SelectedDocument.DynamicTools.Frames.Count));
 
-            SaveAs("twoframes");
-            NewDocument(DocumentType.Image);
+            TestApp.SaveAs("twoframes");
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
             OpenFile("twoframes.pcgf");
 
             Assert.IsType<GifDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
@@ -61,21 +61,21 @@ namespace Paint.Tests
         [Fact]
         public void AnimationReopensWithTheSameParts()
         {
-            NewDocument(DocumentType.Animation);
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.Animation);
             TestApp.Run(() => TestApp.Controller.Toolbar.OfType<VisualCommand>().Single(c => c.Image == "AddEvent.png").Execute(null));
-            var events = Dialog<CommandResourceDialogViewModel>();
+            var events = TestApp.Dialog<CommandResourceDialogViewModel>();
             TestApp.Run(() =>
             {
                 events.Name = "lights";
                 events.Toolbar.First().Execute(null);
                 events.Parts.Single().Command = "/say hello";
             });
-            Ok(events);
+            TestApp.Ok(events);
             var parts = TestApp.Get(() => Parts());
             Assert.Single(parts);
 
-            SaveAs("anim");
-            NewDocument(DocumentType.Image);
+            TestApp.SaveAs("anim");
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
             OpenFile("anim.pcaf");
 
             Assert.IsType<AnimationDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
@@ -85,18 +85,18 @@ namespace Paint.Tests
         [Fact]
         public void ResizeGivesTheTypedSize()
         {
-            NewDocument(DocumentType.Image);
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
             Assert.Equal(30, TestApp.Get(() => TestApp.Controller.GetBitmap().Width));
 
             TestApp.Run(() => TestApp.Controller.Documentbar.OfType<OpenResizeDialogCommand>().Single().Execute(null));
-            var resize = Dialog<ResizeDialogViewModel>();
+            var resize = TestApp.Dialog<ResizeDialogViewModel>();
             TestApp.Run(() =>
             {
                 var entries = resize.View.Descendants().OfType<Entry>().ToList();
                 entries[0].Text = "40";
                 entries[1].Text = "20";
             });
-            Ok(resize);
+            TestApp.Ok(resize);
 
             Assert.Equal((40, 20), TestApp.Get(() => (TestApp.Controller.GetBitmap().Width, TestApp.Controller.GetBitmap().Height)));
         }
@@ -104,13 +104,13 @@ namespace Paint.Tests
         [Fact]
         public void CloneAndDeleteInTheOpenDialogMakeAndRemoveFiles()
         {
-            NewDocument(DocumentType.Image);
-            SaveAs("copied");
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
+            TestApp.SaveAs("copied");
             var clone = Path.Combine(TestApp.Designs, "copied_1.pcf");
             if (File.Exists(clone)) File.Delete(clone);
 
             Tap<OpenDocumentCommand>();
-            var open = Dialog<OpenDialogViewModel>();
+            var open = TestApp.Dialog<OpenDialogViewModel>();
             try
             {
                 Select(open, "copied.pcf");
@@ -134,9 +134,9 @@ namespace Paint.Tests
         [InlineData("castle.anim", DocumentType.Animation)]
         public void OpenByCodeOpensTheKindItsCodeNames(string code, DocumentType type)
         {
-            NewDocument(type);
-            var content = Convert.ToBase64String(File.ReadAllBytes(SaveAs("template" + type)));
-            NewDocument(DocumentType.Image);
+            TestApp.NewDocument<DocumentViewModel>(type);
+            var content = Convert.ToBase64String(File.ReadAllBytes(TestApp.SaveAs("template" + type)));
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
 
             using (new TemplatesServer(code + ".txt", content))
             {
@@ -151,7 +151,7 @@ namespace Paint.Tests
         [Fact]
         public void OpenByAWrongCodeShowsTheErrorMessage()
         {
-            NewDocument(DocumentType.Image);
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
             var document = TestApp.Get(() => TestApp.Controller.SelectedDocument);
 
             using (new TemplatesServer("castle.txt", "AAAA"))
@@ -162,16 +162,16 @@ namespace Paint.Tests
 
             Assert.Equal(Strings.ErrorCode, TestApp.Get(() => ((MessageViewModel)TestApp.Controller.SelectedDialog).Message));
             Assert.Same(document, TestApp.Get(() => TestApp.Controller.SelectedDocument));
-            Ok(TestApp.Get(() => TestApp.Controller.SelectedDialog));
+            TestApp.Ok(TestApp.Get(() => TestApp.Controller.SelectedDialog));
         }
 
         [Fact]
         public void ShareWritesTheBase64IntoTheShareFolder()
         {
-            NewDocument(DocumentType.Image);
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
             DrawAt(5, 5);
-            SaveAs("mywithshare");
-            NewDocument(DocumentType.Image);
+            TestApp.SaveAs("mywithshare");
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
             Assert.Empty(TestApp.Get(() => TestApp.Controller.Filebar.OfType<ShareDocumentCommand>().ToList()));
             OpenFile("mywithshare.pcf");
 
@@ -201,13 +201,13 @@ namespace Paint.Tests
         [InlineData(DialogResult.Cancel, null)]
         public void SwitchingWithUnsavedChangesAsksFirst(DialogResult answer, Type next)
         {
-            NewDocument(DocumentType.Image);
+            TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
             DrawAt(5, 5);
             var document = TestApp.Get(() => TestApp.Controller.SelectedDocument);
             Assert.True(TestApp.Get(() => document.IsDirty));
 
             Tap<NewDocumentCommand>();
-            var question = Dialog<MessageViewModel>();
+            var question = TestApp.Dialog<MessageViewModel>();
             Assert.Equal(Strings.CloseDocumentMessage, TestApp.Get(() => question.Message));
             TestApp.Run(() =>
             {
@@ -228,48 +228,12 @@ namespace Paint.Tests
 
         // Helpers
 
-        /// <summary>
-        /// Leaves no dialog open and the current document unchanged, then makes a new document of
-        /// the kind through New and its dialog.
-        /// </summary>
-        private static void NewDocument(DocumentType type)
-        {
-            TestApp.Run(() =>
-            {
-                TestApp.Controller.SelectedDialog = null;
-                TestApp.Controller.SelectedDocument.IsDirty = false;
-            });
-            Tap<NewDocumentCommand>();
-            var dialog = Dialog<NewDocumentDialogViewModel>();
-            // The radio buttons offer image, GIF and animation, in that order.
-            var index = Array.IndexOf(new[] { DocumentType.Image, DocumentType.GIF, DocumentType.Animation }, type);
-            TestApp.Run(() => dialog.View.Descendants().OfType<RadioButton>().ElementAt(index).IsChecked = true);
-            Ok(dialog);
-            Assert.Equal(type, TestApp.Get(() => TestApp.Controller.SelectedDocument.Type));
-        }
-
-        /// <summary>
-        /// Saves through the save dialog and waits for the file, which is written after Save
-        /// returns; a file left by an earlier run is removed first.
-        /// </summary>
-        private static string SaveAs(string name)
-        {
-            var path = Path.Combine(TestApp.Designs, name + TestApp.Get(() => TestApp.Controller.SelectedDocument.ExtensionFile));
-            if (File.Exists(path)) File.Delete(path);
-            Tap<SaveDocumentCommand>();
-            var save = Dialog<SaveDialogViewModel>();
-            TestApp.Run(() => save.View.Descendants().OfType<Entry>().Single().Text = name);
-            Ok(save);
-            TestApp.WaitFor(() => IsWritten(path));
-            return path;
-        }
-
         private static void OpenFile(string name)
         {
             Tap<OpenDocumentCommand>();
-            var open = Dialog<OpenDialogViewModel>();
+            var open = TestApp.Dialog<OpenDialogViewModel>();
             Select(open, name);
-            Ok(open);
+            TestApp.Ok(open);
         }
 
         /// <summary>A tap on the file's row in the open dialog's list.</summary>
@@ -283,24 +247,15 @@ namespace Paint.Tests
         private static void OpenByCode(string code)
         {
             Tap<OpenDocumentCommand>();
-            var open = Dialog<OpenDialogViewModel>();
+            var open = TestApp.Dialog<OpenDialogViewModel>();
             TestApp.Run(() => open.CodeCommand.Execute(null));
-            var dialog = Dialog<CodeDialogViewModel>();
+            var dialog = TestApp.Dialog<CodeDialogViewModel>();
             TestApp.Run(() => dialog.View.Descendants().OfType<Entry>().Single().Text = code);
-            Ok(dialog);
+            TestApp.Ok(dialog);
         }
 
         private static void Tap<T>() where T : ICommand
             => TestApp.Run(() => TestApp.Controller.Filebar.OfType<T>().Single().Execute(null));
-
-        private static T Dialog<T>() where T : DialogViewModel
-            => Assert.IsType<T>(TestApp.Get(() => TestApp.Controller.SelectedDialog));
-
-        private static void Ok(DialogViewModel dialog)
-        {
-            Assert.True(TestApp.Get(() => dialog.OkCommand.CanExecute(null)));
-            TestApp.Run(() => dialog.OkCommand.Execute(null));
-        }
 
         /// <summary>A tap on the canvas at a point in view units.</summary>
         private static void DrawAt(double x, double y)
@@ -312,22 +267,6 @@ namespace Paint.Tests
                 touch.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Pressed, new Point(x, y), true));
                 touch.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Released, new Point(x, y), false));
             });
-        }
-
-        /// <summary>The writer holds the file exclusively until it is done.</summary>
-        private static bool IsWritten(string path)
-        {
-            try
-            {
-                using (var file = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.None))
-                {
-                    return file.Length > 0;
-                }
-            }
-            catch (IOException)
-            {
-                return false;
-            }
         }
 
         private static string[] Parts()

@@ -25,7 +25,7 @@ namespace Paint.Tests
         [Fact]
         public void NewGifStartsWithOneWhiteFrameOnTheCanvas()
         {
-            var tools = NewGif().DynamicTools;
+            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
 
             TestApp.Run(() =>
             {
@@ -41,7 +41,7 @@ namespace Paint.Tests
         [Fact]
         public void PanelCommandShowsTheFramesBarAndItsTools()
         {
-            var tools = NewGif().DynamicTools;
+            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
             var bar = TestApp.Get(() => TestApp.Find<BubblePaint>().FindByName<Grid>("PartDynamicToolbar"));
             var frameTools = new ICommand[] { tools.PreviewCommand, tools.CloneCommand, tools.DeleteCommand };
 
@@ -65,12 +65,12 @@ namespace Paint.Tests
         [Fact]
         public void TappingAFrameShowsItAndEditsGoIntoTheActiveFrame()
         {
-            var tools = NewGif().DynamicTools;
+            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
             AddFrames(tools, 1);
             Assert.Equal(2, TestApp.Get(() => tools.Frames.Count));
 
             Tap(tools, 1);
-            Draw(PaintTool.Pen, 5, 5);
+            TestApp.Draw(PaintTool.Pen, 5, 5);
             TestApp.Run(() => Assert.NotEqual(SKColors.White, tools.Frames[1].Image.Bitmap.GetPixel(5, 5)));
 
             Tap(tools, 0);
@@ -96,7 +96,7 @@ namespace Paint.Tests
         [Fact]
         public void MovePutsTheSelectedFrameAtTheStart()
         {
-            var tools = NewGif().DynamicTools;
+            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
             AddFrames(tools, 2);
             var frames = TestApp.Get(() => tools.Frames.ToList());
 
@@ -114,7 +114,7 @@ namespace Paint.Tests
         [Fact]
         public void DeleteRemovesTheSelectedFrames()
         {
-            var tools = NewGif().DynamicTools;
+            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
             AddFrames(tools, 3);
             var frames = TestApp.Get(() => tools.Frames.ToList());
 
@@ -130,9 +130,9 @@ namespace Paint.Tests
         [InlineData(true)]
         public void PreviewPaintsEachFrameInTurnUntilClosed(bool closeByEditor)
         {
-            var tools = NewGif().DynamicTools;
+            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
             AddFrames(tools, 1);
-            Draw(PaintTool.Fill, 5, 5);
+            TestApp.Draw(PaintTool.Fill, 5, 5);
             var filled = TestApp.Get(() => tools.Frames[1].Image.Bitmap.GetPixel(0, 0));
             Assert.NotEqual(SKColors.White, filled);
 
@@ -159,12 +159,12 @@ namespace Paint.Tests
         [Fact]
         public void SavedGifReopensWithItsFramesInOrder()
         {
-            var tools = NewGif().DynamicTools;
+            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
             AddFrames(tools, 2);
             Tap(tools, 1);
-            Draw(PaintTool.Pen, 1, 1);
+            TestApp.Draw(PaintTool.Pen, 1, 1);
             Tap(tools, 2);
-            Draw(PaintTool.Pen, 2, 2);
+            TestApp.Draw(PaintTool.Pen, 2, 2);
             var expected = TestApp.Get(() => tools.Frames.Select(f => f.Image.Bitmap.Pixels).ToList());
 
             var name = "frames" + Guid.NewGuid().ToString("N");
@@ -198,10 +198,10 @@ namespace Paint.Tests
         [Fact]
         public void PreviewOfTheSelectionPlaysOnlyTheSelectedFrames()
         {
-            var tools = NewGif().DynamicTools;
+            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
             AddFrames(tools, 2);
             Tap(tools, 1);
-            Draw(PaintTool.Fill, 5, 5);
+            TestApp.Draw(PaintTool.Fill, 5, 5);
             var filled = TestApp.Get(() => tools.Frames[1].Image.Bitmap.GetPixel(0, 0));
 
             TestApp.Run(() => SelectionCommand("PreviewFrame.png").Execute(null));
@@ -273,7 +273,7 @@ namespace Paint.Tests
         [InlineData(new[] { 0, 1, 2, 3 }, "0 1 2 3", 3)]
         public void DeletingTheActiveFrameShowsTheNextOne(int[] selection, string remaining, int active)
         {
-            var tools = NewGif().DynamicTools;
+            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
             AddFrames(tools, 3);
             var frames = TestApp.Get(() => tools.Frames.ToList());
             foreach (var index in selection)
@@ -295,7 +295,7 @@ namespace Paint.Tests
         [Fact]
         public void MoveCloneAndPreviewNeedAnUnbrokenSelection()
         {
-            var tools = NewGif().DynamicTools;
+            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
             AddFrames(tools, 3);
             Tap(tools, 1, longPress: true);
             Tap(tools, 3, longPress: true);
@@ -310,29 +310,6 @@ namespace Paint.Tests
         }
 
         // Helpers
-
-        /// <summary>Starts a GIF document as a user does: New, choose GIF, OK.</summary>
-        private static GifDocumentViewModel NewGif()
-        {
-            TestApp.Run(() =>
-            {
-                Editor.CloseDialogCommand.Execute(null);
-                Editor.Filebar.OfType<NewDocumentCommand>().Single().Execute(null);
-                // Unsaved changes are asked about first; No drops them and goes on.
-                if (Editor.SelectedDialog is MessageViewModel message)
-                {
-                    message.NoCommand.Execute(null);
-                }
-            });
-            TestApp.WaitFor(() => Editor.SelectedDialog is NewDocumentDialogViewModel);
-            TestApp.Run(() =>
-            {
-                var dialog = Editor.SelectedDialog;
-                dialog.View.Descendants().OfType<RadioButton>().Single(r => Equals(r.Content, "GIF")).IsChecked = true;
-                dialog.OkCommand.Execute(null);
-            });
-            return TestApp.Get(() => Assert.IsType<GifDocumentViewModel>(Editor.SelectedDocument));
-        }
 
         /// <summary>Opens the frames bar if it is closed.</summary>
         private static TurboCollectionView FramesBar(DynamicToolsViewModel tools)
@@ -390,22 +367,6 @@ namespace Paint.Tests
             });
         }
 
-        /// <summary>Chooses the tool and touches the pixel (x, y) of the canvas.</summary>
-        private static void Draw(PaintTool tool, int x, int y)
-        {
-            TestApp.Run(() => Editor.Toolbar.OfType<ToolCommand>().Single(t => t.Tool == tool).Execute(null));
-            TestApp.Run(() =>
-            {
-                var canvas = TestApp.Find<BitmapCanvasControl>();
-                var effect = canvas.Effects.OfType<TouchEffect>().Single();
-                // The canvas fits the bitmap to its width.
-                var zoom = canvas.Width / Editor.GetBitmap().Width;
-                var point = new Point((x + 0.5) * zoom, (y + 0.5) * zoom);
-                effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Pressed, point, true));
-                effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Released, point, false));
-            });
-        }
-
         private static FrameSelectionToolbarViewModel SelectionBar()
             => Assert.IsType<FrameSelectionToolbarViewModel>(Editor.SelectionBar);
 
@@ -425,7 +386,7 @@ namespace Paint.Tests
         /// </summary>
         private static string MoveTo(bool clone, string option, string field, string value)
         {
-            var tools = NewGif().DynamicTools;
+            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
             AddFrames(tools, 6);
             var frames = TestApp.Get(() => tools.Frames.ToList());
             Tap(tools, 4, longPress: true);

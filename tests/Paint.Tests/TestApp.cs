@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using PaintCraft;
+using PaintCraft.Controls.BitmapCanvas;
 using PaintCraft.Host;
 using PaintCraft.Screens.Paint;
+using PaintCraft.Screens.Paint.Documents;
 using PaintCraft.Services;
 using Xamarin.Forms;
 using Xunit;
@@ -96,6 +100,117 @@ namespace Paint.Tests
                 Assert.True(DateTime.UtcNow < end, "the game never received: " + text);
                 Thread.Sleep(20);
             }
+        }
+
+        // ---- a user's taps through the app, shared by the test files ----
+
+        /// <summary>Closes the open dialogs, each inner one first, as their Cancel does.</summary>
+        public static void CloseDialogs() => Run(() =>
+        {
+            while (Controller.SelectedDialog != null)
+            {
+                var dialog = Controller.SelectedDialog;
+                while (dialog.SelectedDialog != null)
+                    dialog = dialog.SelectedDialog;
+                dialog.Cancel();
+            }
+        });
+
+        /// <summary>Taps the bar's command with this image, as the bar's button does.</summary>
+        public static void TapBar(IEnumerable<ICommand> bar, string image) => Run(() =>
+        {
+            var command = bar.OfType<VisualCommand>().Single(c => c.Image == image);
+            Assert.True(command.CanExecute(null), image + " is disabled");
+            command.Execute(null);
+        });
+
+        /// <summary>Waits until the open dialog (of the app, or of the owner dialog) is a T, and returns it.</summary>
+        public static T Dialog<T>(DialogViewModel owner = null) where T : DialogViewModel
+        {
+            WaitFor(() => (owner == null ? Controller.SelectedDialog : owner.SelectedDialog) is T);
+            return Get(() => (T)(owner == null ? Controller.SelectedDialog : owner.SelectedDialog));
+        }
+
+        /// <summary>The dialog's OK, which must be enabled.</summary>
+        public static void Ok(DialogViewModel dialog) => Run(() =>
+        {
+            Assert.True(dialog.OkCommand.CanExecute(null));
+            dialog.OkCommand.Execute(null);
+        });
+
+        /// <summary>
+        /// Leaves no dialog open, then New → the dialog → OK with the radio button of the kind, and
+        /// returns the new document.
+        /// </summary>
+        public static T NewDocument<T>(DocumentType type) where T : DocumentViewModel
+        {
+            CloseDialogs();
+            Run(() => Controller.Filebar.OfType<NewDocumentCommand>().Single().Execute(null));
+            WaitFor(() => Controller.SelectedDialog is NewDocumentDialogViewModel || Controller.SelectedDialog is MessageViewModel);
+            // Unsaved changes of an earlier test: No discards them and goes on.
+            Run(() => (Controller.SelectedDialog as MessageViewModel)?.NoCommand.Execute(null));
+            var dialog = Dialog<NewDocumentDialogViewModel>();
+            // The radio buttons offer image, GIF and animation, in the order of DocumentType.
+            Run(() => dialog.View.Descendants().OfType<RadioButton>().ElementAt((int)type).IsChecked = true);
+            Ok(dialog);
+            Assert.Equal(type, Get(() => Controller.SelectedDocument.Type));
+            return Get(() => Assert.IsAssignableFrom<T>(Controller.SelectedDocument));
+        }
+
+        /// <summary>
+        /// Saves through the save dialog and waits for the file, which is written after Save
+        /// returns; a file left by an earlier save is removed first.
+        /// </summary>
+        public static string SaveAs(string name)
+        {
+            var path = Path.Combine(Designs, name + Get(() => Controller.SelectedDocument.ExtensionFile));
+            if (File.Exists(path)) File.Delete(path);
+            Run(() => Controller.Filebar.OfType<SaveDocumentCommand>().Single().Execute(null));
+            var save = Dialog<SaveDialogViewModel>();
+            Run(() => save.View.Descendants().OfType<Entry>().Single().Text = name);
+            Ok(save);
+            ReadWhenWritten(path);
+            return path;
+        }
+
+        /// <summary>The file's bytes (a name alone is in Designs), once the app's asynchronous write has closed it.</summary>
+        public static byte[] ReadWhenWritten(string file)
+        {
+            var path = Path.Combine(Designs, file);
+            WaitFor(() => IsWritten(path));
+            return File.ReadAllBytes(path);
+        }
+
+        /// <summary>The writer holds the file exclusively until it is done.</summary>
+        private static bool IsWritten(string path)
+        {
+            try
+            {
+                using (var file = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.None))
+                {
+                    return file.Length > 0;
+                }
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>Chooses the tool and touches the pixel (x, y) of the canvas.</summary>
+        public static void Draw(PaintTool tool, int x, int y)
+        {
+            Run(() => Controller.Toolbar.OfType<ToolCommand>().Single(t => t.Tool == tool).Execute(null));
+            Run(() =>
+            {
+                var canvas = Find<BitmapCanvasControl>();
+                var effect = canvas.Effects.OfType<TouchEffect>().Single();
+                // The canvas fits the bitmap to its width.
+                var zoom = canvas.Width / Controller.GetBitmap().Width;
+                var point = new Point((x + 0.5) * zoom, (y + 0.5) * zoom);
+                effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Pressed, point, true));
+                effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Released, point, false));
+            });
         }
     }
 }

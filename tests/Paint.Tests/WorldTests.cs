@@ -37,13 +37,13 @@ namespace Paint.Tests
         {
             Reset();
             TestApp.Run(() => Editor.AppCommand.Execute(null));
-            var dialog = Dialog<ConnectionAddressViewModel>();
+            var dialog = TestApp.Dialog<ConnectionAddressViewModel>();
             Assert.Equal("/connect localhost:3000", dialog.Connections[0].Connection);
             Assert.All(dialog.Connections, c => Assert.Matches(@"^/connect \S+:3000$", c.Connection));
 
             try
             {
-                var printed = Printed(() => Ok(dialog));
+                var printed = Printed(() => TestApp.Ok(dialog));
                 Assert.True(TestApp.Get(() => Editor.IsMinimized));
                 Assert.Contains("clipboard: /connect localhost:3000", printed);
                 Assert.Null(TestApp.Get(() => Editor.SelectedDialog));
@@ -60,7 +60,7 @@ namespace Paint.Tests
             var (a, _) = TwoBlocks();
             NewImage(2, 2);
             TestApp.Run(() => Editor.GetBitmap().SetPixel(0, 0, SKColor.Parse(a.ColorMap)));
-            SaveAs("float7");
+            TestApp.SaveAs("float7");
             var game = await TestApp.Connect();
             try
             {
@@ -88,9 +88,9 @@ namespace Paint.Tests
             Reset();
             // The dialog the app icon shows where the phone has not yet let the app float.
             TestApp.Run(() => Editor.SelectedDialog = new OnTopViewModel(Editor));
-            Ok(Dialog<OnTopViewModel>());
+            TestApp.Ok(TestApp.Dialog<OnTopViewModel>());
 
-            Dialog<ConnectionAddressViewModel>();
+            TestApp.Dialog<ConnectionAddressViewModel>();
             Reset();
         }
 
@@ -100,7 +100,7 @@ namespace Paint.Tests
             Reset();
             var transparent = TestApp.Get(() => Editor.ToolbarPage.OfType<TransparentCommand>().Single());
             TestApp.Run(() => transparent.Execute(null));
-            Assert.Equal(Strings.ActivateBubbleMessage, Dialog<MessageViewModel>().Message);
+            Assert.Equal(Strings.ActivateBubbleMessage, TestApp.Dialog<MessageViewModel>().Message);
             Assert.False(TestApp.Get(() => Editor.IsTransparent));
             Reset();
 
@@ -137,7 +137,7 @@ namespace Paint.Tests
             Assert.True(CalloutViewModel.IsActive("Help40"));
             TestApp.Run(() => Editor.SelectedDialog = new CalloutViewModel(Editor, "Help40", Strings.Help40, new System.Drawing.Point(62, 62)));
 
-            Ok(Dialog<CalloutViewModel>());
+            TestApp.Ok(TestApp.Dialog<CalloutViewModel>());
 
             Assert.False(CalloutViewModel.IsActive("Help40"));
             Assert.Null(TestApp.Get(() => Editor.SelectedDialog));
@@ -162,20 +162,20 @@ namespace Paint.Tests
                 Editor.GetBitmap().SetPixel(0, 0, SKColor.Parse(a.ColorMap));
                 Editor.GetBitmap().SetPixel(1, 1, SKColor.Parse(b.ColorMap));
             });
-            SaveAs("wall7");
+            TestApp.SaveAs("wall7");
 
             var game = await TestApp.Connect(rotation);
             try
             {
                 TestApp.Run(() => Editor.Documentbar.OfType<CraftSettingsCommand>().Single().Execute(null));
-                var settings = Dialog<ImageCraftDialogViewModel>();
+                var settings = TestApp.Dialog<ImageCraftDialogViewModel>();
                 TestApp.Run(() =>
                 {
                     var options = settings.View.Descendants().OfType<RadioButton>().ToList();
                     options.Single(r => Equals(r.Content, floor ? Strings.Floor : Strings.Wall)).IsChecked = true;
                     options.Single(r => Equals(r.Content, "x" + scale)).IsChecked = true;
                 });
-                Ok(settings);
+                TestApp.Ok(settings);
 
                 TestApp.WaitForCommand(game, "/title @s title wall7");
                 var blocks = new Dictionary<string, BlockEntry> { ["A"] = a, ["B"] = b };
@@ -233,10 +233,10 @@ namespace Paint.Tests
             {
                 BuildSprite(game);
                 TestApp.Run(() => Editor.Documentbar.OfType<DeployAnimCommand>().Single().Execute(null));
-                var position = Dialog<PositionSelectorDialogViewModel>();
+                var position = TestApp.Dialog<PositionSelectorDialogViewModel>();
                 TestApp.Run(() => position.Coordinates.ForEach(c => c.Coordinate = "5"));
-                Ok(position);
-                Dialog<GifHandlerDialogViewModel>();
+                TestApp.Ok(position);
+                TestApp.Dialog<GifHandlerDialogViewModel>();
 
                 TestApp.WaitFor(() => Editor.SelectedDialog == null, 20000);
                 var clones = game.CommandLines.Where(l => l.StartsWith("/clone")).ToList();
@@ -257,10 +257,10 @@ namespace Paint.Tests
             {
                 BuildSprite(game);
                 TestApp.Run(() => Editor.Documentbar.OfType<ResetAnimCommand>().Single().Execute(null));
-                var position = Dialog<PositionSelectorDialogViewModel>();
+                var position = TestApp.Dialog<PositionSelectorDialogViewModel>();
                 TestApp.Run(() => position.Coordinates.ForEach(c => c.Coordinate = "5"));
-                Ok(position);
-                Dialog<MessageViewModel>();
+                TestApp.Ok(position);
+                TestApp.Dialog<MessageViewModel>();
 
                 TestApp.WaitFor(() => Editor.SelectedDialog == null, 20000);
                 var lines = game.CommandLines;
@@ -276,9 +276,9 @@ namespace Paint.Tests
         [Fact]
         public async Task CameraRunSendsTheCameraCommandOfTheSelectedKey()
         {
-            NewDocument(d => d.IsAnimation = true);
+            NewDocument(DocumentType.Animation);
             TestApp.Run(() => Editor.Toolbar.OfType<VisualCommand>().Single(c => c.Image == "EditAnim.png").Execute(null));
-            var camera = Dialog<CameraResourceDialogViewModel>();
+            var camera = TestApp.Dialog<CameraResourceDialogViewModel>();
             TestApp.Run(() => Tap(camera.View, camera.Parts.Single()));
 
             var game = await TestApp.Connect();
@@ -312,9 +312,9 @@ namespace Paint.Tests
         [Fact]
         public async Task EventTestSendsTheEventsCommandAtOnce()
         {
-            NewDocument(d => d.IsAnimation = true);
+            NewDocument(DocumentType.Animation);
             TestApp.Run(() => Editor.Toolbar.OfType<VisualCommand>().Single(c => c.Image == "AddEvent.png").Execute(null));
-            var events = Dialog<CommandResourceDialogViewModel>();
+            var events = TestApp.Dialog<CommandResourceDialogViewModel>();
             TestApp.Run(() =>
             {
                 events.Toolbar.Single(c => c.Image == "AddFrame.png").Execute(null);
@@ -346,27 +346,27 @@ namespace Paint.Tests
             }
             else
             {
-                NewDocument(d => d.IsGif = true);
+                NewDocument(DocumentType.GIF);
             }
             var game = await TestApp.Connect();
             TestApp.Run(() => Editor.Documentbar.OfType<CraftSettingsCommand>().Single().Execute(null));
-            var settings = Dialog<DialogViewModel>();
+            var settings = TestApp.Dialog<DialogViewModel>();
             await TestApp.Disconnect(game);
             Assert.False(TestApp.Get(() => Editor.Documentbar.OfType<CraftSettingsCommand>().Single().CanExecuteValue));
 
-            Ok(settings);
+            TestApp.Ok(settings);
 
             var build = type == DocumentType.Image ? Strings.MinecraftDrawCommand : Strings.MinecraftGifCommand;
-            Assert.Equal(string.Format(Strings.NoConnectedMessage, build), Dialog<MessageViewModel>().Message);
+            Assert.Equal(string.Format(Strings.NoConnectedMessage, build), TestApp.Dialog<MessageViewModel>().Message);
             Reset();
         }
 
         [Fact]
         public void DeployWithoutAGameShowsTheNotConnectedMessage()
         {
-            NewDocument(d => d.IsAnimation = true);
+            NewDocument(DocumentType.Animation);
             TestApp.Run(() => Editor.Documentbar.OfType<DeployAnimCommand>().Single().Execute(null));
-            Assert.Equal(string.Format(Strings.NoConnectedMessage, Strings.MinecraftRunAnimationCommand), Dialog<MessageViewModel>().Message);
+            Assert.Equal(string.Format(Strings.NoConnectedMessage, Strings.MinecraftRunAnimationCommand), TestApp.Dialog<MessageViewModel>().Message);
             Reset();
         }
 
@@ -384,13 +384,13 @@ namespace Paint.Tests
                 bitmap.SetPixel(0, 1, SKColor.Parse(notBuilt.ColorMap));
                 bitmap.SetPixel(1, 1, new SKColor(1, 2, 3));
             });
-            SaveAs("kinds7");
+            TestApp.SaveAs("kinds7");
 
             var game = await TestApp.Connect();
             try
             {
                 TestApp.Run(() => Editor.Documentbar.OfType<CraftSettingsCommand>().Single().Execute(null));
-                Ok(Dialog<ImageCraftDialogViewModel>());
+                TestApp.Ok(TestApp.Dialog<ImageCraftDialogViewModel>());
                 TestApp.WaitForCommand(game, "/title @s title kinds7");
                 Assert.Equal(new[] { "0 65 10 " + Placed(a) }, World(game));
             }
@@ -460,7 +460,7 @@ namespace Paint.Tests
         /// <summary>Leaves the app as it starts: a new image document, no dialog, in full view.</summary>
         public sealed class NewImageAfterwards : IDisposable
         {
-            public void Dispose() => NewDocument(d => d.IsImage = true);
+            public void Dispose() => NewDocument(DocumentType.Image);
         }
 
         /// <summary>No dialog open, the app in full view and not floating.</summary>
@@ -475,65 +475,50 @@ namespace Paint.Tests
             Bubble.IsBubbled = false;
         }
 
-        private static void NewDocument(Action<NewDocumentDialogViewModel> choose)
+        private static void NewDocument(DocumentType type)
         {
             Reset();
-            TestApp.Run(() =>
-            {
-                Editor.Filebar.OfType<NewDocumentCommand>().Single().Execute(null);
-                // Unsaved changes are asked about first; No drops them and goes on.
-                if (Editor.SelectedDialog is MessageViewModel message)
-                {
-                    message.NoCommand.Execute(null);
-                }
-            });
-            var dialog = Dialog<NewDocumentDialogViewModel>();
-            TestApp.Run(() =>
-            {
-                dialog.IsImage = false;
-                choose(dialog);
-            });
-            Ok(dialog);
+            TestApp.NewDocument<DocumentViewModel>(type);
         }
 
         private static void NewImage(int width, int height)
         {
-            NewDocument(d => d.IsImage = true);
+            NewDocument(DocumentType.Image);
             TestApp.Run(() => Editor.Documentbar.OfType<OpenResizeDialogCommand>().Single().Execute(null));
-            var resize = Dialog<ResizeDialogViewModel>();
+            var resize = TestApp.Dialog<ResizeDialogViewModel>();
             TestApp.Run(() =>
             {
                 resize.Width = width;
                 resize.Height = height;
             });
-            Ok(resize);
+            TestApp.Ok(resize);
         }
 
         /// <summary>A GIF whose frame 1 has block A at (0, 0) and frame 2 adds block B at (1, 0), saved.</summary>
         private static void NewTwoFrameGif(string name)
         {
             var (a, b) = TwoBlocks();
-            NewDocument(d => d.IsGif = true);
+            NewDocument(DocumentType.GIF);
             var document = TestApp.Get(() => (GifDocumentViewModel)Editor.SelectedDocument);
             TestApp.Run(() => document.SelectedColor = SKColor.Parse(a.ColorMap).ToFormsColor());
-            Draw(0, 0);
+            TestApp.Draw(PaintTool.Pen, 0, 0);
             TestApp.Run(() =>
             {
                 Editor.Mainbar.OfType<GifPanelCommand>().Single().Execute(null);
                 document.DynamicTools.CloneCommand.Execute(null);
                 document.SelectedColor = SKColor.Parse(b.ColorMap).ToFormsColor();
             });
-            Draw(1, 0);
-            SaveAs(name);
+            TestApp.Draw(PaintTool.Pen, 1, 0);
+            TestApp.SaveAs(name);
         }
 
         /// <summary>An animation document with one sprite, the two-frame GIF sprite7, playing frames 1-2.</summary>
         private static void NewSpriteAnimation()
         {
             NewTwoFrameGif("sprite7");
-            NewDocument(d => d.IsAnimation = true);
-            TestApp.Run(() => Editor.Toolbar.OfType<VisualCommand>().Single(c => c.Image == "AddFrame.png").Execute(null));
-            var sprite = Dialog<AnimationResourceDialogViewModel>();
+            NewDocument(DocumentType.Animation);
+            TestApp.TapBar(TestApp.Get(() => Editor.Toolbar.ToList()), "AddFrame.png");
+            var sprite = TestApp.Dialog<AnimationResourceDialogViewModel>();
             TestApp.WaitFor(() => sprite.SelectedDialog is OpenDialogViewModel);
             TestApp.Run(() =>
             {
@@ -542,7 +527,7 @@ namespace Paint.Tests
                 open.OkCommand.Execute(null);
                 sprite.Parts.Single().Animation = "1-2";
             });
-            Ok(sprite);
+            TestApp.Ok(sprite);
         }
 
         /// <summary>Uploads the animation's sprite with the Documentbar's build, and waits until it is stored.</summary>
@@ -556,7 +541,7 @@ namespace Paint.Tests
         private static void UploadGif()
         {
             TestApp.Run(() => Editor.Documentbar.OfType<CraftSettingsCommand>().Single().Execute(null));
-            Ok(Dialog<GifCraftDialogViewModel>());
+            TestApp.Ok(TestApp.Dialog<GifCraftDialogViewModel>());
         }
 
         /// <summary>
@@ -571,30 +556,6 @@ namespace Paint.Tests
                 var after = game.CommandLines.SkipWhile(l => !l.Contains(told)).ToList();
                 return after.Any(l => l.StartsWith("/tag ") && l.Contains(" add ")) && after.Count(l => l.StartsWith("/clone")) == frames
                     && game.Entities.Any(e => e.Name == GifContext.Id && e.Tags.Any());
-            });
-        }
-
-        private static void SaveAs(string name)
-        {
-            TestApp.Run(() => Editor.Filebar.OfType<SaveDocumentCommand>().Single().Execute(null));
-            var save = Dialog<SaveDialogViewModel>();
-            TestApp.Run(() => save.FileName = name);
-            Ok(save);
-        }
-
-        /// <summary>Touches the pixel (x, y) of the canvas with the pen.</summary>
-        private static void Draw(int x, int y)
-        {
-            TestApp.Run(() => Editor.Toolbar.OfType<ToolCommand>().Single(t => t.Tool == PaintTool.Pen).Execute(null));
-            TestApp.Run(() =>
-            {
-                var canvas = TestApp.Find<BitmapCanvasControl>();
-                var effect = canvas.Effects.OfType<TouchEffect>().Single();
-                // The canvas fits the bitmap to its width.
-                var zoom = canvas.Width / Editor.GetBitmap().Width;
-                var point = new Point((x + 0.5) * zoom, (y + 0.5) * zoom);
-                effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Pressed, point, true));
-                effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Released, point, false));
             });
         }
 
@@ -629,14 +590,6 @@ namespace Paint.Tests
         /// <summary>The blocks placed in the game's world, "x y z name data", sorted.</summary>
         private static IEnumerable<string> World(Game.GameClient game)
             => game.Blocks.Select(b => $"{b.Key.x} {b.Key.y} {b.Key.z} {b.Value.name} {b.Value.data}").OrderBy(b => b).ToList();
-
-        private static T Dialog<T>() where T : DialogViewModel
-        {
-            TestApp.WaitFor(() => Editor.SelectedDialog is T);
-            return TestApp.Get(() => (T)Editor.SelectedDialog);
-        }
-
-        private static void Ok(DialogViewModel dialog) => TestApp.Run(() => dialog.OkCommand.Execute(null));
 
         /// <summary>What the device stand-ins print while the action runs.</summary>
         private static string Printed(Action action)
