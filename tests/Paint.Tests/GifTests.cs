@@ -337,35 +337,9 @@ namespace Paint.Tests
             });
         }
 
-        /// <summary>
-        /// Taps or long-presses a frame's thumbnail as the platform does: the thumbnail is built
-        /// from the bar's item template and added as the platform's renderer adds it, and its
-        /// effect reports the touch.
-        /// </summary>
+        /// <summary>Taps or long-presses a frame's thumbnail in the frames bar.</summary>
         private static void Tap(DynamicToolsViewModel tools, int index, bool longPress = false)
-        {
-            var list = FramesBar(tools);
-            TestApp.Run(() =>
-            {
-                var frame = tools.Frames[index];
-                var item = list.Containers.FirstOrDefault(c => c.BindingContext == frame);
-                if (item == null)
-                {
-                    item = (Element)list.ItemTemplate.CreateContent();
-                    item.BindingContext = frame;
-                    list.AddLogicalChild(item);
-                }
-                var effect = item.Effects.OfType<TurboCollectionEffect>().Single();
-                if (longPress)
-                {
-                    effect.LongTouch(item, new TurboCollectionViewLongPressArgs());
-                }
-                else
-                {
-                    effect.Touch(item);
-                }
-            });
-        }
+            => TestApp.TapItem(FramesBar(tools), TestApp.Get(() => tools.Frames[index]), longPress);
 
         private static FrameSelectionToolbarViewModel SelectionBar()
             => Assert.IsType<FrameSelectionToolbarViewModel>(Editor.SelectionBar);

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using PaintCraft;
+using PaintCraft.Controls;
 using PaintCraft.Controls.BitmapCanvas;
 using PaintCraft.Host;
 using PaintCraft.Screens.Paint;
@@ -212,5 +213,29 @@ namespace Paint.Tests
                 effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Released, point, false));
             });
         }
+            /// <summary>
+        /// Taps or long-presses the list's item as the platform does: the item's view is built from
+        /// the list's item template and added as the platform's renderer adds it, and its effect
+        /// reports the touch.
+        /// </summary>
+        public static void TapItem(TurboCollectionView list, object item, bool longPress = false) => Run(() =>
+        {
+            var container = list.Containers.FirstOrDefault(c => c.BindingContext == item);
+            if (container == null)
+            {
+                container = (Element)list.ItemTemplate.CreateContent();
+                container.BindingContext = item;
+                list.AddLogicalChild(container);
+            }
+            var effect = container.Effects.OfType<TurboCollectionEffect>().Single();
+            if (longPress)
+            {
+                effect.LongTouch(container, new TurboCollectionViewLongPressArgs());
+            }
+            else
+            {
+                effect.Touch(container);
+            }
+        });
     }
 }

@@ -561,20 +561,7 @@ namespace Paint.Tests
 
         /// <summary>Taps the item of the dialog's list as the platform does.</summary>
         private static void Tap(View view, object item)
-        {
-            TestApp.Run(() =>
-            {
-                var list = view.Descendants().OfType<TurboCollectionView>().Single();
-                var container = list.Containers.FirstOrDefault(c => c.BindingContext == item);
-                if (container == null)
-                {
-                    container = (Element)list.ItemTemplate.CreateContent();
-                    container.BindingContext = item;
-                    list.AddLogicalChild(container);
-                }
-                container.Effects.OfType<TurboCollectionEffect>().Single().Touch(container);
-            });
-        }
+            => TestApp.TapItem(TestApp.Get(() => view.Descendants().OfType<TurboCollectionView>().Single()), item);
 
         /// <summary>Two blocks of the catalog a picture may use, other than white.</summary>
         private static (BlockEntry, BlockEntry) TwoBlocks()
