@@ -48,7 +48,7 @@ namespace PaintCraft.Services {
         /// <summary>
         /// Adds to the existing offsets, whereas Offset replaces them.
         /// </summary>
-        public Position AddOffset(int x, int y, int z) {
+        public Position AddOffset(int x, int y, int z = 0) {
             OffsetX += x;
             OffsetY += y;
             OffsetZ += z;

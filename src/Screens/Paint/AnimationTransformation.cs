@@ -66,28 +66,28 @@ namespace PaintCraft.Screens.Paint
                 {
                     // Positive Y is up: Top adds Amount to Y and Down subtracts it.
                     case Translation.Top:
-                        currentPos.AddOffset(0, Amount, 0);
+                        currentPos.AddOffset(0, Amount);
                         break;
                     case Translation.Down:
-                        currentPos.AddOffset(0, -Amount, 0);
+                        currentPos.AddOffset(0, -Amount);
                         break;
                     case Translation.TopLeft:
-                        currentPos.AddOffset(-Amount, Amount, 0);
+                        currentPos.AddOffset(-Amount, Amount);
                         break;
                     case Translation.TopRight:
-                        currentPos.AddOffset(Amount, Amount, 0);
+                        currentPos.AddOffset(Amount, Amount);
                         break;
                     case Translation.Left:
-                        currentPos.AddOffset(-Amount, 0, 0);
+                        currentPos.AddOffset(-Amount, 0);
                         break;
                     case Translation.Right:
-                        currentPos.AddOffset(Amount, 0, 0);
+                        currentPos.AddOffset(Amount, 0);
                         break;
                     case Translation.DownLeft:
-                        currentPos.AddOffset(-Amount, -Amount, 0);
+                        currentPos.AddOffset(-Amount, -Amount);
                         break;
                     case Translation.DownRight:
-                        currentPos.AddOffset(Amount, -Amount, 0);
+                        currentPos.AddOffset(Amount, -Amount);
                         break;
                     case Translation.Stop:
                     default:
