@@ -73,6 +73,24 @@ namespace Paint.Tests
             Assert.Equal(2, Get(() => doc.Parts.Count));
         }
 
+        /// <summary>A camera key lasts Duration seconds: the timeline reaches the end of the last one.</summary>
+        [Fact]
+        public void TimelineReachesTheEndOfTheLastCameraKey()
+        {
+            NewAnimation();
+            var camera = AddCamera();
+            TapBar(Get(() => C.Toolbar.ToList()), "EditAnim.png");
+            var dialog = Dialog<CameraResourceDialogViewModel>();
+            Tap(dialog.View, "AddFrame.png");
+            Ok(dialog);
+
+            var viewer = Viewer();
+            WaitFor(() => TimelineButtons(viewer).Count == 2);
+            var last = Get(() => (CameraResourcePartViewModel)camera.Parts.Last());
+            Assert.Equal(last.Time / 250 + last.Duration * 4,
+                Get(() => viewer.FindByName<TimelineControl>("PartTimeLine").FindByName<Slider>("PartProgress").Maximum));
+        }
+
         [Fact]
         public void EditOpensTheSelectedResourceAndTheTappedStepAndDeleteAsksFirst()
         {

@@ -167,6 +167,23 @@ namespace Paint.Tests
             });
         }
 
+        /// <summary>The typed offsets of a relative play position are added to each step's own.</summary>
+        [Fact]
+        public async Task AnimKeepsTheOffsetsOfARelativePosition()
+        {
+            Prepare();
+            SaveGif("chatgif");
+            SaveAnimation("chatanim", "chatgif");
+            await WithGame(async game =>
+            {
+                await Say(game, "gif add chatgif", StoredContext);
+                var here = Clones(await Say(game, "anim chatanim ~ ~ ~", "/clone", "/clone"));
+                var further = Clones(await Say(game, "anim chatanim ~ ~ ~2", "/clone", "/clone"));
+                Assert.Equal(new[] { "~-19 ~0 ~0", "~-19 ~0 ~0" }, here.Select(c => c.destination));
+                Assert.Equal(new[] { "~-19 ~0 ~2", "~-19 ~0 ~2" }, further.Select(c => c.destination));
+            });
+        }
+
         [Fact]
         public async Task TriggerSendsTheCommand()
         {

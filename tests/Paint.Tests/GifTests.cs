@@ -309,6 +309,32 @@ namespace Paint.Tests
             TestApp.Run(() => Assert.All(SelectionBar().Commands, c => Assert.True(c.CanExecute(null))));
         }
 
+        /// <summary>
+        /// A pixel selection on a frame replaces the frame bar that a new GIF shows with the pixel
+        /// bar, whose Rotate right turns the selected pixels.
+        /// </summary>
+        [Fact]
+        public void APixelSelectionOnAFrameShowsThePixelBar()
+        {
+            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
+            var bar = TestApp.Get(() => TestApp.Find<BubblePaint>().FindByName<Grid>("PartSelectionToolbar"));
+            TestApp.Draw(PaintTool.Pen, 3, 2);
+            TestApp.Draw(PaintTool.Selection, 2, 2, 3, 2);
+
+            var pixelBar = TestApp.Get(() => Assert.IsType<PixelSelectionToolbarViewModel>(Editor.SelectionBar));
+            TestApp.Run(() => Assert.Same(pixelBar.View, Assert.Single(bar.Children)));
+            TestApp.Run(() => pixelBar.Commands.Single(c => c.Image == "RotateRight.png").Execute(null));
+            TestApp.Draw(PaintTool.Move, 15, 15);
+
+            // Turned clockwise, the 2x1 area becomes 1x2: its right pixel goes below its left.
+            TestApp.Run(() =>
+            {
+                var frame = tools.Frames[0].Image.Bitmap;
+                Assert.Equal(SKColors.White, frame.GetPixel(3, 2));
+                Assert.NotEqual(SKColors.White, frame.GetPixel(2, 3));
+            });
+        }
+
         // Helpers
 
         /// <summary>Opens the frames bar if it is closed.</summary>

@@ -199,7 +199,10 @@ namespace Paint.Tests
         }
 
         /// <summary>Chooses the tool and touches the pixel (x, y) of the canvas.</summary>
-        public static void Draw(PaintTool tool, int x, int y)
+        public static void Draw(PaintTool tool, int x, int y) => Draw(tool, x, y, x, y);
+
+        /// <summary>Chooses the tool, presses on the pixel (x, y), moves to (toX, toY) and lifts there.</summary>
+        public static void Draw(PaintTool tool, int x, int y, int toX, int toY)
         {
             Run(() => Controller.Toolbar.OfType<ToolCommand>().Single(t => t.Tool == tool).Execute(null));
             Run(() =>
@@ -209,8 +212,11 @@ namespace Paint.Tests
                 // The canvas fits the bitmap to its width.
                 var zoom = canvas.Width / Controller.GetBitmap().Width;
                 var point = new Point((x + 0.5) * zoom, (y + 0.5) * zoom);
+                var end = new Point((toX + 0.5) * zoom, (toY + 0.5) * zoom);
                 effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Pressed, point, true));
-                effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Released, point, false));
+                if (end != point)
+                    effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Moved, end, true));
+                effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Released, end, false));
             });
         }
             /// <summary>

@@ -248,8 +248,11 @@ namespace Paint.Tests
             }
         }
 
-        [Fact]
-        public async Task ResetClearsTheAreaAndSetsTheFirstFrame()
+        /// <summary>A relative position ("~5") keeps the fill area and the first frame relative.</summary>
+        [Theory]
+        [InlineData(false, "/fill 5 5 5 -15 25 5 air", "-14 5 5")]
+        [InlineData(true, "/fill ~5 ~5 ~5 ~-15 ~25 ~5 air", "~-14 ~5 ~5")]
+        public async Task ResetClearsTheAreaAndSetsTheFirstFrame(bool relative, string fill, string destination)
         {
             NewSpriteAnimation();
             var game = await TestApp.Connect();
@@ -258,14 +261,14 @@ namespace Paint.Tests
                 BuildSprite(game);
                 TestApp.Run(() => Editor.Documentbar.OfType<ResetAnimCommand>().Single().Execute(null));
                 var position = TestApp.Dialog<PositionSelectorDialogViewModel>();
-                TestApp.Run(() => position.Coordinates.ForEach(c => c.Coordinate = "5"));
+                TestApp.Run(() => position.Coordinates.ForEach(c => { c.Coordinate = "5"; c.IsRelative = relative; }));
                 TestApp.Ok(position);
                 TestApp.Dialog<MessageViewModel>();
 
                 TestApp.WaitFor(() => Editor.SelectedDialog == null, 20000);
                 var lines = game.CommandLines;
-                Assert.Contains("/fill 5 5 5 -15 25 5 air", lines);
-                Assert.Equal(new[] { "/clone 47 0 -10000 28 19 -10000 -14 5 5" }, lines.Where(l => l.StartsWith("/clone")));
+                Assert.Contains(fill, lines);
+                Assert.Equal(new[] { "/clone 47 0 -10000 28 19 -10000 " + destination }, lines.Where(l => l.StartsWith("/clone")));
             }
             finally
             {

@@ -381,16 +381,16 @@ namespace PaintCraft.Screens.Paint.Documents
                 switch (orientation)
                 {
                     case PlayerOrientation.North:
-                        clonedPosition.Offset(target.OffsetZ, target.OffsetY, target.OffsetX);
+                        clonedPosition.AddOffset(target.OffsetZ, target.OffsetY, target.OffsetX);
                         break;
                     case PlayerOrientation.South:
-                        clonedPosition.Offset(-target.OffsetZ, target.OffsetY, -target.OffsetX);
+                        clonedPosition.AddOffset(-target.OffsetZ, target.OffsetY, -target.OffsetX);
                         break;
                     case PlayerOrientation.West:
-                        clonedPosition.Offset(target.OffsetX, target.OffsetY, target.OffsetZ);
+                        clonedPosition.AddOffset(target.OffsetX, target.OffsetY, target.OffsetZ);
                         break;
                     case PlayerOrientation.East:
-                        clonedPosition.Offset(-target.OffsetX, target.OffsetY, target.OffsetZ);
+                        clonedPosition.AddOffset(-target.OffsetX, target.OffsetY, target.OffsetZ);
                         break;
                 }
 
@@ -520,7 +520,7 @@ namespace PaintCraft.Screens.Paint.Documents
                         switch (orientation)
                         {
                             case PlayerOrientation.North:
-                                destinationPosition.Offset(target.Position.OffsetZ, target.Position.OffsetY, target.Position.OffsetX);
+                                destinationPosition.AddOffset(target.Position.OffsetZ, target.Position.OffsetY, target.Position.OffsetX);
                                 minX = Math.Min(minX, destinationPosition.NormalizedX);
                                 minY = Math.Min(minY, destinationPosition.NormalizedY);
                                 minZ = Math.Min(minZ, destinationPosition.NormalizedZ);
@@ -532,7 +532,7 @@ namespace PaintCraft.Screens.Paint.Documents
                                 maxZ = Math.Max(maxZ, destinationPosition.NormalizedZ + part.Resource.ResourceImage.Bitmap.Width);
                                 break;
                             case PlayerOrientation.South:
-                                destinationPosition.Offset(-target.Position.OffsetZ, target.Position.OffsetY, -target.Position.OffsetX);
+                                destinationPosition.AddOffset(-target.Position.OffsetZ, target.Position.OffsetY, -target.Position.OffsetX);
                                 minX = Math.Min(minX, destinationPosition.NormalizedX);
                                 minY = Math.Min(minY, destinationPosition.NormalizedY);
                                 minZ = Math.Max(minZ, destinationPosition.NormalizedZ);
@@ -541,7 +541,7 @@ namespace PaintCraft.Screens.Paint.Documents
                                 maxZ = Math.Min(maxZ, destinationPosition.NormalizedZ - part.Resource.ResourceImage.Bitmap.Width);
                                 break;
                             case PlayerOrientation.West:
-                                destinationPosition.Offset(target.Position.OffsetX, target.Position.OffsetY, target.Position.OffsetZ);
+                                destinationPosition.AddOffset(target.Position.OffsetX, target.Position.OffsetY, target.Position.OffsetZ);
                                 minX = Math.Min(minX, destinationPosition.NormalizedX);
                                 minY = Math.Min(minY, destinationPosition.NormalizedY);
                                 minZ = Math.Min(minZ, destinationPosition.NormalizedZ);
@@ -550,7 +550,7 @@ namespace PaintCraft.Screens.Paint.Documents
                                 maxZ = Math.Max(maxZ, destinationPosition.NormalizedZ);
                                 break;
                             case PlayerOrientation.East:
-                                destinationPosition.Offset(-target.Position.OffsetX, target.Position.OffsetY, target.Position.OffsetZ);
+                                destinationPosition.AddOffset(-target.Position.OffsetX, target.Position.OffsetY, target.Position.OffsetZ);
                                 minX = Math.Max(minX, destinationPosition.NormalizedX);
                                 minY = Math.Min(minY, destinationPosition.NormalizedY);
                                 minZ = Math.Min(minZ, destinationPosition.NormalizedZ);
@@ -563,9 +563,19 @@ namespace PaintCraft.Screens.Paint.Documents
                 }
             }
 
-            // When no animation target is found, both corners keep their starting extremes from
-            // int.MinValue to int.MaxValue.
-            return (new Position(minX, minY, minZ), new Position(maxX, maxY, maxZ));
+            // A relative axis of the play position stays relative: its corner is the offset from
+            // int.MinValue. When no animation target is found, both corners keep their starting
+            // extremes.
+            Position Corner(int x, int y, int z) => new Position(
+                position.X == int.MinValue ? int.MinValue : x,
+                position.Y == int.MinValue ? int.MinValue : y,
+                position.Z == int.MinValue ? int.MinValue : z)
+                .AddOffset(
+                    position.X == int.MinValue ? x - int.MinValue : 0,
+                    position.Y == int.MinValue ? y - int.MinValue : 0,
+                    position.Z == int.MinValue ? z - int.MinValue : 0);
+
+            return (Corner(minX, minY, minZ), Corner(maxX, maxY, maxZ));
         }
 
         protected override void Render(Position position, PlayerOrientation orientation, object args)

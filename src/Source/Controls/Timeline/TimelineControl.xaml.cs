@@ -155,7 +155,7 @@ namespace PaintCraft.Source.Controls.Timeline
             if (ItemsSource != null)
                 width = Math.Max(ItemsSource
                     .SelectMany(i => i.Children)
-                    .Select(i => i.Time * 4 * timeSpace / 1000 + i.Duration * timeSpace)
+                    .Select(i => i.Time * 4 * timeSpace / 1000 + i.NormalizedDuration * timeSpace)
                     .OrderBy(i => i)
                     .Select(i => i)
                     .Reverse()
@@ -227,7 +227,7 @@ namespace PaintCraft.Source.Controls.Timeline
                 //Se calcula el ancho requerido por timeline
                 var width = items
                     .SelectMany(i => i.Children)
-                    .Select(i => i.Time * 4 * timeSpace / 1000 + i.Duration * timeSpace)
+                    .Select(i => i.Time * 4 * timeSpace / 1000 + i.NormalizedDuration * timeSpace)
                     .OrderBy(i => i)
                     .Select(i => i)//Duration to Pixels by Factor * Width of Step
                     .Reverse()
