@@ -1,4 +1,3 @@
-using PaintCraft.Controls.BitmapCanvas;
 using System.Drawing;
 
 namespace PaintCraft.Controls

@@ -60,22 +60,18 @@ namespace PaintCraft.Services {
     /// A PlayerMessage event: type is "chat", "say", "tell"…, message the text as typed.
     /// </summary>
     public class message {
-        public header header { get; set; }
         public messageBody body { get; set; }
     }
 
     public class messageBody {
         public string type { get; set; }
         public string message { get; set; }
-        public string sender { get; set; }
-        public string receiver { get; set; }
     }
 
     /// <summary>
     /// A commandResponse whose body is read as T.
     /// </summary>
     public class response<T> where T : responseBody {
-        public header header { get; set; }
         public T body { get; set; }
     }
 
@@ -87,9 +83,9 @@ namespace PaintCraft.Services {
         public string statusMessage { get; set; }
     }
 
+    /// <summary>
+    /// The block's position in a testforblock answer; nothing reads its coordinates.
+    /// </summary>
     public class position {
-        public int x { get; set; }
-        public int y { get; set; }
-        public int z { get; set; }
     }
 }

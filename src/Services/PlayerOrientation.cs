@@ -1,7 +1,5 @@
-namespace PaintCraft.Services
-{
-    public enum PlayerOrientation
-    {
+namespace PaintCraft.Services {
+    public enum PlayerOrientation {
         North,
         East,
         South,

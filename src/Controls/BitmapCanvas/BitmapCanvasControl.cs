@@ -662,8 +662,7 @@ namespace PaintCraft.Controls.BitmapCanvas
                             // Hit test.
                             if (this.bitmap.HitTest(point, out Point mPoint))
                             {
-                                // A negative size -W spans W pixels up to the origin (see Normalize), so a drag back over the origin counts one more.
-                                this.selection?.Resize(mPoint.X - this.selection.Origin.X - (mPoint.X < this.selection.Origin.X ? 1 : 0), mPoint.Y - this.selection.Origin.Y - (mPoint.Y < this.selection.Origin.Y ? 1 : 0));
+                                this.selection?.Resize(mPoint.X - this.selection.Origin.X, mPoint.Y - this.selection.Origin.Y);
                             }
                             break;
                         case BitmapCanvasControlMode.MoveSelection:

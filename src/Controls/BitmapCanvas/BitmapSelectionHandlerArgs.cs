@@ -54,8 +54,10 @@ namespace PaintCraft.Controls.BitmapCanvas {
 		}
 
 		public void Resize(int w, int h) {
-			this.origin.Width = w;
-			this.origin.Height = h;
+			// A negative size -W spans W pixels up to the origin (see Normalize), so a drag back
+			// over the origin counts one more.
+			this.origin.Width = w < 0 ? w - 1 : w;
+			this.origin.Height = h < 0 ? h - 1 : h;
 		}
 
 		public void Translation(int x, int y) {

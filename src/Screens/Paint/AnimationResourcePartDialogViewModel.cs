@@ -47,11 +47,10 @@ namespace PaintCraft.Screens.Paint
                 // with "+" when there are more.
                 List<string> indexes = Animation.Split(',').ToList();
 
-                int transformations = Transformations.OfType<AnimationTranslationTransformation>().FirstOrDefault()?.Translations?.Count ?? 0;
                 // Length is the larger of the frame count (a range counts its frames) and the
                 // translation count, at 250 ms per frame; for example 6 frames give
                 // "(1.5 s) | 6f (a,b,c+)".
-                var count = Math.Max(AnimationLine.TryParse(Animation, out var line) ? line.Frames.Count : indexes.Count, transformations);
+                var count = Duration / 250;
                 var displayIndexes = string.Join(",", indexes.GetRange(0, Math.Min(3, indexes.Count)));
                 return $"({(count * 250 / 1000d)} s) | {count}f ({displayIndexes}{(indexes.Count > 3 ? "+" : "")})";
             }

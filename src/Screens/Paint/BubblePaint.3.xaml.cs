@@ -7,6 +7,7 @@ using PaintCraft.Screens.Paint;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Xamarin.Forms.Xaml.Diagnostics;
 
 namespace PaintCraft.Screens.Paint
 {

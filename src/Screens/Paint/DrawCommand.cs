@@ -18,7 +18,6 @@ namespace PaintCraft.Screens.Paint
         /// current bitmap.
         /// </summary>
         private SKBitmap bitmap;
-        private Action<string> completedFeedback;
 
         public DrawCommand() : this((string)null)
         {
@@ -48,15 +47,6 @@ namespace PaintCraft.Screens.Paint
             {
                 return this.Editor.SelectedDocument as ImageDocumentViewModel;
             }
-        }
-
-        /// <summary>
-        /// A callback handed to Execute, as chat commands do, is called once the picture is built.
-        /// </summary>
-        public override void Execute(object parameter)
-        {
-            this.completedFeedback = parameter as Action<string>;
-            base.Execute(parameter);
         }
 
         protected override void Handle()
@@ -101,7 +91,7 @@ namespace PaintCraft.Screens.Paint
                 Depth = settings.Depth,
                 Location = settings.Location,
                 Title = System.IO.Path.GetFileNameWithoutExtension(this.fileName ?? this.Document.FileName),
-                CompletedFeedback = this.completedFeedback
+                CompletedFeedback = this.CompletedFeedback
             };
             blocks.Execute(this.Position, args);
         }

@@ -2,7 +2,6 @@ using PaintCraft.Controls;
 using PaintCraft.Resources;
 using PaintCraft.Screens.Paint.Dialogs.Preview;
 using PaintCraft.Source.Screens.Paint.Dialogs;
-using PaintCraft.StaticExtensions;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using System;
@@ -219,9 +218,6 @@ namespace PaintCraft.Screens.Paint
             {
                 if (editor.SelectionBar != selectionToolbar)
                 {
-                    // BubblePaint swaps the bar's view only when ShowSelectionBar changes, so a
-                    // bar already shown (a pixel selection's) is taken down first.
-                    editor.SelectionBar = null;
                     editor.SelectionBar = selectionToolbar;
                 }
             }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -60,29 +59,12 @@ namespace PaintCraft.Screens.Paint
         /// </summary>
         public bool Override { get; set; }
 
-        /// <summary>
-        /// Called once the GIF is uploaded and played.
-        /// </summary>
-        public Action<string> CompletedFeedback { get; set; }
-
         public GifDocumentViewModel Document
         {
             get
             {
                 return this.Editor.SelectedDocument as GifDocumentViewModel;
             }
-        }
-
-        /// <summary>
-        /// A callback handed to Execute, as chat commands do, is the completion callback.
-        /// </summary>
-        public override void Execute(object parameter)
-        {
-            if (parameter is Action<string> completedFeedback)
-            {
-                this.CompletedFeedback = completedFeedback;
-            }
-            base.Execute(parameter);
         }
 
         protected override void Handle()
@@ -96,8 +78,6 @@ namespace PaintCraft.Screens.Paint
             var args = new GifRender.GifRenderArgs()
             {
                 Distance = distance,
-                Scale = 1,
-                Depth = 1,
                 Location = PaintLocation.Wall,
                 Title = Path.GetFileNameWithoutExtension(this.ResourceName ?? this.Document.FileName),
                 CompletedFeedback = this.CompletedFeedback

@@ -1,3 +1,4 @@
+using System;
 using PaintCraft.Services;
 using Xamarin.Forms;
 
@@ -17,6 +18,21 @@ namespace PaintCraft.Screens.Paint
         }
 
         protected MessageViewModel ProgressDialog { get; set; }
+
+        /// <summary>
+        /// Called once the work is done. A callback handed to Execute, as chat commands do,
+        /// becomes it.
+        /// </summary>
+        public Action<string> CompletedFeedback { get; set; }
+
+        public override void Execute(object parameter)
+        {
+            if (parameter is Action<string> completedFeedback)
+            {
+                this.CompletedFeedback = completedFeedback;
+            }
+            base.Execute(parameter);
+        }
 
         /// <summary>
         /// Overrides the base execute, so the license check is skipped for these commands.

@@ -109,7 +109,7 @@ namespace PaintCraft.Screens.Paint
             // The extension is compared in lowercase, as PaintViewModel.Load does.
             foreach (var file in service.GetFiles(service.DefaultDirectory)
                 .Where(f => extensions.Contains(Path.GetExtension(f).ToLower()))
-                .OrderBy(f => Path.GetFileName(f)))
+                .OrderBy(f => f))
             {
                 Files.Add(new OpenDialogItemViewModel(file));
             }

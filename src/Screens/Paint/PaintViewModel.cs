@@ -146,6 +146,9 @@ namespace PaintCraft.Screens.Paint
                 selectionBar = value;
                 // ShowSelectionBar has a private setter, so assigning or clearing SelectionBar is
                 // the only outside way to show or hide the bar.
+                // The view swaps the bar only when ShowSelectionBar changes, so a shown bar is taken
+                // down first.
+                ShowSelectionBar = false;
                 ShowSelectionBar = selectionBar != null;
             }
         }
@@ -332,8 +335,8 @@ namespace PaintCraft.Screens.Paint
                 ShowSelectionBar = false;
                 InitilizeMinimizedToolbar();
                 
-                // While no game is connected, the connection path is copied to the clipboard so it
-                // can be pasted into the game.
+                // When disconnected, the connection path is copied to the clipboard so it can be
+                // pasted into the game.
                 if (!services.IsConnected)
                     Clipboard.SetTextAsync(services.ConnectionPath);
             }

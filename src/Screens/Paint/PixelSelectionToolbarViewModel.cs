@@ -1,5 +1,4 @@
 using PaintCraft.Controls;
-using PaintCraft.Controls.BitmapCanvas;
 using PaintCraft.Resources;
 
 namespace PaintCraft.Screens.Paint

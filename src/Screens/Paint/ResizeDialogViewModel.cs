@@ -9,13 +9,11 @@ namespace PaintCraft.Screens.Paint
     /// </summary>
     public class ResizeDialogViewModel : DialogViewModel
     {
-        private readonly PaintViewModel editor;
         private int width;
         private int height;
 
         public ResizeDialogViewModel(PaintViewModel owner, Size size) : base(owner, Strings.DocumentResize)
         {
-            editor = owner;
             Width = size.Width;
             Height = size.Height;
             View = new ResizeDialog { BindingContext = this };
@@ -43,7 +41,7 @@ namespace PaintCraft.Screens.Paint
 
         protected override void OnOkCommand()
         {
-            editor.Request(new ResizeRequest
+            Controller.Request(new ResizeRequest
             {
                 NewWidth = Width,
                 NewHeight = Height

@@ -8,12 +8,10 @@ namespace PaintCraft.Screens.Paint
     /// </summary>
     public class SaveDialogViewModel : DialogViewModel
     {
-        private readonly PaintViewModel editor;
         private string fileName;
 
         public SaveDialogViewModel(PaintViewModel owner) : base(owner, Strings.DocumentSave)
         {
-            editor = owner;
             View = new SaveDialog { BindingContext = this };
         }
 
@@ -32,7 +30,7 @@ namespace PaintCraft.Screens.Paint
 
         protected override void OnOkCommand()
         {
-            editor.Save(FileName);
+            Controller.Save(FileName);
         }
     }
 }

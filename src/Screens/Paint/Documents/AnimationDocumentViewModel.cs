@@ -563,17 +563,9 @@ namespace PaintCraft.Screens.Paint.Documents
                 }
             }
 
-            // A relative axis of the play position stays relative: its corner is the offset from
-            // int.MinValue. When no animation target is found, both corners keep their starting
-            // extremes.
-            Position Corner(int x, int y, int z) => new Position(
-                position.X == int.MinValue ? int.MinValue : x,
-                position.Y == int.MinValue ? int.MinValue : y,
-                position.Z == int.MinValue ? int.MinValue : z)
-                .AddOffset(
-                    position.X == int.MinValue ? x - int.MinValue : 0,
-                    position.Y == int.MinValue ? y - int.MinValue : 0,
-                    position.Z == int.MinValue ? z - int.MinValue : 0);
+            // A relative axis of the play position stays relative, as an offset from it. When no
+            // animation target is found, both corners keep their starting extremes.
+            Position Corner(int x, int y, int z) => position.Clone().Offset(x - position.X, y - position.Y, z - position.Z);
 
             return (Corner(minX, minY, minZ), Corner(maxX, maxY, maxZ));
         }

@@ -259,9 +259,6 @@ namespace PaintCraft.Screens.Paint.Documents
             }
             else if (this.HasSelection)
             {
-                // BubblePaint swaps the bar's view only when ShowSelectionBar changes, so a bar
-                // already shown (a frame selection's) is taken down first.
-                this.Editor.SelectionBar = null;
                 this.Editor.SelectionBar = new PixelSelectionToolbarViewModel(this.Editor);
             }
 

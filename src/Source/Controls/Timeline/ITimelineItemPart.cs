@@ -7,8 +7,6 @@ namespace PaintCraft.Source.Controls.Timeline
     {
         int Time { get; }
 
-        int Duration { get; }
-
         int NormalizedDuration { get; }
 
         string Color { get; }

@@ -1,4 +1,4 @@
-namespace PaintCraft.Controls.BitmapCanvas
+namespace PaintCraft.Controls
 {
     public enum TransformSelection
     {
