@@ -24,7 +24,7 @@ namespace Fleck
         private readonly HttpListener listener = new HttpListener();
         private Action<IWebSocketConnection> config;
 
-        /// <summary>Listens on the location's port and path; a 0.0.0.0 host means every address.</summary>
+        /// <summary>Listens on every address at the location's port and path.</summary>
         public WebSocketServer(string location, bool supportDualStack = true)
         {
             var uri = new Uri(location);
@@ -65,12 +65,6 @@ namespace Fleck
 
         private async Task Accept(HttpListenerContext context)
         {
-            if (!context.Request.IsWebSocketRequest)
-            {
-                context.Response.StatusCode = 400;
-                context.Response.Close();
-                return;
-            }
             var socket = (await context.AcceptWebSocketAsync(null)).WebSocket;
             var connection = new WebSocketConnection(socket);
             config(connection);

@@ -25,7 +25,7 @@ namespace Game
     public class GameClient : IDisposable
     {
         /// <summary>The game's status code for a selector that matched nothing, or a test that failed.</summary>
-        public const int Failed = -2147352576;
+        private const int Failed = -2147352576;
         private const int MaxBlocks = 32768;
         private static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
 
@@ -34,26 +34,26 @@ namespace Game
         private readonly List<string> commandLines = new List<string>();
         private readonly TaskCompletionSource<bool> subscribed = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
 
-        public GameClient(double x = 0, double y = 64, double z = 0, double rotation = 0, string playerName = "Steve")
+        public GameClient(double x = 0, double y = 64, double z = 0, double rotation = 0)
         {
             X = x;
             Y = y;
             Z = z;
             Rotation = rotation;
-            Player = new Entity { Type = "player", Name = playerName };
+            Player = new Entity { Type = "player", Name = "Steve" };
             Entities.Add(Player);
         }
 
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Z { get; set; }
+        private double X { get; set; }
+        private double Y { get; set; }
+        private double Z { get; set; }
         /// <summary>Yaw in degrees, as the game's ry selector reads it: 0 faces +z, 90 faces -x, ±180 faces -z, -90 faces +x.</summary>
-        public double Rotation { get; set; }
-        public Entity Player { get; }
+        private double Rotation { get; set; }
+        private Entity Player { get; }
         public List<Entity> Entities { get; } = new List<Entity>();
         /// <summary>Placed blocks by position: name and data value. A missing position is air.</summary>
         public Dictionary<(int x, int y, int z), (string name, int data)> Blocks { get; } = new Dictionary<(int, int, int), (string, int)>();
-        public List<string> Subscriptions { get; } = new List<string>();
+        private List<string> Subscriptions { get; } = new List<string>();
 
         /// <summary>Every command line received, in order.</summary>
         public IReadOnlyList<string> CommandLines
@@ -138,9 +138,6 @@ namespace Game
                     Subscriptions.Add((string)message["body"]?["eventName"]);
                     subscribed.TrySetResult(true);
                     break;
-                case "unsubscribe":
-                    Subscriptions.Remove((string)message["body"]?["eventName"]);
-                    break;
                 case "commandRequest":
                     var commandLine = (string)message["body"]?["commandLine"] ?? string.Empty;
                     lock (commandLines) commandLines.Add(commandLine);
@@ -155,15 +152,14 @@ namespace Game
         }
 
         /// <summary>Runs a command line on the world and returns the response body the game would send.</summary>
-        public JObject Answer(string commandLine)
+        private JObject Answer(string commandLine)
         {
             var t = Tokenize(commandLine.Trim().TrimStart('/'));
             try
             {
                 switch (t.FirstOrDefault()?.ToLowerInvariant())
                 {
-                    case "tp":
-                    case "teleport": return Teleport(t);
+                    case "tp": return Teleport(t);
                     case "testfor": return TestFor(t);
                     case "testforblock": return TestForBlock(t);
                     case "setblock": return SetBlocks(Block(t, 1), Block(t, 1), t[4], Data(t, 5), "Block placed");
@@ -181,14 +177,13 @@ namespace Game
             }
         }
 
+        /// <summary>Takes `tp @s x y z yaw pitch`: the app moves only the player.</summary>
         private JObject Teleport(List<string> t)
         {
-            int i = t.Count > 1 && (t[1].StartsWith("@") || !IsCoordinate(t[1])) ? 2 : 1;
-            if (i == 2 && !Select(t[1]).Contains(Player)) return Status(Failed, "No targets matched selector");
-            X = Coordinate(t[i], X);
-            Y = Coordinate(t[i + 1], Y);
-            Z = Coordinate(t[i + 2], Z);
-            if (t.Count > i + 3) Rotation = Coordinate(t[i + 3], Rotation);
+            X = Coordinate(t[2], X);
+            Y = Coordinate(t[3], Y);
+            Z = Coordinate(t[4], Z);
+            Rotation = Coordinate(t[5], Rotation);
             var body = Status(0, string.Format(Invariant, "Teleported {0} to {1:0.0}, {2:0.0}, {3:0.0}", Player.Name, X, Y, Z));
             body["destination"] = new JObject { ["x"] = X, ["y"] = Y, ["z"] = Z };
             return body;
@@ -198,29 +193,25 @@ namespace Game
         {
             var found = Select(t[1]);
             if (!found.Any()) return Status(Failed, "No targets matched selector");
-            var body = Status(0, "Found " + string.Join(", ", found.Select(e => e.Name)));
-            body["victim"] = new JArray(found.Select(e => e.Name));
-            return body;
+            return Status(0, "Found " + string.Join(", ", found.Select(e => e.Name)));
         }
 
         private JObject TestForBlock(List<string> t)
         {
             var p = Block(t, 1);
             var expected = Name(t[4]);
-            int? data = t.Count > 5 ? Data(t, 5) : (int?)null;
             var actual = Blocks.TryGetValue(p, out var b) ? b : (name: "air", data: 0);
-            bool matches = actual.name == expected && (data == null || data == actual.data);
+            bool matches = actual.name == expected && actual.data == Data(t, 5);
             var body = matches
                 ? Status(0, $"Successfully found the block at {p.x},{p.y},{p.z}.")
                 : Status(Failed, $"The block at {p.x},{p.y},{p.z} is {actual.name} (expected: {expected}).");
             body["matches"] = matches;
-            body["position"] = new JObject { ["x"] = p.x, ["y"] = p.y, ["z"] = p.z };
             return body;
         }
 
         private JObject SetBlocks((int x, int y, int z) a, (int x, int y, int z) b, string name, int data, string message)
         {
-            if (Volume(a, b) > MaxBlocks) return Status(Failed, $"Too many blocks in the specified area ({Volume(a, b)} > {MaxBlocks}).");
+            if (TooManyBlocks(a, b) is JObject refused) return refused;
             var box = Box(a, b);
             name = Name(name);
             foreach (var p in box)
@@ -233,7 +224,7 @@ namespace Game
 
         private JObject CloneBlocks((int x, int y, int z) a, (int x, int y, int z) b, (int x, int y, int z) destination)
         {
-            if (Volume(a, b) > MaxBlocks) return Status(Failed, $"Too many blocks in the specified area ({Volume(a, b)} > {MaxBlocks}).");
+            if (TooManyBlocks(a, b) is JObject refused) return refused;
             var box = Box(a, b);
             var min = (x: Math.Min(a.x, b.x), y: Math.Min(a.y, b.y), z: Math.Min(a.z, b.z));
             var copy = box.Select(p => (p, has: Blocks.TryGetValue(p, out var block), block)).ToList();
@@ -256,9 +247,6 @@ namespace Game
                     var tag = Unquote(t[3]);
                     foreach (var e in found.Where(e => !e.Tags.Contains(tag))) e.Tags.Add(tag);
                     return Status(0, $"Added tag '{tag}' to {string.Join(", ", found.Select(e => e.Name))}");
-                case "remove":
-                    foreach (var e in found) e.Tags.Remove(Unquote(t[3]));
-                    return Status(0, $"Removed tag '{Unquote(t[3])}'");
                 default:
                     var tags = found.SelectMany(e => e.Tags).ToList();
                     var who = found.Count == 1 ? found[0].Name : $"{found.Count} entities";
@@ -269,26 +257,24 @@ namespace Game
             }
         }
 
-        /// <summary>Takes `summon type [x y z] [event] [name]` and `summon type name [x y z]`.</summary>
+        /// <summary>Takes `summon type x y z event "name"`.</summary>
         private JObject Summon(List<string> t)
         {
-            var name = t.Skip(2).LastOrDefault(a => !IsCoordinate(a) && !a.Contains(":"));
-            Entities.Add(new Entity { Type = Name(t[1]), Name = name == null ? null : Unquote(name) });
+            Entities.Add(new Entity { Type = Name(t[1]), Name = Unquote(t[6]) });
             return Status(0, "Object successfully summoned");
         }
 
         private JObject Kill(List<string> t)
         {
-            var found = Select(t.Count > 1 ? t[1] : "@s");
+            var found = Select(t[1]);
             if (!found.Any()) return Status(Failed, "No targets matched selector");
             Entities.RemoveAll(e => e != Player && found.Contains(e));
             return Status(0, "Killed " + string.Join(", ", found.Select(e => e.Name)));
         }
 
-        /// <summary>@s, @p and @a are the player, @e every entity; filters type, name, tag, rym and ry.</summary>
+        /// <summary>@e is every entity, @s the player; filters type, name, rym and ry.</summary>
         private List<Entity> Select(string selector)
         {
-            if (!selector.StartsWith("@")) return Entities.Where(e => e.Name == Unquote(selector)).ToList();
             var found = selector[1] == 'e' ? Entities.ToList() : new List<Entity> { Player };
             int open = selector.IndexOf('[');
             if (open < 0) return found;
@@ -296,19 +282,16 @@ namespace Game
             {
                 var kv = filter.Split('=');
                 var key = kv[0].Trim();
-                var value = Unquote(kv[1].Trim());
-                bool not = value.StartsWith("!");
-                value = value.TrimStart('!');
+                var value = kv[1].Trim();
                 Func<Entity, bool> test = key switch
                 {
                     "type" => e => e.Type == Name(value),
                     "name" => e => e.Name == value,
-                    "tag" => e => e.Tags.Contains(value),
                     "rym" => e => Yaw(e) >= double.Parse(value, Invariant),
                     "ry" => e => Yaw(e) <= double.Parse(value, Invariant),
                     _ => e => true
                 };
-                found = found.Where(e => test(e) != not).ToList();
+                found = found.Where(test).ToList();
             }
             return found;
         }
@@ -317,8 +300,12 @@ namespace Game
 
         private static JObject Status(int code, string message) => new JObject { ["statusCode"] = code, ["statusMessage"] = message };
 
-        private static long Volume((int x, int y, int z) a, (int x, int y, int z) b) =>
-            (Math.Abs((long)a.x - b.x) + 1) * (Math.Abs((long)a.y - b.y) + 1) * (Math.Abs((long)a.z - b.z) + 1);
+        /// <summary>The game's refusal of a box larger than a command may change, or null.</summary>
+        private static JObject TooManyBlocks((int x, int y, int z) a, (int x, int y, int z) b)
+        {
+            long volume = (Math.Abs((long)a.x - b.x) + 1) * (Math.Abs((long)a.y - b.y) + 1) * (Math.Abs((long)a.z - b.z) + 1);
+            return volume > MaxBlocks ? Status(Failed, $"Too many blocks in the specified area ({volume} > {MaxBlocks}).") : null;
+        }
 
         private static List<(int x, int y, int z)> Box((int x, int y, int z) a, (int x, int y, int z) b) =>
             (from x in Range(a.x, b.x) from y in Range(a.y, b.y) from z in Range(a.z, b.z) select (x, y, z)).ToList();
@@ -330,15 +317,13 @@ namespace Game
 
         private static int Data(List<string> t, int i) => t.Count > i && int.TryParse(t[i], out var d) ? d : 0;
 
-        /// <summary>"~" and "^" parts are relative to the player.</summary>
+        /// <summary>"~" parts are relative to the player.</summary>
         private static double Coordinate(string value, double origin)
         {
-            if (value.StartsWith("~") || value.StartsWith("^"))
+            if (value.StartsWith("~"))
                 return origin + (value.Length > 1 ? double.Parse(value.Substring(1), Invariant) : 0);
             return double.Parse(value, Invariant);
         }
-
-        private static bool IsCoordinate(string value) => value.StartsWith("~") || value.StartsWith("^") || double.TryParse(value, NumberStyles.Float, Invariant, out _);
 
         private static string Name(string value) => Unquote(value).Replace("minecraft:", string.Empty).ToLowerInvariant();
 

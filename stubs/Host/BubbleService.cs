@@ -12,8 +12,6 @@ namespace PaintCraft.Host
 
         public bool IsMinimized { get; set; }
 
-        public Size ScreenSize { get; set; }
-
         /// <summary>Nothing to ask for here: the host lets the app float.</summary>
         public bool CanBubble(bool requestPermission)
         {
@@ -22,7 +20,7 @@ namespace PaintCraft.Host
 
         public Size GetUsableScreenSize()
         {
-            return ScreenSize;
+            return Device.Info.ScaledScreenSize;
         }
     }
 }

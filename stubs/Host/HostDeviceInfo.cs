@@ -7,24 +7,12 @@ namespace PaintCraft.Host
 {
     public class HostDeviceInfo : DeviceInfo
     {
-        private Size screenSize;
+        public override Size PixelScreenSize => ScreenSize;
 
-        public override Size PixelScreenSize => screenSize;
-
-        public override Size ScaledScreenSize => screenSize;
+        public override Size ScaledScreenSize => ScreenSize;
 
         public override double ScalingFactor => 1;
 
-        public Size ScreenSize
-        {
-            get => screenSize;
-            set
-            {
-                screenSize = value;
-                OnPropertyChanged(nameof(PixelScreenSize));
-                OnPropertyChanged(nameof(ScaledScreenSize));
-                CurrentOrientation = value.Width > value.Height ? DeviceOrientation.Landscape : DeviceOrientation.Portrait;
-            }
-        }
+        public Size ScreenSize { get; set; }
     }
 }

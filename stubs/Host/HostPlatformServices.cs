@@ -1,11 +1,10 @@
 // The platform's part: Xamarin.Forms' Device.PlatformServices as the phone's platform provides
 // them. The main thread is the MainLoop; there are no native views, so a view's native size is a
 // plain estimate from its text and font size.
+// The app shows no images from the web and calls no Device.OpenUri, so their members throw.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -18,10 +17,7 @@ namespace PaintCraft.Host
 {
     public class HostPlatformServices : IPlatformServices
     {
-        private static readonly HttpClient Http = new HttpClient();
         private readonly MainLoop loop;
-        // A timer nothing refers to may be collected before it fires.
-        private readonly HashSet<Timer> timers = new HashSet<Timer>();
 
         public HostPlatformServices(MainLoop loop)
         {
@@ -62,32 +58,10 @@ namespace PaintCraft.Host
             }
         }
 
-        /// <summary>The phone's font sizes, in device-independent units.</summary>
+        /// <summary>The phone's default font size; the app names no other size.</summary>
         public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
         {
-            switch (size)
-            {
-                case NamedSize.Micro:
-                    return 10;
-                case NamedSize.Small:
-                    return 14;
-                case NamedSize.Medium:
-                    return 17;
-                case NamedSize.Large:
-                    return 22;
-                case NamedSize.Body:
-                    return 16;
-                case NamedSize.Caption:
-                    return 12;
-                case NamedSize.Header:
-                    return 96;
-                case NamedSize.Title:
-                    return 24;
-                case NamedSize.Subtitle:
-                    return 16;
-                default:
-                    return 14;
-            }
+            return 14;
         }
 
         public Color GetNamedColor(string name)
@@ -97,42 +71,27 @@ namespace PaintCraft.Host
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
         {
-            return Http.GetStreamAsync(uri);
+            throw new NotSupportedException();
         }
 
         public IIsolatedStorageFile GetUserStoreForApplication()
         {
-            return new HostIsolatedStorage(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PaintCraft.Host"));
+            throw new NotSupportedException();
         }
 
-        /// <summary>The phone opens the link in its browser; here it is written out.</summary>
         public void OpenUriAction(Uri uri)
         {
-            Console.WriteLine("open: " + uri);
+            throw new NotSupportedException();
         }
 
         /// <summary>Runs the callback on the main loop after each interval until it returns false.</summary>
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
-            Timer timer = null;
-            timer = new Timer(_ => loop.Post(() =>
+            Task.Delay(interval).ContinueWith(_ => loop.Post(() =>
             {
                 if (callback())
-                {
-                    timer.Change(interval, Timeout.InfiniteTimeSpan);
-                    return;
-                }
-                lock (timers)
-                {
-                    timers.Remove(timer);
-                }
-                timer.Dispose();
+                    StartTimer(interval, callback);
             }));
-            lock (timers)
-            {
-                timers.Add(timer);
-            }
-            timer.Change(interval, Timeout.InfiniteTimeSpan);
         }
 
         public void QuitApplication()
@@ -194,8 +153,6 @@ namespace PaintCraft.Host
         {
             if (string.IsNullOrEmpty(text))
                 return Size.Zero;
-            if (fontSize <= 0)
-                fontSize = 14;
 
             double width = 0;
             int lines = 0;

@@ -57,35 +57,6 @@ namespace PaintCraft.Host
             {
                 loop.Post(() => d(state));
             }
-
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (loop.IsMainThread)
-                {
-                    d(state);
-                    return;
-                }
-                using (var done = new ManualResetEventSlim())
-                {
-                    loop.Post(() =>
-                    {
-                        try
-                        {
-                            d(state);
-                        }
-                        finally
-                        {
-                            done.Set();
-                        }
-                    });
-                    done.Wait();
-                }
-            }
-
-            public override SynchronizationContext CreateCopy()
-            {
-                return this;
-            }
         }
     }
 }

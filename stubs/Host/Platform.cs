@@ -86,17 +86,12 @@ namespace PaintCraft.Host
         /// </summary>
         public static App Start(double width, double height)
         {
-            Init();
             // The phone always has its documents folder, where the app keeps its designs.
             Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
             App app = null;
             Run(() =>
             {
-                var screenSize = new Size(width, height);
-                deviceInfo.ScreenSize = screenSize;
-                bubbleService.ScreenSize = screenSize;
-                bubbleService.IsBubbled = false;
-                bubbleService.IsMinimized = false;
+                deviceInfo.ScreenSize = new Size(width, height);
 
                 app = new App();
                 app.Controller.PropertyChanged += (sender, e) =>
@@ -122,6 +117,9 @@ namespace PaintCraft.Host
         private static void Show(Page page)
         {
             Enable(page);
+            foreach (Element descendant in page.Descendants())
+                Enable(descendant);
+            // An added subtree raises DescendantAdded for each of its elements.
             page.DescendantAdded += (sender, e) => Enable(e.Element);
         }
 
@@ -129,11 +127,6 @@ namespace PaintCraft.Host
         {
             if (element is VisualElement visual)
                 visual.IsPlatformEnabled = true;
-            foreach (Element descendant in element.Descendants())
-            {
-                if (descendant is VisualElement visualDescendant)
-                    visualDescendant.IsPlatformEnabled = true;
-            }
         }
     }
 }

@@ -1,5 +1,5 @@
 // The platform's part: IPlatformService. The phone forwards its back button to the registered
-// page; here a back press is sent through SendBackButtonPressed.
+// page; here there is no back button, so the page is not kept.
 using PaintCraft.Services;
 using Xamarin.Forms;
 
@@ -7,17 +7,8 @@ namespace PaintCraft.Host
 {
     public class PlatformService : IPlatformService
     {
-        private Page backButtonListener;
-
         public void RegisterBackButtonListener(Page page)
         {
-            backButtonListener = page;
-        }
-
-        /// <summary>A back press: true when the page handled it.</summary>
-        public bool SendBackButtonPressed()
-        {
-            return backButtonListener?.SendBackButtonPressed() ?? false;
         }
     }
 }

@@ -10,7 +10,6 @@ namespace PaintCraft.Host
     {
         public static void Main(string[] args)
         {
-            Platform.Init();
             Platform.Start(400, 800);
 
             Console.WriteLine("In the game, type: " + ServiceProvider.GetService<ICraftService>().ConnectionPath);

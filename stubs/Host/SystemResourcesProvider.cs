@@ -1,5 +1,5 @@
-// The platform's part: the system resources every Application reads, the Device.Styles text
-// styles, sized as the platform's named sizes.
+// The platform's part: the system resources every Application reads. The app reads none of them
+// (no Device.Styles text style), so they are empty.
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -9,22 +9,7 @@ namespace PaintCraft.Host
     {
         public IResourceDictionary GetSystemResources()
         {
-            return new ResourceDictionary
-            {
-                [Device.Styles.TitleStyleKey] = TextStyle(NamedSize.Title),
-                [Device.Styles.SubtitleStyleKey] = TextStyle(NamedSize.Subtitle),
-                [Device.Styles.BodyStyleKey] = TextStyle(NamedSize.Body),
-                [Device.Styles.CaptionStyleKey] = TextStyle(NamedSize.Caption),
-                [Device.Styles.ListItemTextStyleKey] = TextStyle(NamedSize.Medium),
-                [Device.Styles.ListItemDetailTextStyleKey] = TextStyle(NamedSize.Small),
-            };
-        }
-
-        private static Style TextStyle(NamedSize size)
-        {
-            var style = new Style(typeof(Label));
-            style.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = Device.GetNamedSize(size, typeof(Label)) });
-            return style;
+            return new ResourceDictionary();
         }
     }
 }

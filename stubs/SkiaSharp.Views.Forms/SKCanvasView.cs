@@ -8,14 +8,12 @@ namespace SkiaSharp.Views.Forms
 {
     public class SKPaintSurfaceEventArgs : EventArgs
     {
-        public SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info)
+        public SKPaintSurfaceEventArgs(SKSurface surface)
         {
             Surface = surface;
-            Info = info;
         }
 
         public SKSurface Surface { get; }
-        public SKImageInfo Info { get; }
     }
 
     public class SKTouchEventArgs : EventArgs
@@ -26,7 +24,6 @@ namespace SkiaSharp.Views.Forms
         }
 
         public SKPoint Location { get; }
-        public bool Handled { get; set; }
     }
 
     public class SKCanvasView : View
@@ -47,7 +44,7 @@ namespace SkiaSharp.Views.Forms
             CanvasSize = new SKSize(info.Width, info.Height);
             using (var surface = SKSurface.Create(info))
             {
-                PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, info));
+                PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface));
                 var snapshot = new SKBitmap(info);
                 surface.ReadPixels(info, snapshot.GetPixels(), info.RowBytes, 0, 0);
                 Snapshot = snapshot;
