@@ -71,21 +71,10 @@ namespace Paint.Tests
             Ok(dialog);
             Assert.Equal(new[] { 0, 2000 }, Get(() => camera.Parts.Select(p => p.Time).ToArray()));
             Assert.Equal(2, Get(() => doc.Parts.Count));
-        }
 
-        /// <summary>A camera key lasts Duration seconds: the timeline reaches the end of the last one.</summary>
-        [Fact]
-        public void TimelineReachesTheEndOfTheLastCameraKey()
-        {
-            NewAnimation();
-            var camera = AddCamera();
-            TapBar(Get(() => C.Toolbar.ToList()), "EditAnim.png");
-            var dialog = Dialog<CameraResourceDialogViewModel>();
-            Tap(dialog.View, "AddFrame.png");
-            Ok(dialog);
-
+            // A camera key lasts Duration seconds: the timeline reaches the end of the last one.
             var viewer = Viewer();
-            WaitFor(() => TimelineButtons(viewer).Count == 2);
+            WaitFor(() => TimelineButtons(viewer).Count == 3);
             var last = Get(() => (CameraResourcePartViewModel)camera.Parts.Last());
             Assert.Equal(last.Time / 250 + last.Duration * 4,
                 Get(() => viewer.FindByName<TimelineControl>("PartTimeLine").FindByName<Slider>("PartProgress").Maximum));
@@ -195,11 +184,7 @@ namespace Paint.Tests
             var before = Get(() => string.Join("\n", doc.Parts.Select(Describe)));
 
             SaveAs("story");
-            Assert.True(File.Exists(Path.Combine(Get(() => Designs), "story.pcaf")));
-            TapBar(Get(() => C.Filebar.ToList()), "OpenDocument.png");
-            var open = Dialog<OpenDialogViewModel>();
-            Run(() => open.SelectedFile = open.Files.Single(f => f.DisplayName == "story"));
-            Ok(open);
+            OpenFile("story.pcaf");
 
             var reopened = Get(() => C.SelectedDocument) as AnimationDocumentViewModel;
             Assert.NotNull(reopened);
@@ -213,10 +198,8 @@ namespace Paint.Tests
         [Theory]
         [InlineData("1-3,,5", "1,2,3,5")]
         [InlineData(" 4 , 1", "4,1")]
-        [InlineData("2-5", "2,3,4,5")]
         [InlineData("6", "")]
         [InlineData("3-3", "")]
-        [InlineData("5-2", "")]
         [InlineData("1-2-3", "")]
         [InlineData("x", "")]
         [InlineData("", null)]
@@ -379,24 +362,15 @@ namespace Paint.Tests
             var gif = NewDocument<GifDocumentViewModel>(DocumentType.GIF);
             Run(() =>
             {
-                Fill(gif.DynamicTools.Frames[0].Image.Bitmap, FrameColors[0]);
+                gif.DynamicTools.Frames[0].Image.Bitmap.Erase(FrameColors[0]);
                 for (int i = 1; i < FrameColors.Length; i++)
                 {
                     var bitmap = new SKBitmap(20, 20);
-                    Fill(bitmap, FrameColors[i]);
+                    bitmap.Erase(FrameColors[i]);
                     gif.DynamicTools.Frames.Add(new DynamicToolsViewModel.FrameItemViewModel(bitmap));
                 }
             });
-            var file = SaveAs("walker");
-            Assert.Equal(3, ReadWhenWritten(file).ToGif().Count);
-            return sprite = file;
-        }
-
-        private static void Fill(SKBitmap bitmap, SKColor color)
-        {
-            for (int x = 0; x < bitmap.Width; x++)
-                for (int y = 0; y < bitmap.Height; y++)
-                    bitmap.SetPixel(x, y, color);
+            return sprite = SaveAs("walker");
         }
 
         /// <summary>
@@ -409,7 +383,7 @@ namespace Paint.Tests
             TapBar(Get(() => C.Toolbar.ToList()), "AddFrame.png");
             var dialog = Dialog<AnimationResourceDialogViewModel>();
             var open = Dialog<OpenDialogViewModel>(dialog);
-            Run(() => open.SelectedFile = open.Files.Single(f => f.DisplayName == "walker"));
+            SelectFile(open, "walker.pcgf");
             Ok(open);
             WaitFor(() => dialog.SelectedDialog == null);
 

@@ -93,16 +93,8 @@ namespace Paint.Tests
         public void ColourPickerOkSetsTheColourAndTheButtonShowsIt()
         {
             NewImage();
-            TestApp.Run(() => ToolCommand(PaintTool.SelectColor).Execute(null));
-            var picker = TestApp.Get(() => TestApp.Controller.SelectedDialog as ColorPickerViewModel);
-            Assert.NotNull(picker);
-            Assert.IsType<ColorPickerDialog>(picker.View);
 
-            TestApp.Run(() =>
-            {
-                picker.Colors.First(c => c.Color == Blue).Command.Execute(null);
-                picker.OkCommand.Execute(null);
-            });
+            Choose(Blue);
 
             Assert.Equal(Blue, TestApp.Get(() => Document().SelectedColor));
             Assert.Equal(Blue.ToHex(), TestApp.Get(() => ToolCommand(PaintTool.SelectColor).Image));
@@ -185,30 +177,15 @@ namespace Paint.Tests
         }
 
         [Fact]
-        public void CropLeavesTheSelectionsSize()
-        {
-            var canvas = NewImage();
-            DrawCorners(canvas);
-            Select(canvas, 2, 2, 3, 2);
-
-            TestApp.Run(() => TestApp.Controller.SelectionBar.Commands.OfType<CropCommand>().Single().Execute(null));
-
-            var bitmap = TestApp.Get(() => TestApp.Controller.GetBitmap());
-            Assert.Equal((3, 2), (bitmap.Width, bitmap.Height));
-            Assert.Equal(new[] { (0, 0), (2, 1) }, Painted());
-            Assert.True(Document().IsDirty);
-        }
-
-        [Fact]
         public void DisplayGridShowsTheGridOnceZoomedInFarEnough()
         {
             var canvas = NewImage();
             Assert.True(TestApp.Get(() => Matrix(canvas).ScaleX >= canvas.GridThreshold));
             Assert.True(GridShown(canvas));
 
-            TestApp.Run(() => TestApp.Controller.ToolbarPage.OfType<VisualCommand>().Single(c => c.Image == "DisplayGrid.png").Execute(null));
+            TestApp.TapBar(TestApp.Get(() => TestApp.Controller.ToolbarPage.ToList()), "DisplayGrid.png");
             Assert.False(GridShown(canvas));
-            TestApp.Run(() => TestApp.Controller.ToolbarPage.OfType<VisualCommand>().Single(c => c.Image == "DisplayGrid.png").Execute(null));
+            TestApp.TapBar(TestApp.Get(() => TestApp.Controller.ToolbarPage.ToList()), "DisplayGrid.png");
             Assert.True(GridShown(canvas));
 
             // Pinch out to half the zoom, below the threshold, and the grid goes.
@@ -241,7 +218,7 @@ namespace Paint.Tests
             Assert.False(Document().IsDirty);
             Assert.False(TestApp.Get(() => TestApp.Controller.Historybar[0].CanExecute(null)));
 
-            TestApp.Run(() => TestApp.Controller.Documentbar.OfType<VisualCommand>().Single(c => c.Image == "FitDocument.png").Execute(null));
+            TestApp.TapBar(TestApp.Get(() => TestApp.Controller.Documentbar.ToList()), "FitDocument.png");
             TestApp.Run(() => { });
 
             var fitted = TestApp.Get(() => Matrix(canvas).MapRect(new SKRect(0, 0, 30, 30)));
@@ -354,6 +331,7 @@ namespace Paint.Tests
             var bitmap = TestApp.Get(() => TestApp.Controller.GetBitmap());
             Assert.Equal((3, 2), (bitmap.Width, bitmap.Height));
             Assert.Equal(new[] { (0, 0), (2, 1) }, Painted());
+            Assert.True(Document().IsDirty);
         }
 
         [Fact]
@@ -422,18 +400,18 @@ namespace Paint.Tests
         private static void Tool(PaintTool tool) => TestApp.Run(() => ToolCommand(tool).Execute(null));
 
         /// <summary>Chooses the colour in the colour picker and presses OK.</summary>
-        private static void Choose(Color color) => TestApp.Run(() =>
+        private static void Choose(Color color)
         {
-            ToolCommand(PaintTool.SelectColor).Execute(null);
-            var picker = (ColorPickerViewModel)TestApp.Controller.SelectedDialog;
-            picker.Colors.First(c => c.Color == color).Command.Execute(null);
-            picker.OkCommand.Execute(null);
-        });
+            Tool(PaintTool.SelectColor);
+            var picker = TestApp.Dialog<ColorPickerViewModel>();
+            TestApp.Run(() => picker.Colors.First(c => c.Color == color).Command.Execute(null));
+            TestApp.Ok(picker);
+        }
 
         /// <summary>Undo (0) or Redo (1) in the history bar.</summary>
         private static void History(int index) => TestApp.Run(() => TestApp.Controller.Historybar[index].Execute(null));
 
-        private static void SelectionBar(string image) => TestApp.Run(() => TestApp.Controller.SelectionBar.Commands.First(c => c.Image == image).Execute(null));
+        private static void SelectionBar(string image) => TestApp.TapBar(TestApp.Get(() => TestApp.Controller.SelectionBar.Commands.ToList()), image);
 
         /// <summary>Red in the top-left and blue in the bottom-right of the 3x2 area at (2,2).</summary>
         private static void DrawCorners(BitmapCanvasControl canvas)

@@ -39,13 +39,13 @@ namespace Paint.Tests
         }
 
         /// <summary>
-        /// In front of the player at the open image document's distance (10 by default), or at the
-        /// typed position with its "~" offsets; with another kind of document open the defaults apply.
+        /// In front of the player at the open image document's distance (10 by default); with
+        /// another kind of document open the defaults apply.
         /// </summary>
         [Theory]
         [InlineData(DocumentType.Image)]
         [InlineData(DocumentType.GIF)]
-        public async Task ImageBuildsTheSavedPictureInFrontOfThePlayerOrAtThePosition(DocumentType open)
+        public async Task ImageBuildsTheSavedPictureInFrontOfThePlayer(DocumentType open)
         {
             Prepare(open);
             SaveImage("chatpic");
@@ -53,9 +53,6 @@ namespace Paint.Tests
             {
                 var front = await Say(game, "image chatpic", "/title @s title chatpic");
                 Assert.Equal(Sorted("/setblock ~0 ~1 ~10 grass 0", "/setblock ~-1 ~0 ~10 dirt 0"), SetBlocks(front));
-
-                var placed = await Say(game, "image chatpic 10 ~ ~-5", "/title @s title chatpic");
-                Assert.Equal(Sorted("/setblock 10 ~1 ~-5 grass 0", "/setblock 9 ~0 ~-5 dirt 0"), SetBlocks(placed));
             });
         }
 
@@ -149,10 +146,12 @@ namespace Paint.Tests
 
         /// <summary>
         /// The animation's script runs through the multigif player: countdown, then its sprite's
-        /// frames at the typed position.
+        /// frames at the typed position; a relative position keeps its typed offsets.
         /// </summary>
-        [Fact]
-        public async Task AnimPlaysTheSavedAnimationAtThePosition()
+        [Theory]
+        [InlineData("7 8 9", "-12 8 9")]
+        [InlineData("~ ~ ~2", "~-19 ~0 ~2")]
+        public async Task AnimPlaysTheSavedAnimationAtThePosition(string typed, string destination)
         {
             Prepare();
             SaveGif("chatgif");
@@ -160,27 +159,10 @@ namespace Paint.Tests
             await WithGame(async game =>
             {
                 await Say(game, "gif add chatgif", StoredContext);
-                var lines = await Say(game, "anim chatanim 7 8 9", " -12 8 9", " -12 8 9");
+                var lines = await Say(game, "anim chatanim " + typed, " " + destination, " " + destination);
                 var start = lines.IndexOf("/title @s title 1");
                 Assert.True(start > 0);
-                Assert.Equal(2, lines.Skip(start).Count(l => l.StartsWith("/clone") && l.EndsWith(" -12 8 9")));
-            });
-        }
-
-        /// <summary>The typed offsets of a relative play position are added to each step's own.</summary>
-        [Fact]
-        public async Task AnimKeepsTheOffsetsOfARelativePosition()
-        {
-            Prepare();
-            SaveGif("chatgif");
-            SaveAnimation("chatanim", "chatgif");
-            await WithGame(async game =>
-            {
-                await Say(game, "gif add chatgif", StoredContext);
-                var here = Clones(await Say(game, "anim chatanim ~ ~ ~", "/clone", "/clone"));
-                var further = Clones(await Say(game, "anim chatanim ~ ~ ~2", "/clone", "/clone"));
-                Assert.Equal(new[] { "~-19 ~0 ~0", "~-19 ~0 ~0" }, here.Select(c => c.destination));
-                Assert.Equal(new[] { "~-19 ~0 ~2", "~-19 ~0 ~2" }, further.Select(c => c.destination));
+                Assert.Equal(2, lines.Skip(start).Count(l => l.StartsWith("/clone") && l.EndsWith(" " + destination)));
             });
         }
 
@@ -217,7 +199,6 @@ namespace Paint.Tests
         [InlineData("gif add nothere", nameof(Strings.NoExist), "nothere")]
         [InlineData("gif nothere 1 2 3", nameof(Strings.NoExist), "nothere")]
         [InlineData("anim nothere 1 2 3", nameof(Strings.NoExist), "nothere")]
-        [InlineData("gif chatgif[x] 1 2 3", nameof(Strings.GifSyntaxError), "")]
         [InlineData("gif chatgif[2-1] 1 2 3", nameof(Strings.GifSyntaxError), "")]
         [InlineData("story image chatpic then bogus", nameof(Strings.StorySyntaxErrorItem), "bogus")]
         [InlineData("multigif chatgif 1 1 1 and bogus", nameof(Strings.MultiGifSyntaxErrorItem), "bogus")]

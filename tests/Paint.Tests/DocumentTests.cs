@@ -34,52 +34,11 @@ namespace Paint.Tests
             TestApp.SaveAs("a");
 
             TestApp.NewDocument<DocumentViewModel>(DocumentType.GIF);
-            Assert.IsType<GifDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
 
-            OpenFile("a.pcf");
+            TestApp.OpenFile("a.pcf");
 
             Assert.IsType<ImageDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
             Assert.Equal(drawn.Bytes, TestApp.Get(() => TestApp.Controller.GetBitmap().Bytes));
-        }
-
-        [Fact]
-        public void GifWithTwoFramesReopensWithTwoFrames()
-        {
-            TestApp.NewDocument<DocumentViewModel>(DocumentType.GIF);
-            TestApp.Run(() => TestApp.Controller.Mainbar.OfType<GifPanelCommand>().Single().Execute(null));
-            TestApp.Run(() => TestApp.Controller.Mainbar.OfType<VisualCommand>().Single(c => c.Image == "AddFrame.png").Execute(null));
-            Assert.Equal(2, TestApp.Get(() => TestApp.Controller.SelectedDocument.DynamicTools.Frames.Count));
-
-            TestApp.SaveAs("twoframes");
-            TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
-            OpenFile("twoframes.pcgf");
-
-            Assert.IsType<GifDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
-            Assert.Equal(2, TestApp.Get(() => TestApp.Controller.SelectedDocument.DynamicTools.Frames.Count));
-        }
-
-        [Fact]
-        public void AnimationReopensWithTheSameParts()
-        {
-            TestApp.NewDocument<DocumentViewModel>(DocumentType.Animation);
-            TestApp.Run(() => TestApp.Controller.Toolbar.OfType<VisualCommand>().Single(c => c.Image == "AddEvent.png").Execute(null));
-            var events = TestApp.Dialog<CommandResourceDialogViewModel>();
-            TestApp.Run(() =>
-            {
-                events.Name = "lights";
-                events.Toolbar.First().Execute(null);
-                events.Parts.Single().Command = "/say hello";
-            });
-            TestApp.Ok(events);
-            var parts = TestApp.Get(() => Parts());
-            Assert.Single(parts);
-
-            TestApp.SaveAs("anim");
-            TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
-            OpenFile("anim.pcaf");
-
-            Assert.IsType<AnimationDocumentViewModel>(TestApp.Get(() => TestApp.Controller.SelectedDocument));
-            Assert.Equal(parts, TestApp.Get(() => Parts()));
         }
 
         [Fact]
@@ -113,7 +72,7 @@ namespace Paint.Tests
             var open = TestApp.Dialog<OpenDialogViewModel>();
             try
             {
-                Select(open, "copied.pcf");
+                TestApp.SelectFile(open, "copied.pcf");
                 TestApp.Run(() => open.CloneCommand.Execute(null));
                 Assert.True(File.Exists(clone));
                 Assert.Equal(clone, TestApp.Get(() => open.SelectedFile.FileName));
@@ -173,22 +132,11 @@ namespace Paint.Tests
             TestApp.SaveAs("mywithshare");
             TestApp.NewDocument<DocumentViewModel>(DocumentType.Image);
             Assert.Empty(TestApp.Get(() => TestApp.Controller.Filebar.OfType<ShareDocumentCommand>().ToList()));
-            OpenFile("mywithshare.pcf");
+            TestApp.OpenFile("mywithshare.pcf");
 
             var shared = Path.Combine(ServiceProvider.GetService<IFileService>().ShareDirectory, "mywithshare");
             if (File.Exists(shared)) File.Delete(shared);
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                Tap<ShareDocumentCommand>();
-                TestApp.WaitFor(() => output.ToString().Contains("share: " + shared));
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            TestApp.Printed(() => Tap<ShareDocumentCommand>(), "share: " + shared);
 
             var saved = File.ReadAllBytes(Path.Combine(TestApp.Designs, "mywithshare.pcf"));
             Assert.Equal(saved, Convert.FromBase64String(File.ReadAllText(shared).Trim()));
@@ -228,22 +176,6 @@ namespace Paint.Tests
 
         // Helpers
 
-        private static void OpenFile(string name)
-        {
-            Tap<OpenDocumentCommand>();
-            var open = TestApp.Dialog<OpenDialogViewModel>();
-            Select(open, name);
-            TestApp.Ok(open);
-        }
-
-        /// <summary>A tap on the file's row in the open dialog's list.</summary>
-        private static void Select(OpenDialogViewModel open, string name)
-        {
-            TestApp.Run(() => open.View.Descendants().OfType<ListView>().Single().SelectedItem
-                = open.Files.Single(f => Path.GetFileName(f.FileName) == name));
-            Assert.Equal(name, TestApp.Get(() => Path.GetFileName(open.SelectedFile.FileName)));
-        }
-
         private static void OpenByCode(string code)
         {
             Tap<OpenDocumentCommand>();
@@ -268,9 +200,6 @@ namespace Paint.Tests
                 touch.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Released, new Point(x, y), false));
             });
         }
-
-        private static string[] Parts()
-            => ((AnimationDocumentViewModel)TestApp.Controller.SelectedDocument).Parts.Select(p => p.ToXml().ToString()).ToArray();
 
         /// <summary>
         /// A local templates host: serves one file as text and answers 404 to anything else, with

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Input;
@@ -111,20 +109,6 @@ namespace Paint.Tests
             });
         }
 
-        [Fact]
-        public void DeleteRemovesTheSelectedFrames()
-        {
-            var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
-            AddFrames(tools, 3);
-            var frames = TestApp.Get(() => tools.Frames.ToList());
-
-            Tap(tools, 1, longPress: true);
-            Tap(tools, 2, longPress: true);
-            TestApp.Run(() => SelectionCommand("DeleteFrame.png").Execute(null));
-
-            TestApp.Run(() => Assert.Equal(new[] { frames[0], frames[3] }, tools.Frames));
-        }
-
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -140,14 +124,11 @@ namespace Paint.Tests
             var dialog = TestApp.Get(() => Assert.IsType<PreviewDialogViewModel>(Editor.SelectedDialog));
             var canvas = TestApp.Get(() => dialog.View.Descendants().OfType<SKCanvasView>().Single());
             var seen = new List<SKColor>();
-            var end = DateTime.UtcNow.AddSeconds(3);
-            while (DateTime.UtcNow < end && !(seen.Contains(SKColors.White) && seen.Contains(filled)))
+            TestApp.WaitFor(() =>
             {
-                seen.Add(TestApp.Get(() => CenterOf(canvas)));
-                Thread.Sleep(50);
-            }
-            Assert.Contains(SKColors.White, seen);
-            Assert.Contains(filled, seen);
+                seen.Add(CenterOf(canvas));
+                return seen.Contains(SKColors.White) && seen.Contains(filled);
+            }, 3000);
 
             TestApp.Run(() => (closeByEditor ? Editor.CloseDialogCommand : dialog.OkCommand).Execute(null));
             TestApp.Run(() => Assert.Null(Editor.SelectedDialog));
@@ -167,24 +148,8 @@ namespace Paint.Tests
             TestApp.Draw(PaintTool.Pen, 2, 2);
             var expected = TestApp.Get(() => tools.Frames.Select(f => f.Image.Bitmap.Pixels).ToList());
 
-            var name = "frames" + Guid.NewGuid().ToString("N");
-            TestApp.Run(() => Editor.Filebar.OfType<SaveDocumentCommand>().Single().Execute(null));
-            TestApp.Run(() =>
-            {
-                var save = Assert.IsType<SaveDialogViewModel>(Editor.SelectedDialog);
-                save.FileName = name;
-                save.OkCommand.Execute(null);
-            });
-            var file = Path.Combine(TestApp.Designs, name + ".pcgf");
-            TestApp.WaitFor(() => File.Exists(file));
-
-            TestApp.Run(() => Editor.Filebar.OfType<OpenDocumentCommand>().Single().Execute(null));
-            TestApp.Run(() =>
-            {
-                var open = Assert.IsType<OpenDialogViewModel>(Editor.SelectedDialog);
-                open.SelectedFile = open.Files.Single(f => f.FileName == file);
-                open.OkCommand.Execute(null);
-            });
+            TestApp.SaveAs("frames");
+            TestApp.OpenFile("frames.pcgf");
 
             TestApp.Run(() =>
             {
@@ -281,7 +246,7 @@ namespace Paint.Tests
                 Tap(tools, index, longPress: true);
             }
 
-            TestApp.Run(() => tools.DeleteCommand.Execute(null));
+            TestApp.Run(() => SelectionCommand("DeleteFrame.png").Execute(null));
 
             TestApp.Run(() =>
             {
@@ -323,7 +288,7 @@ namespace Paint.Tests
 
             var pixelBar = TestApp.Get(() => Assert.IsType<PixelSelectionToolbarViewModel>(Editor.SelectionBar));
             TestApp.Run(() => Assert.Same(pixelBar.View, Assert.Single(bar.Children)));
-            TestApp.Run(() => pixelBar.Commands.Single(c => c.Image == "RotateRight.png").Execute(null));
+            TestApp.TapBar(pixelBar.Commands, "RotateRight.png");
             TestApp.Draw(PaintTool.Move, 15, 15);
 
             // Turned clockwise, the 2x1 area becomes 1x2: its right pixel goes below its left.

@@ -174,6 +174,23 @@ namespace Paint.Tests
             return path;
         }
 
+        /// <summary>A tap on the file's row (its name with the extension) in the open dialog's list.</summary>
+        public static void SelectFile(OpenDialogViewModel open, string name)
+        {
+            Run(() => open.View.Descendants().OfType<ListView>().Single().SelectedItem
+                = open.Files.Single(f => Path.GetFileName(f.FileName) == name));
+            Assert.Equal(name, Get(() => Path.GetFileName(open.SelectedFile.FileName)));
+        }
+
+        /// <summary>Open in the file bar, the file's row in the dialog's list, OK.</summary>
+        public static void OpenFile(string name)
+        {
+            Run(() => Controller.Filebar.OfType<OpenDocumentCommand>().Single().Execute(null));
+            var open = Dialog<OpenDialogViewModel>();
+            SelectFile(open, name);
+            Ok(open);
+        }
+
         /// <summary>The file's bytes (a name alone is in Designs), once the app's asynchronous write has closed it.</summary>
         public static byte[] ReadWhenWritten(string file)
         {
@@ -198,6 +215,28 @@ namespace Paint.Tests
             }
         }
 
+        /// <summary>
+        /// What the device stand-ins print while the action runs and, when a text is given, until
+        /// they have printed it.
+        /// </summary>
+        public static string Printed(Action action, string until = null)
+        {
+            var previous = Console.Out;
+            var writer = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(writer));
+            try
+            {
+                action();
+                if (until != null)
+                    WaitFor(() => writer.ToString().Contains(until));
+            }
+            finally
+            {
+                Console.SetOut(previous);
+            }
+            return writer.ToString();
+        }
+
         /// <summary>Chooses the tool and touches the pixel (x, y) of the canvas.</summary>
         public static void Draw(PaintTool tool, int x, int y) => Draw(tool, x, y, x, y);
 
@@ -219,7 +258,8 @@ namespace Paint.Tests
                 effect.OnTouchAction(canvas, new TouchActionEventArgs(1, TouchActionType.Released, end, false));
             });
         }
-            /// <summary>
+
+        /// <summary>
         /// Taps or long-presses the list's item as the platform does: the item's view is built from
         /// the list's item template and added as the platform's renderer adds it, and its effect
         /// reports the touch.

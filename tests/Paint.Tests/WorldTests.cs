@@ -43,7 +43,7 @@ namespace Paint.Tests
 
             try
             {
-                var printed = Printed(() => TestApp.Ok(dialog));
+                var printed = TestApp.Printed(() => TestApp.Ok(dialog));
                 Assert.True(TestApp.Get(() => Editor.IsMinimized));
                 Assert.Contains("clipboard: /connect localhost:3000", printed);
                 Assert.Null(TestApp.Get(() => Editor.SelectedDialog));
@@ -123,7 +123,7 @@ namespace Paint.Tests
         {
             Reset();
             var youtube = TestApp.Get(() => Editor.ToolbarPage.OfType<YoutubeCommand>().Single());
-            var printed = Printed(() => TestApp.Run(() => youtube.Execute(null)));
+            var printed = TestApp.Printed(() => TestApp.Run(() => youtube.Execute(null)));
             Assert.Contains("open: https://www.youtube.com/", printed);
         }
 
@@ -280,14 +280,14 @@ namespace Paint.Tests
         public async Task CameraRunSendsTheCameraCommandOfTheSelectedKey()
         {
             NewDocument(DocumentType.Animation);
-            TestApp.Run(() => Editor.Toolbar.OfType<VisualCommand>().Single(c => c.Image == "EditAnim.png").Execute(null));
+            TestApp.TapBar(TestApp.Get(() => Editor.Toolbar.ToList()), "EditAnim.png");
             var camera = TestApp.Dialog<CameraResourceDialogViewModel>();
             TestApp.Run(() => Tap(camera.View, camera.Parts.Single()));
 
             var game = await TestApp.Connect();
             try
             {
-                TestApp.Run(() => camera.Toolbar.Single(c => c.Image == "EditAnim.png").Execute(null));
+                TestApp.TapBar(camera.Toolbar, "EditAnim.png");
                 var key = TestApp.Get(() => Assert.IsType<CameraSelectorDialogViewModel>(camera.SelectedDialog));
                 TestApp.Run(() =>
                 {
@@ -297,12 +297,12 @@ namespace Paint.Tests
                     var options = key.View.Descendants().OfType<RadioButton>().ToList();
                     options.Single(r => Equals(r.Content, "sine")).IsChecked = true;
                     options.Single(r => Equals(r.Content, "In-Out")).IsChecked = true;
-                    key.OkCommand.Execute(null);
                 });
+                TestApp.Ok(key);
 
-                TestApp.Run(() => camera.Toolbar.Single(c => c.Image == "OnlineRunCamera.png").Execute(null));
+                TestApp.TapBar(camera.Toolbar, "OnlineRunCamera.png");
                 TestApp.WaitForCommand(game, "/camera @s set minecraft:free ease 1 in_out_sine pos 1 70 2 rot 0 0");
-                TestApp.Run(() => camera.Toolbar.Single(c => c.Image == "StopCamera.png").Execute(null));
+                TestApp.TapBar(camera.Toolbar, "StopCamera.png");
                 TestApp.WaitForCommand(game, "/camera @s clear");
             }
             finally
@@ -316,11 +316,11 @@ namespace Paint.Tests
         public async Task EventTestSendsTheEventsCommandAtOnce()
         {
             NewDocument(DocumentType.Animation);
-            TestApp.Run(() => Editor.Toolbar.OfType<VisualCommand>().Single(c => c.Image == "AddEvent.png").Execute(null));
+            TestApp.TapBar(TestApp.Get(() => Editor.Toolbar.ToList()), "AddEvent.png");
             var events = TestApp.Dialog<CommandResourceDialogViewModel>();
+            TestApp.TapBar(events.Toolbar, "AddFrame.png");
             TestApp.Run(() =>
             {
-                events.Toolbar.Single(c => c.Image == "AddFrame.png").Execute(null);
                 events.Parts.Single().Command = "say hi {Pos}";
                 Tap(events.View, events.Parts.Single());
             });
@@ -328,7 +328,7 @@ namespace Paint.Tests
             var game = await TestApp.Connect();
             try
             {
-                TestApp.Run(() => events.Toolbar.Single(c => c.Image == "OnlineRunEvent.png").Execute(null));
+                TestApp.TapBar(events.Toolbar, "OnlineRunEvent.png");
                 Assert.Equal("say hi ~0 ~0 ~0", TestApp.WaitForCommand(game, "say hi"));
             }
             finally
@@ -343,14 +343,7 @@ namespace Paint.Tests
         [InlineData(DocumentType.GIF)]
         public async Task BuildAfterTheGameLeftShowsTheNotConnectedMessage(DocumentType type)
         {
-            if (type == DocumentType.Image)
-            {
-                NewImage(2, 2);
-            }
-            else
-            {
-                NewDocument(DocumentType.GIF);
-            }
+            NewDocument(type);
             var game = await TestApp.Connect();
             TestApp.Run(() => Editor.Documentbar.OfType<CraftSettingsCommand>().Single().Execute(null));
             var settings = TestApp.Dialog<DialogViewModel>();
@@ -522,14 +515,10 @@ namespace Paint.Tests
             NewDocument(DocumentType.Animation);
             TestApp.TapBar(TestApp.Get(() => Editor.Toolbar.ToList()), "AddFrame.png");
             var sprite = TestApp.Dialog<AnimationResourceDialogViewModel>();
-            TestApp.WaitFor(() => sprite.SelectedDialog is OpenDialogViewModel);
-            TestApp.Run(() =>
-            {
-                var open = (OpenDialogViewModel)sprite.SelectedDialog;
-                open.SelectedFile = open.Files.Single(f => f.DisplayName == "sprite7");
-                open.OkCommand.Execute(null);
-                sprite.Parts.Single().Animation = "1-2";
-            });
+            var open = TestApp.Dialog<OpenDialogViewModel>(sprite);
+            TestApp.SelectFile(open, "sprite7.pcgf");
+            TestApp.Ok(open);
+            TestApp.Run(() => sprite.Parts.Single().Animation = "1-2");
             TestApp.Ok(sprite);
         }
 
@@ -580,22 +569,5 @@ namespace Paint.Tests
         /// <summary>The blocks placed in the game's world, "x y z name data", sorted.</summary>
         private static IEnumerable<string> World(Game.GameClient game)
             => game.Blocks.Select(b => $"{b.Key.x} {b.Key.y} {b.Key.z} {b.Value.name} {b.Value.data}").OrderBy(b => b).ToList();
-
-        /// <summary>What the device stand-ins print while the action runs.</summary>
-        private static string Printed(Action action)
-        {
-            var previous = Console.Out;
-            var writer = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(writer));
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(previous);
-            }
-            return writer.ToString();
-        }
     }
 }
