@@ -2,6 +2,7 @@ using Fleck;
 using Newtonsoft.Json.Linq;
 using PaintCraft.StaticExtensions;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 namespace PaintCraft.Services
@@ -13,7 +14,7 @@ namespace PaintCraft.Services
     public class CraftClient
     {
         private readonly IWebSocketConnection socket;
-        private readonly Dictionary<Guid, Action<string>> currentCommands = new Dictionary<Guid, Action<string>>();
+        private readonly ConcurrentDictionary<Guid, Action<string>> currentCommands = new ConcurrentDictionary<Guid, Action<string>>();
 
         private Dictionary<string, Action<string>> Subscribers { get; set; }
         public Action<string> OnPlayerMessageCallback { get; set; }
@@ -30,15 +31,15 @@ namespace PaintCraft.Services
         }
 
         /// <summary>
-        /// Command supplies the request id, which must parse as a Guid. Add throws if that id is
-        /// already pending. The callback receives the raw response JSON.
+        /// Command supplies the request id, a new Guid, so it is never already pending. The
+        /// callback receives the raw response JSON.
         /// </summary>
         public void SendCMD(string command, Action<string> cb)
         {
             Command cmd = new Command(command);
             
             Guid id = Guid.Parse(cmd.header.requestId);
-            currentCommands.Add(id, cb);
+            currentCommands.TryAdd(id, cb);
 
             string content = cmd.ToJson();
             

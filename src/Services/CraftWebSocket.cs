@@ -1,5 +1,6 @@
 using Fleck;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 
@@ -14,7 +15,7 @@ namespace PaintCraft.Services
         public delegate void DisconnectionHandler(CraftClient craftClient);
         public delegate void ConnectionHandler(CraftClient craftClient);
 
-        public Dictionary<IWebSocketConnection, CraftClient> Clients { get; } = new Dictionary<IWebSocketConnection, CraftClient>();
+        public ConcurrentDictionary<IWebSocketConnection, CraftClient> Clients { get; } = new ConcurrentDictionary<IWebSocketConnection, CraftClient>();
         readonly WebSocketServer server;
 
         public event ConnectionHandler Connection;
@@ -51,8 +52,8 @@ namespace PaintCraft.Services
 
         protected void OnOpen(IWebSocketConnection socket)
         {
-            // Add throws if the same connection is opened twice.
-            Clients.Add(socket, new CraftClient(socket));
+            // A second open of the same connection keeps its first client.
+            Clients.TryAdd(socket, new CraftClient(socket));
             
             Connection?.Invoke(Clients[socket]);
         }
@@ -67,7 +68,7 @@ namespace PaintCraft.Services
             var craftClient = Clients[socket];
 
             // The client is removed before the event, so handlers no longer find it in Clients.
-            Clients.Remove(socket);
+            Clients.TryRemove(socket, out _);
 
             Disconnection?.Invoke(craftClient);
         }

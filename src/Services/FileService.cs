@@ -49,9 +49,9 @@ namespace PaintCraft.Services {
 
         public async Task Save(string fileName, string content) {
             string name = Path.GetFileName(fileName);
-            // The directory is what remains after removing the file name. An empty result falls
-            // back to DefaultDirectory.
-            string dir = fileName.Replace(name, string.Empty);
+            // The directory is what remains after removing the file name from the end. An empty
+            // result falls back to DefaultDirectory.
+            string dir = fileName.Substring(0, fileName.Length - name.Length);
             string file = Path.Combine(GetOrCreateDirectory(dir), name);
             // CreateText overwrites any existing file. WriteLineAsync appends a newline after the
             // content.
@@ -62,7 +62,7 @@ namespace PaintCraft.Services {
 
         public async Task Save(string fileName, byte[] data) {
             string name = Path.GetFileName(fileName);
-            string dir = fileName.Replace(name, string.Empty);
+            string dir = fileName.Substring(0, fileName.Length - name.Length);
             string file = Path.Combine(GetOrCreateDirectory(dir), name);
             using(FileStream writer = File.Create(file)) {
                 await writer.WriteAsync(data, 0, data.Length);
@@ -70,11 +70,12 @@ namespace PaintCraft.Services {
         }
 
         private string GetOrCreateDirectory(string path) {
-            // Creates each level of the path in turn. Paths are split on backslashes only.
+            // Creates each level of the path in turn. Paths are split on backslashes only, and a
+            // drive part ("C:") keeps its backslash so the next level is not drive-relative.
             var dirs = (string.IsNullOrEmpty(path) ? DefaultDirectory : path).Split("\\".ToCharArray());
             string root = string.Empty;
             foreach(var d in dirs) {
-                root = Path.Combine(root, d);
+                root = Path.Combine(root, d.EndsWith(":") ? d + "\\" : d);
                 if(Directory.Exists(root) == false) {
                     Directory.CreateDirectory(root);
                 }

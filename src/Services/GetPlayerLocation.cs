@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json;
 
@@ -32,9 +33,9 @@ namespace PaintCraft.Services {
         private int Get(string message, string location) {
             var key = "\"" + location + "\":";
             var index = message.IndexOf(key) + key.Length;
-            // Takes the text from after the key to the next "." as an integer. For example
-            // "x":12.5 gives 12. Values without a decimal point are not handled.
-            return int.Parse(message.Substring(index, message.IndexOf(".", (index - key.Length)) - index));
+            // Takes the number after the key, up to the next "," or "}", rounded down to the block
+            // it lies in. For example "x":12.5 gives 12 and "x":-3.5 gives -4.
+            return (int)Math.Floor(double.Parse(message.Substring(index, message.IndexOfAny(new[] { ',', '}' }, index) - index), CultureInfo.InvariantCulture));
         }
     }
 }

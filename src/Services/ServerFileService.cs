@@ -14,7 +14,9 @@ namespace PaintCraft.Services {
                 bool success = false;
                 byte[] data = null;
                 try {
-                    data = new WebClient().DownloadData(new Uri(url));                    
+                    using(var client = new WebClient()) {
+                        data = client.DownloadData(new Uri(url));
+                    }
                     success = data != null && data.Length != 0;
                 } catch(Exception) {
                     success = false;

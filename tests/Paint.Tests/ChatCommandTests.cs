@@ -128,6 +128,18 @@ namespace Paint.Tests
             });
         }
 
+        /// <summary>A GIF that fails to load ends a multigif with its message, and a story goes on past it.</summary>
+        [Fact]
+        public async Task AGifThatFailsToLoadLetsItsMultigifOrStoryGoOn()
+        {
+            Prepare();
+            await WithGame(async game =>
+            {
+                await Say(game, "multigif nothere 1 1 1 and trigger /say hi", Strings.MultiGifSyntaxError);
+                await Say(game, "story gif nothere 1 2 3 then trigger /say after", "say after");
+            });
+        }
+
         [Fact]
         public async Task StoryRunsEachPartWhenTheOneBeforeFinishes()
         {

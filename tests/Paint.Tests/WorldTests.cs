@@ -248,6 +248,25 @@ namespace Paint.Tests
             }
         }
 
+        /// <summary>With no part on, Build closes its progress at once, also after an earlier build.</summary>
+        [Fact]
+        public async Task BuildWithNoPartOnClosesItsProgress()
+        {
+            NewSpriteAnimation();
+            var game = await TestApp.Connect();
+            try
+            {
+                BuildSprite(game);
+                TestApp.Run(() => ((AnimationDocumentViewModel)Editor.SelectedDocument).Parts.Single().IsEnabled = false);
+                TestApp.Run(() => Editor.Documentbar.OfType<BuildAnimCommand>().Single().Execute(null));
+                TestApp.WaitFor(() => Editor.SelectedDialog == null);
+            }
+            finally
+            {
+                await TestApp.Disconnect(game);
+            }
+        }
+
         /// <summary>A relative position ("~5") keeps the fill area and the first frame relative.</summary>
         [Theory]
         [InlineData(false, "/fill 5 5 5 -15 25 5 air", "-14 5 5")]
@@ -304,6 +323,33 @@ namespace Paint.Tests
                 TestApp.WaitForCommand(game, "/camera @s set minecraft:free ease 1 in_out_sine pos 1 70 2 rot 0 0");
                 TestApp.TapBar(camera.Toolbar, "StopCamera.png");
                 TestApp.WaitForCommand(game, "/camera @s clear");
+            }
+            finally
+            {
+                Reset();
+                await TestApp.Disconnect(game);
+            }
+        }
+
+        /// <summary>The key's position button takes the block the player stands in, rounded down.</summary>
+        [Fact]
+        public async Task CameraPositionTakesTheBlockThePlayerStandsIn()
+        {
+            NewDocument(DocumentType.Animation);
+            TestApp.TapBar(TestApp.Get(() => Editor.Toolbar.ToList()), "EditAnim.png");
+            var camera = TestApp.Dialog<CameraResourceDialogViewModel>();
+            TestApp.Run(() => Tap(camera.View, camera.Parts.Single()));
+
+            var game = new Game.GameClient(-3.5, 64, 2.5);
+            await game.Connect(new Uri("ws://localhost:3000"));
+            TestApp.WaitFor(() => Editor.IsConnected);
+            try
+            {
+                TestApp.TapBar(camera.Toolbar, "EditAnim.png");
+                var key = TestApp.Get(() => Assert.IsType<CameraSelectorDialogViewModel>(camera.SelectedDialog));
+                TestApp.Run(() => key.PositionCommand.Execute(null));
+                TestApp.WaitFor(() => key.X != 0);
+                Assert.Equal((-4, 64, 2), TestApp.Get(() => (key.X, key.Y, key.Z)));
             }
             finally
             {

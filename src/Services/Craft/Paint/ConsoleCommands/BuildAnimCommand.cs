@@ -24,8 +24,9 @@ namespace PaintCraft.Services.Craft.Paint.ConsoleCommands
 
         protected override void Handle()
         {
-            // Clearing lets Handle run again without duplicating parts.
+            // Clearing lets Handle run again without duplicating parts or resuming the last run.
             innerCommands.Clear();
+            oldCommand = null;
             var parts = animation.Parts.OfType<AnimationResourceViewModel>().Where(p => p.IsEnabled);
             foreach (var part in parts)
             {
@@ -38,8 +39,8 @@ namespace PaintCraft.Services.Craft.Paint.ConsoleCommands
                 });
             }
 
-            // The progress total is the number of enabled parts; with none, ExecuteNext does
-            // nothing and the progress window stays open.
+            // The progress total is the number of enabled parts; with none, ExecuteNext closes
+            // the progress window at once.
             ShowProgress(string.Format(Resources.Strings.MinecraftBuildingAnimationCommand, string.Empty), innerCommands.Count);
             ExecuteNext();
         }
@@ -53,8 +54,8 @@ namespace PaintCraft.Services.Craft.Paint.ConsoleCommands
             }
             else
             {
-                // Progress is closed only after the last part has reported completion through
-                // OnCommandExecuted.
+                // With parts, progress is closed only after the last part has reported completion
+                // through OnCommandExecuted.
                 if (innerCommands.LastOrDefault() == oldCommand)
                 {
                     CloseProgress();
@@ -74,6 +75,10 @@ namespace PaintCraft.Services.Craft.Paint.ConsoleCommands
                 // Null is passed because completion is wired through each command's
                 // CompletedFeedback set at creation.
                 oldCommand.Execute(null);
+            }
+            else
+            {
+                CloseProgress();
             }
         }
 

@@ -68,9 +68,8 @@ namespace PaintCraft.Services.Craft.Paint.ConsoleCommands
                 {
                     var error = new TellRawCommand();
                     error.AddMessage(result.ErrorMessage, TellRawCommand.TellColor.Red);
-                    // Errors here pass no completion callback, so callers waiting on
-                    // CompletedFeedback are not resumed.
-                    ServiceProvider.GetService<ICraftService>().Execute(error, null);
+                    // Errors still report completion, so a multi-GIF command or a story goes on.
+                    ServiceProvider.GetService<ICraftService>().Execute(error, CompletedFeedback);
                     return;
                 }
 
