@@ -175,6 +175,24 @@ namespace Paint.Tests
         }
 
         [Fact]
+        public void PauseAndPlayAgainKeepOneStepPerTick()
+        {
+            NewAnimation();
+            AddCamera();
+            var viewer = Viewer();
+            var timeline = Get(() => viewer.FindByName<TimelineControl>("PartTimeLine"));
+            var progress = Get(() => timeline.FindByName<Slider>("PartProgress"));
+            WaitFor(() => progress.Maximum == 8);
+
+            // Play, pause and play again before the first timer ticks: one step each 300 ms.
+            Run(() => Enumerable.Range(0, 3).ToList().ForEach(_ => timeline.FindByName<ImageButton>("PartPlay").SendClicked()));
+            System.Threading.Thread.Sleep(1000);
+            var steps = Get(() => progress.Value);
+            Run(() => timeline.FindByName<ImageButton>("PartStop").SendClicked());
+            Assert.InRange(steps, 1, 4);
+        }
+
+        [Fact]
         public void SavedAnimationReopensWithTheSameResources()
         {
             var doc = NewAnimation();
@@ -232,6 +250,20 @@ namespace Paint.Tests
                 // the next step starts, must agree with it.
                 Assert.Equal(expected, part.Duration * 250);
                 Assert.Equal(expected, new AnimationResourcePartDialogViewModel(part).Duration);
+            });
+        }
+
+        /// <summary>Each field wraps on its own: milliseconds below a quarter second step down to 750.</summary>
+        [Theory]
+        [InlineData(1350, 1100)]
+        [InlineData(1100, 1750)]
+        public void TimeStepsMillisecondsDownByAQuarterSecond(int time, int expected)
+        {
+            Run(() =>
+            {
+                var dialog = new TimeSelectorDialogViewModel(C, time);
+                dialog.StepDownCommand.Execute("Milisecond");
+                Assert.Equal(expected, dialog.GetResultTime());
             });
         }
 

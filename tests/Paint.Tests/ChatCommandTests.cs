@@ -258,8 +258,8 @@ namespace Paint.Tests
         }
 
         /// <summary>
-        /// A frame line lists 1-based frames and a-b ranges in order; an empty item is a step with
-        /// no frame, skipped when one GIF plays alone.
+        /// A frame line lists 1-based frames and a-b ranges in order, each shown for the pause
+        /// between frames; an empty item is a step with no frame, skipped when one GIF plays alone.
         /// </summary>
         [Theory]
         [InlineData("[2,1-2]", new[] { 2, 1, 2 })]
@@ -273,10 +273,15 @@ namespace Paint.Tests
                 await Say(game, "gif add chatgif", StoredContext);
                 var all = Clones(await Say(game, "gif chatgif 0 0 0", "/clone", "/clone")).Select(c => c.source).ToList();
                 var before = game.CommandLines.Count;
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                var times = new List<long>();
+                game.CommandReceived += l => { if (l.StartsWith("/clone")) lock (times) times.Add(clock.ElapsedMilliseconds); };
                 await Say(game, $"gif chatgif{frameLine} 0 0 0", Enumerable.Repeat("/clone", frames.Length).ToArray());
                 // Longer than the pause between frames, so a clone too many would have come.
                 await Task.Delay(500);
                 Assert.Equal(frames.Select(f => all[f - 1]), Clones(game.CommandLines.Skip(before).ToList()).Select(c => c.source));
+                // Each frame but the last stays up for the pause (300 ms), a repeated one too.
+                lock (times) Assert.All(times.Skip(1).Zip(times, (next, previous) => next - previous), gap => Assert.InRange(gap, 200, 1000));
             });
         }
 

@@ -8,6 +8,7 @@ using PaintCraft.Controls.BitmapCanvas;
 using PaintCraft.Screens.Paint;
 using PaintCraft.Screens.Paint.Dialogs.Preview;
 using PaintCraft.Screens.Paint.Documents;
+using PaintCraft.Services;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
@@ -298,6 +299,27 @@ namespace Paint.Tests
                 Assert.Equal(SKColors.White, frame.GetPixel(3, 2));
                 Assert.NotEqual(SKColors.White, frame.GetPixel(2, 3));
             });
+        }
+
+        /// <summary>
+        /// Beside a longer sequence, a GIF played whole (no frame line) idles for the extra steps
+        /// and leaves the stored GIF's frame areas as they were.
+        /// </summary>
+        [Fact]
+        public void PlayingAllFramesBesideALongerSequenceKeepsTheStoredFrameAreas()
+        {
+            var area = new GifData.FrameArea { StartPoint = new Position(0, 0, 0), EndPoint = new Position(0, 19, 19) };
+            var data = new GifData { Areas = { area, area } };
+            var render = new GifRender();
+
+            TestApp.Run(() => render.Play(new List<AnimationArgs>
+            {
+                new AnimationSpriteArgs { Data = data, Args = new GifRender.GifPlayArgs { Position = new Position(1, 1, 1) } },
+                new AnimationTriggerArgs { Command = "say hi", Position = new Position(), Animation = { 1, 1, 1 } },
+            }, null));
+            render.Handler.Cancel = true;
+
+            Assert.Equal(new[] { area, area }, data.Areas);
         }
 
         // Helpers

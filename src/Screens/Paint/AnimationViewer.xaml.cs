@@ -125,8 +125,8 @@ namespace PaintCraft.Screens.Paint
                     }
 
                     // The UI work is queued while the lock is still held, but it runs later on the
-                    // main thread, so OnPaintSurface can still read bitmaps that a later render is
-                    // rebuilding.
+                    // main thread; OnPaintSurface takes the lock too, so it never reads bitmaps that
+                    // a later render is rebuilding.
                     Dispatcher.BeginInvokeOnMainThread(() =>
                     {
                         PartOutput.FormattedText = GenerateOutput(index);
@@ -331,9 +331,12 @@ namespace PaintCraft.Screens.Paint
                 return;
             }
 
-            foreach (var layer in story.Layers)
+            lock (lockRender)
             {
-                e.Surface.Canvas.DrawBitmap(layer.Value.Bitmap, new SKPoint(0.0f, 0.0f));
+                foreach (var layer in story.Layers)
+                {
+                    e.Surface.Canvas.DrawBitmap(layer.Value.Bitmap, new SKPoint(0.0f, 0.0f));
+                }
             }
 
             e.Surface.Canvas.Restore();

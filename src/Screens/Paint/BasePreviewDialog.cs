@@ -20,6 +20,9 @@ namespace PaintCraft.Screens.Paint
 
         public void Start(List<SKBitmap> frames)
         {
+            // Removed first, so the handler that InitializeCanvas or an earlier Start added is
+            // never subscribed twice.
+            Canvas.PaintSurface -= OnPaintSurface;
             Canvas.PaintSurface += OnPaintSurface;
             this.frames = frames;
             IsStarted = true;

@@ -121,8 +121,8 @@ namespace PaintCraft.Screens.Paint
                     Second = second > 0 ? --second : 59;
                     break;
                 case nameof(Milisecond):
-                    // Stepping down from 0 wraps to 750, the last quarter-second step.
-                    Milisecond = milisecond > 0 ? milisecond - 250 : 750;
+                    // Stepping down from below 250 wraps to 750, the last quarter-second step.
+                    Milisecond = milisecond >= 250 ? milisecond - 250 : 750;
                     break;
             }
         }

@@ -157,6 +157,11 @@ namespace PaintCraft.Screens.Paint.Documents
             {
                 Editor.Documentbar.Remove(item);
             }
+            // The play command lives on the toolbar shown while minimized.
+            foreach (var item in Editor.Toolbar.OfType<GifCommand>().ToList())
+            {
+                Editor.Toolbar.Remove(item);
+            }
             // Clears the whole main bar, not just the panel command this document added.
             foreach (var item in Editor.Mainbar.ToList())
             {

@@ -102,8 +102,9 @@ namespace PaintCraft.Screens.Paint.Documents
             // Animation entries are 1-based frame numbers; entries below 1 or past the last frame
             // are dropped. An empty list plays every frame.
             var selectedFrames = args.Animation.Any() ? args.Animation.Where(i => i >= 1 && i <= data.Areas.Count).Select(i => data.Areas[i - 1]).ToList() : data.Areas;
-            foreach (var frame in selectedFrames)
+            for (int i = 0; i < selectedFrames.Count; i++)
             {
+                var frame = selectedFrames[i];
                 var clone = new Clone()
                 {
                     Begin = frame.StartPoint,
@@ -112,9 +113,9 @@ namespace PaintCraft.Screens.Paint.Documents
                 };
 
                 CraftService.Execute(clone, null);
-                // Compares against the last element by reference, so a frame listed twice may get
-                // no pause after one of its copies.
-                if (selectedFrames.Last() != frame)
+                // Compares positions, so a frame listed twice still pauses after each copy but the
+                // last.
+                if (i < selectedFrames.Count - 1)
                 {
                     Thread.Sleep(300);
                 }
@@ -159,7 +160,7 @@ namespace PaintCraft.Screens.Paint.Documents
 
                     // int.MinValue, or a number that names no frame, marks a step where this sprite
                     // does nothing; other values are 1-based frame numbers.
-                    var selectedFrames = args.Animation.Any() ? args.Animation.Select(i => i < 1 || i > data.Areas.Count ? null : data.Areas[i - 1]).ToList() : data.Areas;
+                    var selectedFrames = args.Animation.Any() ? args.Animation.Select(i => i < 1 || i > data.Areas.Count ? null : data.Areas[i - 1]).ToList() : data.Areas.ToList();
                     sprites.Add(new AnimationSprite()
                     {
                         Frames = selectedFrames,

@@ -32,6 +32,7 @@ namespace PaintCraft.Source.Controls.Timeline
         private bool dragStateRunning;//Indica si en el momento del drag la timeline se estaba ejecutando
         private bool isDragging;//Indica si el usuario esta arrastrando el slider
         private ObservableCollection<ICommand> extendedCommands = new ObservableCollection<ICommand>();//Comandos para agregar a la seccion de extensos
+        private System.Timers.Timer timer;//The timer started by the last Run
         public TimelineControl()
         {
             InitializeComponent();
@@ -346,20 +347,21 @@ namespace PaintCraft.Source.Controls.Timeline
 
         /// <summary>
         /// Each Run creates a new timer that advances one frame every 300 ms. Each timer disposes
-        /// of itself the first time it ticks while stopRequest is set, so Pause and Stop end it
-        /// without holding a reference.
+        /// of itself the first time it ticks while stopRequest is set or a later Run has replaced
+        /// it, so Pause and Stop end it and a quick pause and play leaves only the new one.
         /// </summary>
         private void Start()
         {
             //Animating
             var timerAnimation = new System.Timers.Timer(300);
+            timer = timerAnimation;
             timerAnimation.Elapsed += (Object c, ElapsedEventArgs v) =>
             {
                 // The timer fires on a worker thread. The slider and the stop flag are only
                 // touched on the main thread.
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (stopRequest)
+                    if (stopRequest || timer != timerAnimation)
                     {
                         timerAnimation.Stop();
                         timerAnimation.Dispose();
