@@ -113,7 +113,7 @@ namespace PaintCraft.Screens.Paint.Documents
                 };
 
                 CraftService.Execute(clone, null);
-                // Compares positions, so a frame listed twice still pauses after each copy but the
+                // Compares list indexes, so a frame listed twice still pauses after each copy but the
                 // last.
                 if (i < selectedFrames.Count - 1)
                 {
