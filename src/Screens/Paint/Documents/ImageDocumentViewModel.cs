@@ -87,6 +87,11 @@ namespace PaintCraft.Screens.Paint.Documents
             {
                 Editor.Documentbar.Remove(item);
             }
+            // The draw command lives on the toolbar shown while minimized.
+            foreach (var item in Editor.Toolbar.OfType<DrawCommand>().ToList())
+            {
+                Editor.Toolbar.Remove(item);
+            }
         }
     }
 }
