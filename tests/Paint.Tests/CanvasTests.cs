@@ -230,6 +230,30 @@ namespace Paint.Tests
         }
 
         [Fact]
+        public void AStrokeStaysInTheHistoryWhenASecondFingerZooms()
+        {
+            var canvas = NewImage();
+            Choose(Red);
+            Tool(PaintTool.Pen);
+
+            // The first finger draws two pixels and stays down while a second one zooms.
+            TestApp.Run(() =>
+            {
+                Touch(canvas, 1, TouchActionType.Pressed, View(canvas, 3, 4));
+                Touch(canvas, 1, TouchActionType.Moved, View(canvas, 4, 4));
+                Touch(canvas, 2, TouchActionType.Pressed, View(canvas, 10, 10));
+                Touch(canvas, 2, TouchActionType.Moved, View(canvas, 12, 10));
+                Touch(canvas, 2, TouchActionType.Released, View(canvas, 12, 10));
+                Touch(canvas, 1, TouchActionType.Released, View(canvas, 4, 4));
+            });
+
+            Assert.Equal(new[] { (3, 4), (4, 4) }, Painted());
+            Assert.True(Document().IsDirty);
+            History(0);
+            Assert.Empty(Painted());
+        }
+
+        [Fact]
         public void OneFingerPansInMoveMode()
         {
             var canvas = NewImage();
@@ -279,6 +303,22 @@ namespace Paint.Tests
 
             Assert.Equal(blue, Count(Blue));
             Assert.Equal(red, Count(Red));
+        }
+
+        [Fact]
+        public void FillFloodsALargeImage()
+        {
+            var canvas = NewImage();
+            TestApp.Run(() => TestApp.Controller.Documentbar.OfType<OpenResizeDialogCommand>().Single().Execute(null));
+            var resize = TestApp.Dialog<ResizeDialogViewModel>();
+            TestApp.Run(() => (resize.Width, resize.Height) = (300, 300));
+            TestApp.Ok(resize);
+            Choose(Blue);
+            Tool(PaintTool.Fill);
+
+            Tap(canvas, 0, 0);
+
+            Assert.Equal(300 * 300, Count(Blue));
         }
 
         [Theory]

@@ -58,30 +58,37 @@ namespace PaintCraft.Controls.BitmapCanvas {
 		}
 
 		/// <summary>
-		/// Returns the stroke's undo record only on Released. Every other event returns null.
+		/// Returns the stroke's undo record only on the Released of its last touch. Every other
+		/// event returns null.
 		/// </summary>
 		public BitmapModifiedHandlerArgs ProcessTouchEvent(long id, TouchActionType type, SKPoint location, BitmapCanvasControlMode mode, SKColor color) {
 			switch (type) {
 				case TouchActionType.Pressed:
 					var touchInfo = default(TouchManipulationInfo);
-					switch (mode) {
-						case BitmapCanvasControlMode.Pen:
-						case BitmapCanvasControlMode.Eraser:
-							if (this.HitTest(location, out _)) {
-								// The eraser is a pen that writes white.
-								this.manipulation = new BitmapSetPixelCollectionModifiedHandlerArgs(mode == BitmapCanvasControlMode.Pen ? color : SKColors.White);
-							}
-							break;
-						case BitmapCanvasControlMode.Fill:
-							if (this.HitTest(location, out _)) {
-								this.manipulation = new BitmapSetPixelCollectionModifiedHandlerArgs(color);
-							}
-							break;
-						default:
-							// Move and the modes that draw nothing clear the record, so their release
-							// returns null.
-							this.manipulation = null;
-							break;
+					// A second finger joins the stroke and keeps its record. A first press that starts
+					// no record, as one outside the bitmap, leaves none, so its release does not return
+					// the previous stroke's record again.
+					if (this.handler.Touchs.Count == 0) {
+						this.manipulation = null;
+						switch (mode) {
+							case BitmapCanvasControlMode.Pen:
+							case BitmapCanvasControlMode.Eraser:
+								if (this.HitTest(location, out _)) {
+									// The eraser is a pen that writes white.
+									this.manipulation = new BitmapSetPixelCollectionModifiedHandlerArgs(mode == BitmapCanvasControlMode.Pen ? color : SKColors.White);
+								}
+								break;
+							case BitmapCanvasControlMode.Fill:
+								if (this.HitTest(location, out _)) {
+									this.manipulation = new BitmapSetPixelCollectionModifiedHandlerArgs(color);
+								}
+								break;
+							default:
+								// Move and the modes that draw nothing clear the record, so their release
+								// returns null.
+								this.manipulation = null;
+								break;
+						}
 					}
 					touchInfo = new TouchManipulationInfo { PreviousPoint = location, NewPoint = location };
 					// Each press re-arms paint-on-release. A first finger reserves its pixel, so a
@@ -112,7 +119,8 @@ namespace PaintCraft.Controls.BitmapCanvas {
 					info2.NewPoint = location;
 					Manipulate(type, mode, color);
 					this.handler.Touchs.Remove(id);
-					return manipulation;
+					// The record is returned once, when the last finger lifts.
+					return this.handler.Touchs.Count == 0 ? manipulation : null;
 
 				case TouchActionType.Cancelled:
 					this.handler.Touchs.Remove(id);
@@ -180,6 +188,10 @@ namespace PaintCraft.Controls.BitmapCanvas {
 						this.manipulation.Add(location.X, location.Y, oldColor);
 						break;
 					case BitmapCanvasControlMode.Fill:
+						if (this.manipulation == null) {
+							break;
+						}
+
 						if (!this.HitTest(newPoint, out var location2)) {
 							break;
 						}
@@ -364,7 +376,7 @@ namespace PaintCraft.Controls.BitmapCanvas {
 					var color = b.GetPixel(x + area.X, y + area.Y);
 					var px = destination.X + minX;
 					var py = destination.Y + minY;
-					if (px <= bitmap.Width && py <= bitmap.Height) {
+					if (px < bitmap.Width && py < bitmap.Height) {
 						var oldColor = bitmap.GetPixel(px, py);
 						var newColor = color == SKColors.Empty ? oldColor : color;
 
@@ -395,9 +407,9 @@ namespace PaintCraft.Controls.BitmapCanvas {
 		}
 
 		/// <summary>
-		/// Four-neighbour flood fill. Neighbours are queued when they match origin, and a neighbour
-		/// already painted by an earlier branch is stopped by the target check. If the start pixel
-		/// already equals target, nothing is written.
+		/// Four-neighbour flood fill. Neighbours are queued on a stack, not the call stack, when
+		/// they match origin, and a neighbour already painted by an earlier branch is stopped by the
+		/// target check. If the start pixel already equals target, nothing is written.
 		/// </summary>
 		private bool RecursiveFill(SKColor origin, SKColor target, System.Drawing.Size size, Point p, BitmapSetPixelCollectionModifiedHandlerArgs args) {
 			var c = bitmap.GetPixel(p.X, p.Y);
@@ -405,32 +417,42 @@ namespace PaintCraft.Controls.BitmapCanvas {
 				return false;
 			}
 
-			bitmap.SetPixel(p.X, p.Y, target);
-			args.Add(p.X, p.Y, c);
+			var pending = new Stack<Point>();
+			pending.Push(p);
+			while (pending.Count > 0) {
+				p = pending.Pop();
+				c = bitmap.GetPixel(p.X, p.Y);
+				if (c == target) {
+					continue;
+				}
 
-			var points = new List<Point>();
-			if (p.X > 0 && bitmap.GetPixel(p.X - 1, p.Y) == origin) {
-				var pp = new Point(p.X - 1, p.Y);
-				points.Add(pp);
-			}
+				bitmap.SetPixel(p.X, p.Y, target);
+				args.Add(p.X, p.Y, c);
 
-			if (p.X < size.Width - 1 && bitmap.GetPixel(p.X + 1, p.Y) == origin) {
-				var pp = new Point(p.X + 1, p.Y);
-				points.Add(pp);
-			}
+				var points = new List<Point>();
+				if (p.X > 0 && bitmap.GetPixel(p.X - 1, p.Y) == origin) {
+					var pp = new Point(p.X - 1, p.Y);
+					points.Add(pp);
+				}
 
-			if (p.Y > 0 && bitmap.GetPixel(p.X, p.Y - 1) == origin) {
-				var pp = new Point(p.X, p.Y - 1);
-				points.Add(pp);
-			}
+				if (p.X < size.Width - 1 && bitmap.GetPixel(p.X + 1, p.Y) == origin) {
+					var pp = new Point(p.X + 1, p.Y);
+					points.Add(pp);
+				}
 
-			if (p.Y < size.Height - 1 && bitmap.GetPixel(p.X, p.Y + 1) == origin) {
-				var pp = new Point(p.X, p.Y + 1);
-				points.Add(pp);
-			}
+				if (p.Y > 0 && bitmap.GetPixel(p.X, p.Y - 1) == origin) {
+					var pp = new Point(p.X, p.Y - 1);
+					points.Add(pp);
+				}
 
-			foreach (var pp in points) {
-				this.RecursiveFill(origin, target, size, pp, args);
+				if (p.Y < size.Height - 1 && bitmap.GetPixel(p.X, p.Y + 1) == origin) {
+					var pp = new Point(p.X, p.Y + 1);
+					points.Add(pp);
+				}
+
+				foreach (var pp in points) {
+					pending.Push(pp);
+				}
 			}
 
 			return true;
