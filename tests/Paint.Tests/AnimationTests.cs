@@ -199,6 +199,7 @@ namespace Paint.Tests
         [InlineData("1-3,,5", "1,2,3,5")]
         [InlineData(" 4 , 1", "4,1")]
         [InlineData("6", "")]
+        [InlineData("0-2", "")]
         [InlineData("3-3", "")]
         [InlineData("1-2-3", "")]
         [InlineData("x", "")]

@@ -215,14 +215,14 @@ namespace PaintCraft.Screens.Paint
 			List<FrameItemViewModel> result = null;
 			if (!string.IsNullOrEmpty(animation))
 			{
-				// Frame numbers are 1-based: with 5 frames, number 6 fails the check (6 > 5)
-				// and the whole line yields an empty list rather than a partial one.
-				if (!frames.Any() || !AnimationLine.TryParse(animation, out var line) || line.Frames.Any(f => f > frames.Count))
+				// Frame numbers are 1-based: with 5 frames, number 0 or 6 fails the check and the
+				// whole line yields an empty list rather than a partial one.
+				if (!frames.Any() || !AnimationLine.TryParse(animation, out var line) || line.Frames.Any(f => f == 0 || f > frames.Count))
 				{
 					return new List<FrameItemViewModel>();
 				}
-				// int.MinValue entries are skipped; any other number below 1 is not caught by the
-				// check above.
+				// int.MinValue entries, the only numbers below 1 left after the check above, are
+				// skipped.
 				result = line.Frames.Where(f => f != int.MinValue).Select(f => frames[f - 1]).ToList();
 			}
 			return result;
@@ -234,12 +234,18 @@ namespace PaintCraft.Screens.Paint
 			{
                 ResourceImage = null;
 			}
-			// Loading and decoding run off the calling thread, so ResourceImage is set later and
-			// the setter must tolerate a call from a worker thread.
+			// Loading and decoding run off the calling thread; ResourceImage is set later on the
+			// main thread, and only while the resource is still the one that was loaded.
+			var resource = Resource;
 			Task.Run(async () =>
 			{
-				var data = ServiceProvider.GetService<IFileService>().Load(Resource);
-				ResourceImage = data != null ? new SKBitmapImageSource { Bitmap = data.ToGifFrame() } : null;
+				var data = ServiceProvider.GetService<IFileService>().Load(resource);
+				var image = data != null ? new SKBitmapImageSource { Bitmap = data.ToGifFrame() } : null;
+				Xamarin.Forms.Application.Current.Dispatcher.BeginInvokeOnMainThread(() =>
+				{
+					if (resource == Resource)
+						ResourceImage = image;
+				});
 			});
 		}
 	}
