@@ -61,7 +61,7 @@ namespace PaintCraft.Screens.Paint
 
         /// <summary>
         /// Setting the resource starts a background load of its preview, so ResourceImage is
-        /// replaced later from a worker thread.
+        /// replaced later, on the main thread.
         /// </summary>
         public OpenDialogItemViewModel Resource { get => resource; set { resource = value; OnResourceChanged(); OnPropertyChanged(nameof(Resource)); } }
         public ImageSource ResourceImage
@@ -162,13 +162,20 @@ namespace PaintCraft.Screens.Paint
             if (Resource == null)
                 return;
 
+            var resource = Resource;
             System.Threading.Tasks.Task.Run(() =>
             {
-                var bytes = ServiceProvider.GetService<IFileService>().Load(Resource.FileName);
-                ResourceImage = new SkiaSharp.Views.Forms.SKBitmapImageSource
+                var bytes = ServiceProvider.GetService<IFileService>().Load(resource.FileName);
+                var image = new SkiaSharp.Views.Forms.SKBitmapImageSource
                 {
                     Bitmap = bytes.ToGifFrame()
                 };
+                // A preview loaded for an earlier resource is dropped.
+                Application.Current.Dispatcher.BeginInvokeOnMainThread(() =>
+                {
+                    if (resource == Resource)
+                        ResourceImage = image;
+                });
             });
         }
 
