@@ -25,9 +25,9 @@ namespace PaintCraft.Screens.Paint
             Animation = part.Animation;
             Time = part.Time;
             Position = part.Position;
-            // Shares the step's transformation list, so edits to Transformations reach the step
-            // before GetPart is called.
-            Transformations = part.Transformations;
+            // Copies the step's transformation list, so edits to Transformations reach the step
+            // only when GetPart is called.
+            Transformations = part.Transformations.ToList();
         }
 
         public AnimationResourcePartDialogViewModel() : this(new AnimationResourcePartViewModel())

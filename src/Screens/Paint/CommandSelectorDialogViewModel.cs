@@ -59,7 +59,6 @@ namespace PaintCraft.Screens.Paint
 			result.Add("playsound");
 			result.Add("playanimation");
 			result.Add("particle");
-			result.Add("camerashake");
 			result.Add("alwaysday");
 
 			return result;
