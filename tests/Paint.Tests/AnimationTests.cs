@@ -43,6 +43,29 @@ namespace Paint.Tests
         }
 
         [Fact]
+        public void SpritePreviewsArriveOnTheMainThread()
+        {
+            var offMain = new List<bool>();
+            System.ComponentModel.PropertyChangedEventHandler record = (s, e) =>
+            {
+                if (e.PropertyName == "ResourceImage") lock (offMain) offMain.Add(Device.IsInvokeRequired);
+            };
+            var file = Sprite();
+            Run(() => { var model = new AnimationResourceViewModel(); model.PropertyChanged += record; model.Resource = file; });
+
+            // The dialog clears its preview, then sets the loaded one.
+            NewAnimation();
+            TapBar(Get(() => C.Toolbar.ToList()), "AddFrame.png");
+            var dialog = Dialog<AnimationResourceDialogViewModel>();
+            Run(() => dialog.PropertyChanged += record);
+            var open = Dialog<OpenDialogViewModel>(dialog);
+            SelectFile(open, "walker.pcgf");
+            Ok(open);
+            WaitFor(() => { lock (offMain) return offMain.Count == 3; });
+            Assert.DoesNotContain(true, offMain);
+        }
+
+        [Fact]
         public void AddEventAddsATimedCommandWithItsPosition()
         {
             var doc = NewAnimation();
