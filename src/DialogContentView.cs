@@ -5,8 +5,8 @@ using Xamarin.Forms;
 
 namespace PaintCraft {
     /// <summary>
-    /// Host that rebuilds on every BindingContext change. A DialogViewModel has its View added, and
-    /// any other value clears the children.
+    /// Host that rebuilds on every BindingContext change. A DialogViewModel's View replaces the
+    /// children, and any other value clears them.
     /// </summary>
     public class DialogContentView : Grid {
         protected override void OnPropertyChanged ( [CallerMemberName] string propertyName = null ) {
@@ -28,6 +28,7 @@ namespace PaintCraft {
 
         public void SetContent ( DialogViewModel dialog ) {
             var container = ( Grid ) Parent;
+            Children.Clear ( );
             Children.Add ( dialog.View );
             // The content is hidden now and made visible on a later main-thread dispatch, after it
             // is in place.

@@ -21,6 +21,7 @@ namespace PaintCraft {
 					// makes this the parent's last child, drawn above its siblings.
 					var parent = ( Grid ) Parent;
 					parent.Children.Remove ( this );
+					Children.Clear ( );
 					Children.Add ( data.View );
 
 					Application.Current.Dispatcher.BeginInvokeOnMainThread ( ( ) => {

@@ -71,11 +71,20 @@ namespace PaintCraft {
             RegisterCommand ( Command );
         }
 
+        protected override void OnPropertyChanging ( string propertyName = null ) {
+            base.OnPropertyChanging ( propertyName );
+
+            // The command being replaced stops refreshing this button.
+            if ( propertyName == "Command" && Command != null )
+                Command.CanExecuteChanged -= OnCanExecuteChanged;
+        }
+
         protected override void OnPropertyChanged ( string propertyName = null ) {
             base.OnPropertyChanged ( propertyName );
 
+            // Before the template is applied there is no image yet; OnApplyTemplate replays these.
             if ( propertyName == "IsChecked" ) {
-                partImage.Effects.Clear ( );
+                partImage?.Effects.Clear ( );
             }
 
             if ( propertyName == "Image" ) {
@@ -130,7 +139,8 @@ namespace PaintCraft {
             }
 
             // A null path clears the image.
-            this.partImage.Source = path == null ? null : ImageSource.FromFile ( Image );
+            if ( this.partImage != null )
+                this.partImage.Source = path == null ? null : ImageSource.FromFile ( Image );
         }
     }
 }

@@ -28,7 +28,11 @@ namespace PaintCraft
                 {
                     IsChecked = !IsChecked;
                 }
-                Command?.Execute(CommandParameter);
+                // Then a command given in place of this one runs; this one does not run itself again.
+                if (Command != ClickEffect.GetCommand(this))
+                {
+                    Command?.Execute(CommandParameter);
+                }
             });
             // Stores the same command in the ClickEffect attached property, so the effect and the
             // button hold one object.
@@ -56,10 +60,9 @@ namespace PaintCraft
             {
                 unCheckSource = ImageSource.FromFile(UncheckImage);
             }
-            if (propertyName == nameof(IsChecked))
+            if (propertyName == nameof(IsChecked) || propertyName == nameof(CheckImage) || propertyName == nameof(UncheckImage))
             {
-                // Source changes only when IsChecked changes and both images are set. Setting the
-                // images alone does not refresh it.
+                // Source follows IsChecked and either image once both images are set.
                 if (checkSource != null && unCheckSource != null)
                 {
                     Source = IsChecked ? checkSource : unCheckSource;

@@ -379,6 +379,26 @@ namespace Paint.Tests
             Assert.False(TestApp.Get(() => TestApp.Controller.Historybar[0].CanExecute(null)));
         }
 
+        /// <summary>
+        /// The bars' toggles as XAML may set them: checked and given an image before their look, or
+        /// given the two images and tapped with no command of their own.
+        /// </summary>
+        [Fact]
+        public void BarTogglesTakeValuesBeforeTheirLookAndTapWithoutACommand()
+        {
+            var style = TestApp.Get(() => TestApp.Find<ToggleButton>().Style);
+            TestApp.Run(() =>
+            {
+                var button = new ToggleButton { IsChecked = true, Image = "Undo.png", Style = style };
+                Assert.Equal("Undo.png", (button.Descendants().OfType<Image>().Single().Source as FileImageSource)?.File);
+
+                var toggle = new ToggleButtonEx { CheckImage = "Eye.png", UncheckImage = "Uncheck.png" };
+                Assert.Equal("Uncheck.png", (toggle.Source as FileImageSource)?.File);
+                ClickEffect.GetCommand(toggle).Execute(null);
+                Assert.Equal("Eye.png", (toggle.Source as FileImageSource)?.File);
+            });
+        }
+
         // Helpers.
 
         /// <summary>

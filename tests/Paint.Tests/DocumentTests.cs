@@ -174,6 +174,16 @@ namespace Paint.Tests
             TestApp.Run(() => TestApp.Controller.SelectedDialog?.CancelCommand.Execute(null));
         }
 
+        [Fact]
+        public void ADialogOpenedOverAnotherTakesItsPlace()
+        {
+            Tap<OpenDocumentCommand>();
+            TestApp.Dialog<OpenDialogViewModel>();
+            Tap<NewDocumentCommand>();
+            TestApp.Run(() => Assert.Same(TestApp.Controller.SelectedDialog.View,
+                Assert.Single(TestApp.Find<BubblePaint>().FindByName<DialogContentView>("PartDialog").Children)));
+        }
+
         // Helpers
 
         private static void OpenByCode(string code)

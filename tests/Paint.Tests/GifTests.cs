@@ -41,6 +41,7 @@ namespace Paint.Tests
         {
             var tools = TestApp.NewDocument<GifDocumentViewModel>(DocumentType.GIF).DynamicTools;
             var bar = TestApp.Get(() => TestApp.Find<BubblePaint>().FindByName<Grid>("PartDynamicToolbar"));
+            var content = TestApp.Get(() => TestApp.Find<BubblePaint>().FindByName<View>("PartContent"));
             var frameTools = new ICommand[] { tools.PreviewCommand, tools.CloneCommand, tools.DeleteCommand };
 
             TestApp.Run(() => Editor.Mainbar.OfType<GifPanelCommand>().Single().Execute(null));
@@ -58,6 +59,10 @@ namespace Paint.Tests
                 Assert.Empty(bar.Children);
                 Assert.All(frameTools, c => Assert.DoesNotContain(c, Editor.Mainbar));
             });
+
+            // Shown again along the bottom of the upright screen, the bar still has the canvas end above it.
+            TestApp.Run(() => Editor.Mainbar.OfType<GifPanelCommand>().Single().Execute(null));
+            TestApp.Run(() => Assert.Equal(66, content.Margin.Bottom));
         }
 
         [Fact]

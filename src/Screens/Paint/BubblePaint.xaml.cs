@@ -62,8 +62,7 @@ namespace PaintCraft.Screens.Paint
         {
             base.OnBindingContextChanged();
 
-            // With no context both bars are forced off. The dynamic bar callback then clears its
-            // toolbar, while the selection bar callback returns early.
+            // With no context both bars are forced off, and each callback clears its toolbar.
             if (BindingContext == null)
             {
                 SetValue(ShowDynamicBarProperty, false);
@@ -115,13 +114,16 @@ namespace PaintCraft.Screens.Paint
         /// Portrait puts the 60-unit toolbar along the bottom, so content gets 66 bottom margin (60
         /// plus the usual 6). Landscape puts it on the right with 66 right margin. Each branch runs
         /// only when the toolbar is not yet in that orientation, which avoids re-applying it on
-        /// every resize.
+        /// every resize; a hidden toolbar is in neither, so showing it again applies its margins.
+        /// Without the toolbar at the bottom, content keeps the advertisement's height below it.
         /// </summary>
         private void InvalidateDynamicBar()
         {
             if (!PartDynamicToolbar.IsVisible)
             {
-                PartContent.Margin = new Thickness(72, 72, 6, 6);
+                PartDynamicToolbar.HorizontalOptions = LayoutOptions.End;
+                PartDynamicToolbar.VerticalOptions = LayoutOptions.End;
+                PartContent.Margin = new Thickness(72, 72, 6, 6 + Math.Max(0, PartAdvertisementsContainer.HeightRequest));
                 PartAppbar.Margin = new Thickness(66, 0, 0, 0);
             }
             else if (Width < Height && PartDynamicToolbar.HorizontalOptions.Equals(LayoutOptions.FillAndExpand) == false)
@@ -141,14 +143,14 @@ namespace PaintCraft.Screens.Paint
                 PartDynamicToolbar.HeightRequest = -1;
                 PartDynamicToolbar.WidthRequest = 60;
 
-                PartContent.Margin = new Thickness(72, 72, 66, 6);
+                PartContent.Margin = new Thickness(72, 72, 66, 6 + Math.Max(0, PartAdvertisementsContainer.HeightRequest));
                 PartAppbar.Margin = new Thickness(66, 0, 60, 0);
             }
         }
 
         private void OnShowSelectionBarChanged(bool isVisible)
         {
-            if (BindingContext == null)
+            if (BindingContext == null && isVisible)
                 return;
 
             PaintViewModel viewModel = (PaintViewModel)BindingContext;

@@ -144,6 +144,7 @@ namespace PaintCraft.Screens.Paint
             set
             {
                 selectionBar = value;
+                OnPropertyChanged();
                 // ShowSelectionBar has a private setter, so assigning or clearing SelectionBar is
                 // the only outside way to show or hide the bar.
                 // The view swaps the bar only when ShowSelectionBar changes, so a shown bar is taken
