@@ -65,30 +65,30 @@ namespace PaintCraft.Controls.BitmapCanvas {
 			switch (type) {
 				case TouchActionType.Pressed:
 					var touchInfo = default(TouchManipulationInfo);
-					// A second finger joins the stroke and keeps its record. A first press that starts
-					// no record, as one outside the bitmap, leaves none, so its release does not return
-					// the previous stroke's record again.
+					// A first press clears the last stroke's record, so a press that starts none, as one
+					// outside the bitmap, does not return it again on release. A second finger joins the
+					// stroke and keeps its record.
 					if (this.handler.Touchs.Count == 0) {
 						this.manipulation = null;
-						switch (mode) {
-							case BitmapCanvasControlMode.Pen:
-							case BitmapCanvasControlMode.Eraser:
-								if (this.HitTest(location, out _)) {
-									// The eraser is a pen that writes white.
-									this.manipulation = new BitmapSetPixelCollectionModifiedHandlerArgs(mode == BitmapCanvasControlMode.Pen ? color : SKColors.White);
-								}
-								break;
-							case BitmapCanvasControlMode.Fill:
-								if (this.HitTest(location, out _)) {
-									this.manipulation = new BitmapSetPixelCollectionModifiedHandlerArgs(color);
-								}
-								break;
-							default:
-								// Move and the modes that draw nothing clear the record, so their release
-								// returns null.
-								this.manipulation = null;
-								break;
-						}
+					}
+					switch (mode) {
+						case BitmapCanvasControlMode.Pen:
+						case BitmapCanvasControlMode.Eraser:
+							if (this.manipulation == null && this.HitTest(location, out _)) {
+								// The eraser is a pen that writes white.
+								this.manipulation = new BitmapSetPixelCollectionModifiedHandlerArgs(mode == BitmapCanvasControlMode.Pen ? color : SKColors.White);
+							}
+							break;
+						case BitmapCanvasControlMode.Fill:
+							if (this.manipulation == null && this.HitTest(location, out _)) {
+								this.manipulation = new BitmapSetPixelCollectionModifiedHandlerArgs(color);
+							}
+							break;
+						default:
+							// Move and the modes that draw nothing clear the record, so their release
+							// returns null.
+							this.manipulation = null;
+							break;
 					}
 					touchInfo = new TouchManipulationInfo { PreviousPoint = location, NewPoint = location };
 					// Each press re-arms paint-on-release. A first finger reserves its pixel, so a
