@@ -11,7 +11,7 @@ namespace PaintCraft.Screens.Paint
     {
         public AnimationTranslationDialog()
         {
-            // Builds the view tree from the XAML; named elements stay null until this runs.
+            // Builds the view tree in code (the Layout piece); named elements stay null until this runs.
             InitializeComponent();
         }
     }
