@@ -27,8 +27,7 @@ namespace PaintCraft {
             }
 
             MainPage = new PaintPage ( Controller );
-            // MainPage was just set to a PaintPage, so this cast returns the page itself.
-            ServiceProvider.GetService<IPlatformService> ( ).RegisterBackButtonListener ( MainPage as PaintPage );
+            ServiceProvider.GetService<IPlatformService> ( ).RegisterBackButtonListener ( MainPage );
         }
 
         public PaintViewModel Controller { get; }

@@ -18,10 +18,10 @@ namespace PaintCraft
             BindableProperty.CreateAttached("IsPressed", typeof(bool), typeof(ClickEffect), false, BindingMode.OneWay);
 
         public static readonly BindableProperty CommandProperty =
-            BindableProperty.CreateAttached("Command", typeof(ICommand), typeof(ClickEffect), (object)null, BindingMode.OneWay);
+            BindableProperty.CreateAttached("Command", typeof(ICommand), typeof(ClickEffect), null, BindingMode.OneWay);
 
         public static readonly BindableProperty CommandParameterProperty =
-            BindableProperty.CreateAttached("CommandParameter", typeof(object), typeof(ClickEffect), (object)null, BindingMode.OneWay);
+            BindableProperty.CreateAttached("CommandParameter", typeof(object), typeof(ClickEffect), null, BindingMode.OneWay);
 
         public static void SetCommand(BindableObject bindable, object value) => bindable?.SetValue(CommandProperty, value);
 

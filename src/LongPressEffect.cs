@@ -18,29 +18,29 @@ namespace PaintCraft
         /// no long-press action.
         /// </summary>
         public static readonly BindableProperty LongPressCommandProperty =
-            BindableProperty.CreateAttached("LongPressCommand", typeof(ICommand), typeof(LongPressEffect), (object)null, BindingMode.OneWay);
+            BindableProperty.CreateAttached("LongPressCommand", typeof(ICommand), typeof(LongPressEffect), null, BindingMode.OneWay);
 
         public static readonly BindableProperty LongPressCommandParameterProperty =
-            BindableProperty.CreateAttached("LongPressCommandParameter", typeof(object), typeof(LongPressEffect), (object)null, BindingMode.OneWay);
+            BindableProperty.CreateAttached("LongPressCommandParameter", typeof(object), typeof(LongPressEffect), null, BindingMode.OneWay);
 
         /// <summary>
         /// Plain press command, kept separate from the long-press one so one view can handle both
         /// gestures.
         /// </summary>
         public static readonly BindableProperty PressCommandProperty =
-           BindableProperty.CreateAttached("PressCommand", typeof(ICommand), typeof(LongPressEffect), (object)null, BindingMode.OneWay);
+           BindableProperty.CreateAttached("PressCommand", typeof(ICommand), typeof(LongPressEffect), null, BindingMode.OneWay);
 
         public static readonly BindableProperty PressCommandParameterProperty =
-            BindableProperty.CreateAttached("PressCommandParameter", typeof(object), typeof(LongPressEffect), (object)null, BindingMode.OneWay);
+            BindableProperty.CreateAttached("PressCommandParameter", typeof(object), typeof(LongPressEffect), null, BindingMode.OneWay);
 
         /// <summary>
         /// Drag command and its parameter, also null by default.
         /// </summary>
         public static readonly BindableProperty DragCommandProperty =
-           BindableProperty.CreateAttached("DragCommand", typeof(ICommand), typeof(LongPressEffect), (object)null, BindingMode.OneWay);
+           BindableProperty.CreateAttached("DragCommand", typeof(ICommand), typeof(LongPressEffect), null, BindingMode.OneWay);
 
         public static readonly BindableProperty DragCommandParameterProperty =
-            BindableProperty.CreateAttached("DragCommandParameter", typeof(object), typeof(LongPressEffect), (object)null, BindingMode.OneWay);
+            BindableProperty.CreateAttached("DragCommandParameter", typeof(object), typeof(LongPressEffect), null, BindingMode.OneWay);
 
         /// <summary>
         /// All setters and getters below are null-tolerant: a null bindable makes a setter do

@@ -9,7 +9,7 @@ namespace PaintCraft
     public class TintImageEffect : RoutingEffect
     {
         public static readonly BindableProperty TintColorProperty =
-            BindableProperty.CreateAttached("TintColor", typeof(Color), typeof(TintImageEffect), (object)null, BindingMode.OneWay);
+            BindableProperty.CreateAttached("TintColor", typeof(Color), typeof(TintImageEffect), null, BindingMode.OneWay);
 
         public static void SetTintColor(BindableObject bindable, object value) => bindable?.SetValue(TintColorProperty, value);
 

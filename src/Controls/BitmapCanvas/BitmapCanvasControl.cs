@@ -210,7 +210,7 @@ namespace PaintCraft.Controls.BitmapCanvas
             // Create the size.
             Size newSize = new Size(width, height);
             // Is it the same size?.
-            if (((System.Drawing.Size)this.bitmap.GetSize()) == newSize)
+            if (this.bitmap.GetSize() == newSize)
             {
                 // Clean the selecion.
                 this.CleanSelection(true);

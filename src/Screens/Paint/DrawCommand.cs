@@ -19,7 +19,7 @@ namespace PaintCraft.Screens.Paint
         /// </summary>
         private SKBitmap bitmap;
 
-        public DrawCommand() : this((string)null)
+        public DrawCommand() : this(null)
         {
         }
 
@@ -59,7 +59,7 @@ namespace PaintCraft.Screens.Paint
             var blocksOptions = craft.All<BlockEntry>().Where(be => be.IsBlockColor);
             // i tracks x, and j counts rows from the bottom, so image row Height-1 becomes j=0 and
             // the picture is not upside down; e.g. height 4 maps row 3 to j=0 and row 0 to j=3.
-            for (int w = (int)0; w < bitmap.Width; w++)
+            for (int w = 0; w < bitmap.Width; w++)
             {
                 j = 0;
                 for (int h = bitmap.Height - 1; h >= 0; h--)

@@ -70,7 +70,7 @@ namespace PaintCraft.Screens.Paint.Documents
 
                 if (cmd != null)
                 {
-                    cmd.Image = this.color.ToHex().ToString();
+                    cmd.Image = this.color.ToHex();
                 }
 
                 // Picking a colour only makes sense for drawing, so any tool other than Pen or
@@ -129,7 +129,7 @@ namespace PaintCraft.Screens.Paint.Documents
             this.Editor.Toolbar.Add(new ToolCommand(PaintTool.Eraser, () => this.ChangeTool(PaintTool.Eraser)) { Image = "gomet.png", AccesibilityMessage = Accesibility.Eraiser });
             this.Editor.Toolbar.Add(new ToolCommand(PaintTool.Fill, () => this.ChangeTool(PaintTool.Fill)) { Image = "cubetberdet.png", AccesibilityMessage = Accesibility.Fill });
             this.Editor.Toolbar.Add(new ToolCommand(PaintTool.Pipet, () => this.ChangeTool(PaintTool.Pipet)) { Image = "pipet.png", AccesibilityMessage = Accesibility.Pick });
-            this.Editor.Toolbar.Add(new ToolCommand(PaintTool.SelectColor, () => this.SelectColor()) { Image = this.SelectedColor.ToHex().ToString(), IsToogleActive = false, AccesibilityMessage = Accesibility.Color });
+            this.Editor.Toolbar.Add(new ToolCommand(PaintTool.SelectColor, () => this.SelectColor()) { Image = this.SelectedColor.ToHex(), IsToogleActive = false, AccesibilityMessage = Accesibility.Color });
 
             this.ChangeTool(PaintTool.Pen);
         }

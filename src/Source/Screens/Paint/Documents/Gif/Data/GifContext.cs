@@ -282,7 +282,7 @@ namespace PaintCraft.Source.Screens.Paint.Documents.Gif.Data
             }
             var fileService = ServiceProvider.GetService<IFileService>();
             // Files live under Worlds/<UniqueId>/<key>, so UniqueId must be set before any save.
-            var fullName = fileService.GetFullName(Path.Combine("Worlds", UniqueId.ToString()), key);
+            var fullName = fileService.GetFullName(Path.Combine("Worlds", UniqueId), key);
             var task = fileService.Save(fullName, data.ToMinecraft64());
             task.Wait();
             feedback?.Invoke();
@@ -302,7 +302,7 @@ namespace PaintCraft.Source.Screens.Paint.Documents.Gif.Data
             return items;
         }
 
-        public string AbsoluteFullName(string id) => ServiceProvider.GetService<IFileService>().GetFullName(Path.Combine("Worlds", UniqueId.ToString()), id);
+        public string AbsoluteFullName(string id) => ServiceProvider.GetService<IFileService>().GetFullName(Path.Combine("Worlds", UniqueId), id);
 
         public bool ExistGif(string gifId, out string fileName)
         {
@@ -325,7 +325,7 @@ namespace PaintCraft.Source.Screens.Paint.Documents.Gif.Data
         public static async Task<GifContext> GetOrCreate(string id)
         {
             var fileService = ServiceProvider.GetService<IFileService>();
-            var fullName = fileService.GetFullName(Path.Combine("Worlds", id.ToString()), Id);
+            var fullName = fileService.GetFullName(Path.Combine("Worlds", id), Id);
             if (fileService.Exist(fullName))
             {
                 return (await fileService.Read(fullName)).ToMinecraf64Object<GifContext>();
@@ -333,7 +333,7 @@ namespace PaintCraft.Source.Screens.Paint.Documents.Gif.Data
             else
             {
                 var context = New();
-                context.UniqueId = id.ToString();
+                context.UniqueId = id;
                 return context;
             }
         }
