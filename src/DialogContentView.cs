@@ -27,7 +27,6 @@ namespace PaintCraft {
         }
 
         public void SetContent ( DialogViewModel dialog ) {
-            var container = ( Grid ) Parent;
             Children.Clear ( );
             Children.Add ( dialog.View );
             // The content is hidden now and made visible on a later main-thread dispatch, after it

@@ -41,9 +41,7 @@ namespace PaintCraft.Services
             Guid id = Guid.Parse(cmd.header.requestId);
             currentCommands.TryAdd(id, cb);
 
-            string content = cmd.ToJson();
-            
-            socket.Send(content);
+            socket.Send(cmd.ToJson());
         }
 
         private void Initialize()
@@ -107,8 +105,7 @@ namespace PaintCraft.Services
         /// </summary>
         private void OnCommandResponse(string message)
         {
-            JObject raw = JObject.Parse(message);
-            subscribe content = raw.ToObject<subscribe>();
+            subscribe content = JObject.Parse(message).ToObject<subscribe>();
 
             Guid id = Guid.Parse(content.header.requestId);
 
@@ -124,8 +121,7 @@ namespace PaintCraft.Services
         /// </summary>
         private string MessageType(string message)
         {
-            JObject raw = JObject.Parse(message);
-            subscribe content = raw.ToObject<subscribe>();
+            subscribe content = JObject.Parse(message).ToObject<subscribe>();
 
             switch (content.header.messagePurpose)
             {

@@ -431,23 +431,19 @@ namespace PaintCraft.Controls.BitmapCanvas {
 
 				var points = new List<Point>();
 				if (p.X > 0 && bitmap.GetPixel(p.X - 1, p.Y) == origin) {
-					var pp = new Point(p.X - 1, p.Y);
-					points.Add(pp);
+					points.Add(new Point(p.X - 1, p.Y));
 				}
 
 				if (p.X < size.Width - 1 && bitmap.GetPixel(p.X + 1, p.Y) == origin) {
-					var pp = new Point(p.X + 1, p.Y);
-					points.Add(pp);
+					points.Add(new Point(p.X + 1, p.Y));
 				}
 
 				if (p.Y > 0 && bitmap.GetPixel(p.X, p.Y - 1) == origin) {
-					var pp = new Point(p.X, p.Y - 1);
-					points.Add(pp);
+					points.Add(new Point(p.X, p.Y - 1));
 				}
 
 				if (p.Y < size.Height - 1 && bitmap.GetPixel(p.X, p.Y + 1) == origin) {
-					var pp = new Point(p.X, p.Y + 1);
-					points.Add(pp);
+					points.Add(new Point(p.X, p.Y + 1));
 				}
 
 				foreach (var pp in points) {

@@ -229,13 +229,12 @@ namespace PaintCraft.Screens.Paint
                                 Resource = open.SelectedFile;
                             else
                             {
-                                var resource = open;
                                 // Picking the first sprite names the animation after the file and
                                 // creates one empty step, selected so the toolbar has a target.
                                 if (string.IsNullOrEmpty(Name))
                                 {
-                                    Resource = resource.SelectedFile;
-                                    Name = Path.GetFileNameWithoutExtension(resource.SelectedFile.FileName);
+                                    Resource = open.SelectedFile;
+                                    Name = Path.GetFileNameWithoutExtension(open.SelectedFile.FileName);
 
                                     part = new AnimationResourceViewModel
                                     {

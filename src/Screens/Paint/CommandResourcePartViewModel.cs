@@ -54,10 +54,7 @@ namespace PaintCraft.Screens.Paint
         /// </summary>
         public string GenerateCommand(Position position)
         {
-            var svc = command;
-            svc = svc.Replace("{Pos}", position.ToCraftFormat());
-
-            return '/' + svc;
+            return '/' + command.Replace("{Pos}", position.ToCraftFormat());
         }
 
         public override XElement ToXml()

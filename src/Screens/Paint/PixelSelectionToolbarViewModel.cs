@@ -21,8 +21,7 @@ namespace PaintCraft.Screens.Paint
 
             // The selected document can add its own commands after the built-in ones; when no
             // document is selected, only the built-in commands are shown.
-            var service = owner.SelectedDocument;
-            service?.OnInitializePixelSelectionToolbar(this);
+            owner.SelectedDocument?.OnInitializePixelSelectionToolbar(this);
 
             View = new PixelSelectionToolbarView { BindingContext = this };
         }

@@ -86,7 +86,6 @@ namespace PaintCraft.Screens.Paint.Documents
 
         public override void OnInitilizeMinimizedToolbar()
         {
-            var isConnected = Editor.IsConnected;
         }
 
         public override void OnInitilizeDocumentbar()
@@ -584,11 +583,9 @@ namespace PaintCraft.Screens.Paint.Documents
             if (Reset && !resetDone)
             {
                 var boundaries = GetArea(position, orientation);
-                var origin = boundaries.origin;
-                var target = boundaries.target;
 
                 ServiceProvider.GetService<ICraftService>()
-                    .Execute(new Fill(origin, target), r => OnReset(position, orientation));
+                    .Execute(new Fill(boundaries.origin, boundaries.target), r => OnReset(position, orientation));
             }
             else
             {

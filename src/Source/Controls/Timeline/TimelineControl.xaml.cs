@@ -263,11 +263,10 @@ namespace PaintCraft.Source.Controls.Timeline
                     {
                         //Creating Parts
                         var left = part.Time * 4 * timeSpace / 1000;//Start
-                        var width2 = part.NormalizedDuration;
                         var c = new Button
                         {
                             Margin = new Thickness(left, 0, 0, 0),
-                            WidthRequest = width2 * timeSpace,
+                            WidthRequest = part.NormalizedDuration * timeSpace,
                             BackgroundColor = Color.FromHex(part.Color),
                             BindingContext = new TimeLineGroup(item, part),
                             Style = Resources[@"TimeLinePartButton"] as Style

@@ -13,8 +13,7 @@ namespace PaintCraft.Services.Craft.Paint.ConsoleCommands
     {
         public override void Execute()
         {
-            var render = new GifRender();
-            render.Execute(DisplayGifList);
+            new GifRender().Execute(DisplayGifList);
         }
 
         private void DisplayGifList(GifRender render, GifContext context)
