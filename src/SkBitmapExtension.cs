@@ -24,7 +24,7 @@ namespace PaintCraft
             int x = 0;
             int z = 0;
 
-            IEnumerable<BlockEntry> bcs = ServiceProvider.GetService<ICraftService>().All<BlockEntry>().Where(be => be.IsBlockColor);
+            IEnumerable<BlockEntry> blockColors = ServiceProvider.GetService<ICraftService>().All<BlockEntry>().Where(be => be.IsBlockColor);
             List<Block> blocks = new List<Block>();
 
             for (int i = 0; i < b.Width; i++)
@@ -33,15 +33,15 @@ namespace PaintCraft
 
                 // Rows are read bottom-up so the image's bottom row becomes z = 0. With Height 10,
                 // pixel row 9 gives z 0 and row 0 gives z 9.
-                for (int j2 = b.Height - 1; j2 >= 0; j2--)
+                for (int j = b.Height - 1; j >= 0; j--)
                 {
-                    SKColor cor = b.GetPixel(i, j2);
+                    SKColor color = b.GetPixel(i, j);
 
-                    if (cor != SKColors.White || emptyBlock != null)
+                    if (color != SKColors.White || emptyBlock != null)
                     {
                         // The color is matched against ColorMap by the color's string form,
                         // ignoring case. The first matching entry wins.
-                        BlockEntry blockEntry = cor != SKColors.White ? bcs.FirstOrDefault(bc => bc.ColorMap.ToUpper() == cor.ToString().ToUpper()) : bcs.FirstOrDefault(bc => bc.Name == emptyBlock);
+                        BlockEntry blockEntry = color != SKColors.White ? blockColors.FirstOrDefault(bc => bc.ColorMap.ToUpper() == color.ToString().ToUpper()) : blockColors.FirstOrDefault(bc => bc.Name == emptyBlock);
 
                         if (blockEntry != null)
                         {
@@ -74,20 +74,19 @@ namespace PaintCraft
 
             XElement blocks = new XElement("Blocks");
 
-            // Here y walks columns and x walks rows. The X attribute therefore holds the column,
-            // which matches how ToSKBitmap reads it.
-            for (int y = 0; y < sender.Width; y++)
+            // The X attribute holds the column, which matches how ToSKBitmap reads it.
+            for (int x = 0; x < sender.Width; x++)
             {
-                for (int x = 0; x < sender.Height; x++)
+                for (int y = 0; y < sender.Height; y++)
                 {
-                    SKColor pixelColor = sender.GetPixel(y, x);
+                    SKColor pixelColor = sender.GetPixel(x, y);
 
                     if (pixelColor != SKColors.White)
                     {
                         XElement e = new XElement("Block");
 
-                        e.Add(new XAttribute("X", y));
-                        e.Add(new XAttribute("Y", x));
+                        e.Add(new XAttribute("X", x));
+                        e.Add(new XAttribute("Y", y));
                         e.Add(new XAttribute("Color", pixelColor.ToString()));
 
                         blocks.Add(e);

@@ -150,11 +150,11 @@ namespace PaintCraft.Controls.BitmapCanvas
                 case CloneSelectionRequest clone:
                     this.CloneSelection(clone.Active);
                     break;
-                case TransformSelectionRequest rotate:
-                    this.TransformSelection(rotate.Transform);
+                case TransformSelectionRequest transform:
+                    this.TransformSelection(transform.Transform);
                     break;
-                case SetBitmapRequest location:
-                    this.SetBitmap(location.Bitmap, false);
+                case SetBitmapRequest setBitmap:
+                    this.SetBitmap(setBitmap.Bitmap, false);
                     break;
                 default:
                     break;

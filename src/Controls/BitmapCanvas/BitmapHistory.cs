@@ -40,13 +40,12 @@ namespace PaintCraft.Controls.BitmapCanvas
             }
             else if (current != history.Last())
             {
-                // This local shadows the field; the field is reached through this.current.
-                var current = history.IndexOf(this.current);
+                var currentIndex = history.IndexOf(this.current);
                 var toRemove = new List<BitmapModifiedHandlerArgs>();
 
                 // Everything after current is a redo step; e.g. current at index 3 of 7 removes
                 // indexes 4 to 6.
-                for (var i = current + 1; i < history.Count; i++)
+                for (var i = currentIndex + 1; i < history.Count; i++)
                 {
                     toRemove.Add(history[i]);
                 }

@@ -112,13 +112,13 @@ namespace PaintCraft.Controls.BitmapCanvas {
 
 		public Rectangle GetCoerceSelection() {
 			var r = this.GetNormalizedTranslationSelection();
-			var aminX = r.X;
-			var aminY = r.Y;
+			var x = r.X;
+			var y = r.Y;
 			// Only the right and bottom edges are clipped, e.g. X=14, Width=5 on a 16-wide bitmap
 			// gives Width=2. A negative X or Y is kept for GetActiveSelection.
-			var amaxX = r.X + r.Width > bitmapSize.Width ? bitmapSize.Width - r.X : r.Width;
-			var amaxY = r.Y + r.Height > bitmapSize.Height ? bitmapSize.Height - r.Y : r.Height;
-			return new Rectangle(aminX, aminY, amaxX, amaxY);
+			var width = r.X + r.Width > bitmapSize.Width ? bitmapSize.Width - r.X : r.Width;
+			var height = r.Y + r.Height > bitmapSize.Height ? bitmapSize.Height - r.Y : r.Height;
+			return new Rectangle(x, y, width, height);
 		}
 
 		public (Rectangle coerceRect, Rectangle activeRect) GetActiveSelection() {
@@ -135,19 +135,19 @@ namespace PaintCraft.Controls.BitmapCanvas {
 
 		public Rectangle GetSourceCrop() {
 			var r = this.GetNormalizedTranslationSelection();
-			var aminX = r.X;
-			var aminY = r.Y;
-			var amaxX = r.X + r.Width > bitmapSize.Width ? bitmapSize.Width - r.X : r.Width;
-			var amaxY = r.Y + r.Height > bitmapSize.Height ? bitmapSize.Height - r.Y : r.Height;
-			return new Rectangle(aminX, aminY, amaxX, amaxY);
+			var x = r.X;
+			var y = r.Y;
+			var width = r.X + r.Width > bitmapSize.Width ? bitmapSize.Width - r.X : r.Width;
+			var height = r.Y + r.Height > bitmapSize.Height ? bitmapSize.Height - r.Y : r.Height;
+			return new Rectangle(x, y, width, height);
 		}
 		public Rectangle GetDestinationCrop() {
 			var r = this.GetNormalizedTranslationSelection();
-			var aminX = r.X;
-			var aminY = r.Y;
-			var amaxX = r.X + r.Width > bitmapSize.Width ? bitmapSize.Width - r.X : r.Width;
-			var amaxY = r.Y + r.Height > bitmapSize.Height ? bitmapSize.Height - r.Y : r.Height;
-			return new Rectangle(aminX, aminY, amaxX, amaxY);
+			var x = r.X;
+			var y = r.Y;
+			var width = r.X + r.Width > bitmapSize.Width ? bitmapSize.Width - r.X : r.Width;
+			var height = r.Y + r.Height > bitmapSize.Height ? bitmapSize.Height - r.Y : r.Height;
+			return new Rectangle(x, y, width, height);
 		}
 
 		/// <summary>

@@ -197,8 +197,8 @@ namespace PaintCraft.Controls.BitmapCanvas {
 						}
 
 						if (type != TouchActionType.Released || !this.handler.PaintOnRelease) {
-							if (this.HitTest(previousPoint, out var previousPoint2) && previousPoint2 == location2) {
-								this.handler.ReservedPoint = previousPoint2;
+							if (this.HitTest(previousPoint, out var previousLocation) && previousLocation == location2) {
+								this.handler.ReservedPoint = previousLocation;
 								break;
 							}
 						}
@@ -368,14 +368,14 @@ namespace PaintCraft.Controls.BitmapCanvas {
 		/// </summary>
 		public Dictionary<Point, BitmapSetPixelCollectionModifiedHandlerArgs.ReplaceColor> DrawBitmap(SKBitmap b, Rectangle area, Point destination) {
 			var modified = new Dictionary<Point, BitmapSetPixelCollectionModifiedHandlerArgs.ReplaceColor>();
-			var minX = 0;
-			var minY = 0;
+			var offsetX = 0;
+			var offsetY = 0;
 			for (int y = 0; y < area.Height; y++) {
 				for (int x = 0; x < area.Width; x++) {
 
 					var color = b.GetPixel(x + area.X, y + area.Y);
-					var px = destination.X + minX;
-					var py = destination.Y + minY;
+					var px = destination.X + offsetX;
+					var py = destination.Y + offsetY;
 					if (px < bitmap.Width && py < bitmap.Height) {
 						var oldColor = bitmap.GetPixel(px, py);
 						var newColor = color == SKColors.Empty ? oldColor : color;
@@ -389,10 +389,10 @@ namespace PaintCraft.Controls.BitmapCanvas {
 						});
 					}
 
-					minX++;
+					offsetX++;
 				}
-				minY++;
-				minX = 0;
+				offsetY++;
+				offsetX = 0;
 			}
 
 			return modified;
@@ -403,7 +403,7 @@ namespace PaintCraft.Controls.BitmapCanvas {
 		}
 
 		private void OnFill(Point p, SKColor oldColor, SKColor selectedColor, BitmapSetPixelCollectionModifiedHandlerArgs args) {
-			RecursiveFill(oldColor, selectedColor, this.GetSize(), p, args);
+			FloodFill(oldColor, selectedColor, this.GetSize(), p, args);
 		}
 
 		/// <summary>
@@ -411,7 +411,7 @@ namespace PaintCraft.Controls.BitmapCanvas {
 		/// they match origin, and a neighbour already painted by an earlier branch is stopped by the
 		/// target check. If the start pixel already equals target, nothing is written.
 		/// </summary>
-		private bool RecursiveFill(SKColor origin, SKColor target, System.Drawing.Size size, Point p, BitmapSetPixelCollectionModifiedHandlerArgs args) {
+		private bool FloodFill(SKColor origin, SKColor target, System.Drawing.Size size, Point p, BitmapSetPixelCollectionModifiedHandlerArgs args) {
 			var c = bitmap.GetPixel(p.X, p.Y);
 			if (c == target) {
 				return false;
