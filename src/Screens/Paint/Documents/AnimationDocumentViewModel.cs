@@ -240,13 +240,13 @@ namespace PaintCraft.Screens.Paint.Documents
             // Reverses GenerateFileContent: UTF-16 text to Base64 bytes, then those bytes back to
             // UTF-16 XML.
             var bytes = Convert.FromBase64String(Encoding.Unicode.GetString(content));
-            var xElements = XDocument.Parse(Encoding.Unicode.GetString(bytes)).Root;
-            var xRuntimePosition = xElements.Attribute(nameof(RuntimePosition));
+            var xRoot = XDocument.Parse(Encoding.Unicode.GetString(bytes)).Root;
+            var xRuntimePosition = xRoot.Attribute(nameof(RuntimePosition));
 
             // Files without the attribute load with the origin as runtime position.
             RuntimePosition = xRuntimePosition == null ? new Position(0, 0, 0) : Position.Parse(xRuntimePosition.Value);
 
-            foreach (var part in xElements.Elements())
+            foreach (var part in xRoot.Elements())
             {
                 ResourceViewModel resourcePart = null;
                 // An element with any other name leaves resourcePart null and it is still passed

@@ -215,13 +215,13 @@ namespace PaintCraft.Screens.Paint.Documents
 
             Handler.MaxProgress = maxFrames;
             Handler.Play = true;
-            int ifr = 0;
+            int frameIndex = 0;
             var timerAnimation = new System.Timers.Timer(300);
             timerAnimation.Elapsed += (c, v) =>
             {
                 // Stops after the last step or on cancel. Completion is still reported when
                 // playback is cancelled.
-                if (Handler.Cancel || ifr > maxFrames - 1)
+                if (Handler.Cancel || frameIndex > maxFrames - 1)
                 {
                     timerAnimation.Stop();
                     timerAnimation.Dispose();
@@ -236,8 +236,8 @@ namespace PaintCraft.Screens.Paint.Documents
                     return;
                 }
 
-                Handler.Message = string.Format(Strings.PlayingSprite, ifr, maxFrames);
-                foreach (var item in allFrames[ifr])
+                Handler.Message = string.Format(Strings.PlayingSprite, frameIndex, maxFrames);
+                foreach (var item in allFrames[frameIndex])
                 {
                     CraftService.Execute(item, null);
                 }
@@ -246,9 +246,9 @@ namespace PaintCraft.Screens.Paint.Documents
                 // Cancel check.
                 if (Handler.Cancel)
                 {
-                    ifr = int.MaxValue;
+                    frameIndex = int.MaxValue;
                 }
-                ifr++;
+                frameIndex++;
                 Handler.Progress++;
             };
             timerAnimation.Enabled = true;

@@ -31,19 +31,19 @@ namespace PaintCraft.Source.Screens.Paint.Documents.Animation
             {
                 if (item.Contains("-"))
                 {
-                    var i = item.Split('-');
+                    var range = item.Split('-');
                     // Exactly one dash is allowed, so negative numbers in ranges are rejected.
-                    if (i.Count() == 2)
+                    if (range.Count() == 2)
                     {
-                        if (int.TryParse(i[0].Trim(), out int result))
+                        if (int.TryParse(range[0].Trim(), out int start))
                         {
                             // The end must be strictly greater than the start. "3-3" or "5-2"
                             // makes the whole line invalid.
-                            if (int.TryParse(i[1].Trim(), out int result1) && result1 > result)
+                            if (int.TryParse(range[1].Trim(), out int end) && end > start)
                             {
-                                for (int j = 0; j <= result1 - result; j++)
+                                for (int j = 0; j <= end - start; j++)
                                 {
-                                    frames.Add(result + j);
+                                    frames.Add(start + j);
                                 }
                             }
                             else

@@ -60,32 +60,32 @@ namespace PaintCraft.Source.Screens.Paint.Documents.Animation.Controls
                 {
                     // The start frame is the time divided by 250 ms. For example, Time 1000 gives
                     // frame 4, and each following image takes the next index.
-                    var f = part.Time / 250;
+                    var index = part.Time / 250;
                     foreach (var item in part.Transform().TransformedParts)
                     {
-                        var frame = AnimationResourceViewModel.GetFrames(frames, item.Animation);
-                        if (frame != null)
+                        var itemFrames = AnimationResourceViewModel.GetFrames(frames, item.Animation);
+                        if (itemFrames != null)
                         {
                             var pos = origin.Clone().Offset(item.Position.OffsetX, item.Position.OffsetY, item.Position.OffsetZ);
-                            foreach (var i in frame)
+                            foreach (var frameItem in itemFrames)
                             {
-                                MaxIndex = Math.Max(MaxIndex, f);
+                                MaxIndex = Math.Max(MaxIndex, index);
                                 MinX = Math.Min(MinX, pos.NormalizedX);
                                 MinY = Math.Min(MinY, pos.NormalizedY);
                                 // The bounds extend by the bitmap size, so Width and Height cover
                                 // whole images.
-                                MaxX = Math.Max(MaxX, pos.NormalizedX + i.Image.Bitmap.Width);
-                                MaxY = Math.Max(MaxY, pos.NormalizedY + i.Image.Bitmap.Height);
+                                MaxX = Math.Max(MaxX, pos.NormalizedX + frameItem.Image.Bitmap.Width);
+                                MaxY = Math.Max(MaxY, pos.NormalizedY + frameItem.Image.Bitmap.Height);
                                 StoryItem storyItem = new StoryItem()
                                 {
                                     Display = r.DisplayName + " [" + pos.ToCraftFormat() + "]",
-                                    Bitmap = i.Image.Bitmap,
+                                    Bitmap = frameItem.Image.Bitmap,
                                     Position = pos,
-                                    Index = f,
+                                    Index = index,
                                     Type = nameof(AnimationResourceViewModel),
                                 };
                                 items.Add(storyItem);
-                                f++;
+                                index++;
                             }
                         }
                     }
