@@ -257,28 +257,28 @@ namespace PaintCraft.Screens.Paint
         private void HideControl()
         {
             PartControl.IsVisible = false;
-            PartControlRow.Width = 0;
+            PartControlColumn.Width = 0;
             InvalidateExtendedCommands();
         }
 
         private void HidePreview()
         {
             PartPreview.IsVisible = false;
-            PartPreviewRow.Width = 0;
+            PartPreviewColumn.Width = 0;
             InvalidateExtendedCommands();
         }
 
         private void ShowControl()
         {
             PartControl.IsVisible = true;
-            PartControlRow.Width = GridLength.Star;
+            PartControlColumn.Width = GridLength.Star;
             InvalidateExtendedCommands();
         }
 
         private void ShowPreview()
         {
             PartPreview.IsVisible = true;
-            PartPreviewRow.Width = GridLength.Star;
+            PartPreviewColumn.Width = GridLength.Star;
             InvalidateExtendedCommands();
         }
 

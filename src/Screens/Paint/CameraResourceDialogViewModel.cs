@@ -51,26 +51,26 @@ namespace PaintCraft.Screens.Paint
 
         protected override CommandResourcePartDialogViewModel GenerateNewPartDialog(bool clone)
         {
-            var pp = new CameraResourcePartDialogViewModel();
+            var newPart = new CameraResourcePartDialogViewModel();
             if (ActivePart is CameraResourcePartDialogViewModel d)
             {
                 // The new keyframe starts when the active one ends. Duration is in seconds and
                 // Time is in milliseconds. For example, Time 1000 with a 2 s animation gives 3000.
                 // With no animation the gap is a fixed 250 ms, so 1000 gives 1250.
-                pp.Time = d.Time + (d.HasAnimation ? d.Duration * 1000 : 250);
+                newPart.Time = d.Time + (d.HasAnimation ? d.Duration * 1000 : 250);
                 if (clone)
                 {
                     // Only a clone copies the camera values. Otherwise the new part keeps its
                     // defaults.
-                    pp.Command = d.Command;
-                    pp.Position = d.Position;
-                    pp.Rotation = d.Rotation;
-                    pp.Duration = d.Duration;
-                    pp.Ease = d.Ease;
-                    pp.EaseMode = d.EaseMode;
+                    newPart.Command = d.Command;
+                    newPart.Position = d.Position;
+                    newPart.Rotation = d.Rotation;
+                    newPart.Duration = d.Duration;
+                    newPart.Ease = d.Ease;
+                    newPart.EaseMode = d.EaseMode;
                 }
             }
-            return pp;
+            return newPart;
         }
 
         protected override CommandResourcePartDialogViewModel GeneratePartDialog(CommandResourcePartViewModel p)

@@ -136,13 +136,13 @@ namespace PaintCraft.Screens.Paint
         /// </summary>
         public override CommandResourcePartViewModel GetPart()
         {
-            var i = base.GetPart();
+            var result = base.GetPart();
             Part.Position = Position;
             Part.Rotation = Rotation;
             Part.DurationValue = Duration;
             Part.Ease = Ease;
             Part.EaseMode = EaseMode;
-            return i;
+            return result;
         }
     }
 }

@@ -33,9 +33,9 @@ namespace PaintCraft.Screens.Paint
                     this.Editor.SelectedDialog = imageSettings;
                     break;
                 case var doc when doc is GifDocumentViewModel:
-                    var verboseSettings = new GifCraftDialogViewModel(this.Editor);
-                    verboseSettings.OnCloseFeedback = OnCloseDialog;
-                    this.Editor.SelectedDialog = verboseSettings;
+                    var gifSettings = new GifCraftDialogViewModel(this.Editor);
+                    gifSettings.OnCloseFeedback = OnCloseDialog;
+                    this.Editor.SelectedDialog = gifSettings;
                     break;
             }
         }

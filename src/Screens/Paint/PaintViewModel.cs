@@ -239,9 +239,9 @@ namespace PaintCraft.Screens.Paint
             {
                 // Only a confirmed open dialog loads a file; the document is notified after that,
                 // so after a load it is the new document that receives the callback.
-                if(dialog is OpenDialogViewModel serverDialog)
+                if(dialog is OpenDialogViewModel openDialog)
                 {
-                    Load(serverDialog.SelectedFile.FileName);
+                    Load(openDialog.SelectedFile.FileName);
                 }
             }
 

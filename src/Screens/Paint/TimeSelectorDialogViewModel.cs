@@ -89,9 +89,9 @@ namespace PaintCraft.Screens.Paint
             return (int)new TimeSpan(0, 0, minute, second, milisecond).TotalMilliseconds;
         }
 
-        void OnStepUp(string sender)
+        void OnStepUp(string unit)
         {
-            switch (sender)
+            switch (unit)
             {
                 case nameof(Minute): 
                     // Both the field and the property are set here, so the value wraps from 59 to
@@ -110,9 +110,9 @@ namespace PaintCraft.Screens.Paint
             }
         }
 
-        void OnStepDown(string sender)
+        void OnStepDown(string unit)
         {
-            switch (sender)
+            switch (unit)
             {
                 case nameof(Minute):
                     Minute = minute > 0 ? --minute : 59;

@@ -29,9 +29,9 @@ namespace PaintCraft.Screens.Paint.Controls
             {
                 this.LinkPaintDocumentViewModel(child, vm);
             }
-            else if (this.BindingContext is AnimationDocumentViewModel ams)
+            else if (this.BindingContext is AnimationDocumentViewModel animationDocument)
             {
-                this.LinkAnimationDocumentViewModel(child, ams);
+                this.LinkAnimationDocumentViewModel(child, animationDocument);
             }
 
             base.OnChildAdded(child);
