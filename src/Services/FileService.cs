@@ -90,13 +90,13 @@ namespace PaintCraft.Services {
         public string Clone(string fileName) {
             string name = Path.GetFileNameWithoutExtension(fileName);
             string extension = Path.GetExtension(fileName);
-            bool success = true;
+            bool searching = true;
             int i = 1;
             string newFilePath = null;
-            while(success) {
+            while(searching) {
                 newFilePath = Path.Combine(Path.GetDirectoryName(fileName), $"{name}_{i}{extension}");
                 if(File.Exists(newFilePath) == false) {
-                    success = false;
+                    searching = false;
                 } else {
                     i++;
                 }

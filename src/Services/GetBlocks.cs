@@ -8,37 +8,37 @@ namespace PaintCraft.Services {
     /// insertion order.
     /// </summary>
     public class GetBlocks : CraftQueryGeneric<TestForBlockResult> {
-        private Dictionary<Position, BlockEntry> commands = new Dictionary<Position, BlockEntry>();
+        private Dictionary<Position, BlockEntry> blocks = new Dictionary<Position, BlockEntry>();
         private int index;
 
         public override object Query() {
             this.index = 0;
-            return commands.Select(c => new Block { Position = c.Key, BlockEntryId = c.Value }).ToList();
+            return blocks.Select(c => new Block { Position = c.Key, BlockEntryId = c.Value }).ToList();
         }
 
         public void AddPosition(Position p) {
             // Adding the same Position instance twice throws.
-            commands.Add(p, null);
+            blocks.Add(p, null);
         }
 
         protected override bool OnResult(TestForBlockResult result) {
             if(result.Block != null) {
                 // A failed match against tnt names the actual block. A null block means it was tnt
                 // or could not be parsed, so tnt_0 is stored.
-                commands[commands.Keys.ToList()[index]] = result.Block;
+                blocks[blocks.Keys.ToList()[index]] = result.Block;
             } else {
-                commands[commands.Keys.ToList()[index]] = Service.Get<BlockEntry>("tnt_0");
+                blocks[blocks.Keys.ToList()[index]] = Service.Get<BlockEntry>("tnt_0");
             }
             // Moves to the next key. Completion comes when every position has an answer.
             index++;
 
-            if(index == commands.Count) return true;
+            if(index == blocks.Count) return true;
             return false;
         }
 
         public override string ToCraftFormat() {
             // Tests for tnt so the failure message reveals the real block.
-            return $"/testforblock {commands.Keys.ToList()[index].ToCraftFormat()} tnt 0";
+            return $"/testforblock {blocks.Keys.ToList()[index].ToCraftFormat()} tnt 0";
         }
     }
 }

@@ -75,9 +75,9 @@ namespace PaintCraft.Services {
         public static Position Parse(string value) {
             var position = new Position();
             var values = value.Split(' ');
-            ie(values.Length >= 1 ? values[0] : null, out int x, out int ox);
-            ie(values.Length > 1 ? values[1] : null, out int y, out int oy);
-            ie(values.Length > 2 ? values[2] : null, out int z, out int oz);
+            ParseCoordinate(values.Length >= 1 ? values[0] : null, out int x, out int ox);
+            ParseCoordinate(values.Length > 1 ? values[1] : null, out int y, out int oy);
+            ParseCoordinate(values.Length > 2 ? values[2] : null, out int z, out int oz);
             position.X = x;
             position.Y = y;
             position.Z = z;
@@ -127,20 +127,20 @@ namespace PaintCraft.Services {
         /// "~" gives (MinValue, 0), "~-4" gives (MinValue, -4), "7" gives (7, 0), and a lone "-"
         /// gives (0, 0). Other text makes int.Parse throw.
         /// </summary>
-        internal static void ie(string v, out int p, out int o) {
-            if(string.IsNullOrEmpty(v)) {
-                p = 0;
-                o = 0;
+        internal static void ParseCoordinate(string text, out int coordinate, out int offset) {
+            if(string.IsNullOrEmpty(text)) {
+                coordinate = 0;
+                offset = 0;
                 return;
             }
-            if(v.Contains("~") == false) {
-                p = (v == "-") ? 0 : int.Parse(v);
-                o = 0;
+            if(text.Contains("~") == false) {
+                coordinate = (text == "-") ? 0 : int.Parse(text);
+                offset = 0;
                 return;
             } else {
-                p = int.MinValue;
-                v = v.Replace("~", string.Empty);
-                o = (string.IsNullOrEmpty(v) || v == "-") ? 0 : int.Parse(v);
+                coordinate = int.MinValue;
+                text = text.Replace("~", string.Empty);
+                offset = (string.IsNullOrEmpty(text) || text == "-") ? 0 : int.Parse(text);
             }
         }
     }

@@ -82,7 +82,7 @@ namespace PaintCraft.Services.Craft.Paint.ConsoleCommands
             }
         }
 
-        private void OnCommandExecuted(string command)
+        private void OnCommandExecuted(string result)
         {
             ExecuteNext();
         }

@@ -10,11 +10,11 @@ namespace PaintCraft.Services.Craft.Paint.ConsoleCommands
     public class ListCommand : ConsoleCommand
     {
         private readonly string listExtension;
-        private readonly Match regex;
+        private readonly Match message;
 
-        public ListCommand(Match regex, string listExtension)
+        public ListCommand(Match message, string listExtension)
         {
-            this.regex = regex;
+            this.message = message;
             this.listExtension = listExtension;
         }
 
