@@ -429,25 +429,20 @@ namespace PaintCraft.Controls.BitmapCanvas {
 				bitmap.SetPixel(p.X, p.Y, target);
 				args.Add(p.X, p.Y, c);
 
-				var points = new List<Point>();
 				if (p.X > 0 && bitmap.GetPixel(p.X - 1, p.Y) == origin) {
-					points.Add(new Point(p.X - 1, p.Y));
+					pending.Push(new Point(p.X - 1, p.Y));
 				}
 
 				if (p.X < size.Width - 1 && bitmap.GetPixel(p.X + 1, p.Y) == origin) {
-					points.Add(new Point(p.X + 1, p.Y));
+					pending.Push(new Point(p.X + 1, p.Y));
 				}
 
 				if (p.Y > 0 && bitmap.GetPixel(p.X, p.Y - 1) == origin) {
-					points.Add(new Point(p.X, p.Y - 1));
+					pending.Push(new Point(p.X, p.Y - 1));
 				}
 
 				if (p.Y < size.Height - 1 && bitmap.GetPixel(p.X, p.Y + 1) == origin) {
-					points.Add(new Point(p.X, p.Y + 1));
-				}
-
-				foreach (var pp in points) {
-					pending.Push(pp);
+					pending.Push(new Point(p.X, p.Y + 1));
 				}
 			}
 
